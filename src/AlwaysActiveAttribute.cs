@@ -1,0 +1,10 @@
+using System;
+
+/// <summary>
+/// Data-free class marker. Subclasses inherit it, and it can be applied only once.
+/// </summary>
+[AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = false)]
+public class AlwaysActiveAttribute : Attribute
+{
+    public AlwaysActiveAttribute() { }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no fields or methods; it only exists as a component.
+/// </summary>
+public class ButtonGrid : MonoBehaviour {
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+//flag that a string is referring to a character name
+[AttributeUsage(AttributeTargets.Field)]
+public class CharacterReferenceAttribute : PropertyAttribute
+{
+  
+}

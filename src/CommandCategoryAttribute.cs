@@ -1,0 +1,15 @@
+using System;
+
+/// <summary>
+/// Category for a class. A subclass inherits it unless it declares its own.
+/// </summary>
+[AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = false)]
+public class CommandCategoryAttribute : Attribute
+{
+    public readonly string category;
+
+    public CommandCategoryAttribute(string cat)
+    {
+        category = cat;
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+/// <summary>
+/// Data-free marker for a node class; it also applies to subclasses.
+/// </summary>
+[AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = false)]
+public class HideNextLastPortsAttribute : Attribute
+{
+    public HideNextLastPortsAttribute() { }
+}

@@ -1,0 +1,33 @@
+using System;
+
+/// <summary>
+/// Repeatable, one per parameter. Pairs a parameter name with the name to show for it.
+/// </summary>
+[AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = true)]
+public class ParamDisplayNameAttribute : Attribute
+{
+    string _paramName = string.Empty;
+    string _niceName = string.Empty;
+
+    public ParamDisplayNameAttribute(string param, string nice)
+    {
+        _paramName = param;
+        _niceName = nice;
+    }
+
+    public string paramName
+    {
+        get
+        {
+            return _paramName;
+        }
+    }
+
+    public string niceName
+    {
+        get
+        {
+            return _niceName;
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class PreloadBust : MonoBehaviour
+{
+    public List<BustToLoad> bustsToLoad = new List<BustToLoad>();
+
+    // Use this for initialization
+    IEnumerator Start()
+    {
+        yield return null;
+
+        while(RalraniaGameInstance.current == null)
+        {
+            yield return null;
+        }
+
+        yield return null;
+
+        foreach(BustToLoad busttoload in bustsToLoad)
+        {
+            RalraniaGameInstance.current.shotManager.PreloadCharacterBust(busttoload.character, busttoload.costume);
+        }
+    }
+
+    [Serializable]
+    public class BustToLoad
+    {
+        [CharacterReference]
+        public string character;
+        public string costume = string.Empty;
+    }
+}

@@ -1,0 +1,59 @@
+using UnityEngine;
+using System;
+using VelveZo.Core;
+using VelveZo.AssetBundleManagement;
+
+public class RequestSceneLoad : NSBehaviour
+{
+    [SerializeField]
+    private AssetBundleScene _scene;
+
+    [SerializeField]
+    private AssetBundleObject _thumbnail;
+
+    [SerializeField]
+    private AssetBundleObject _header;
+
+    /// <summary>
+    /// Both RequestThumbnail and RequestHeader hand their texture over through this event.
+    /// </summary>
+    public Action<Texture2D> OnThumbnailLoaded = (Texture2D _) => { };
+
+    public void Request()
+    {
+        RalraniaGameInstance.current.LoadScene(_scene, null);
+    }
+
+    public void RequestThumbnail(Action<Texture2D> loadedCallback)
+    {
+        _thumbnail.RequestObject(
+            (obj) =>
+        {
+            TextureAssetLoaded(obj, loadedCallback);
+                }, null);
+    }
+
+    public void RequestHeader(Action<Texture2D> loadedCallback)
+    {
+        _header.RequestObject(
+            (obj) =>
+            {
+                TextureAssetLoaded(obj, loadedCallback);
+            }, null);
+    }
+
+    private void TextureAssetLoaded(UnityEngine.Object obj, Action<Texture2D> thumbnailLoadedCallback)
+    {
+
+        Texture2D text = obj as Texture2D;
+        // A result that is not a Texture2D is logged as an error and the event does not fire.
+        if (text)
+        {
+            OnThumbnailLoaded(text);
+        }
+        else
+        {
+            Debug.LogError(string.Format("Bundled chapter thumbnail is not a valid texture. {0}", obj.name));
+        }
+    }
+}

@@ -1,0 +1,84 @@
+using System;
+using VelveZo.Core;
+using UnityEngine;
+
+namespace VelveZo.JalriRix {
+	public class EnumParameter : Parameter {
+		/// <summary>
+		/// Stays typeof(Enum) until Initialize or a load sets the concrete enum type.
+		/// </summary>
+		private Type _enumType = typeof(Enum);
+
+		public EnumParameter(string paramName)
+			: base(paramName) {
+		}
+		/// <summary>
+		/// Gets the type of the raw value.
+		/// </summary>
+		/// <value>The type of the raw value.</value>
+		public override Type rawValueType {
+			get {
+				return _enumType;
+			}
+		}
+		/// <summary>
+		/// Gets the Enumeration's value.
+		/// </summary>
+		/// <remarks>
+		/// You can use utility functions such as Enum.GetName() for your purpose here.
+		/// </remarks>
+		/// <value>The enum value.</value>
+		public Enum enumValue {
+			get {
+				return (Enum)value;
+			}
+		}
+		/// <summary>
+		/// Seralizes the parameter
+		/// </summary>
+		/// <returns>The DataHelper with the parameters serialized</returns>
+		public override DataHelper ToData() {
+			DataHelper dict = base.ToData();
+
+			if ( value == null ) {
+				value = 0;
+			}
+
+			// Both the member name and its number are saved; loading tries the name first and
+			// falls back to the number.
+			dict.SetValue<string>("sVal", Enum.GetName(value.GetType(), value));
+			dict.SetValue<int>("iVal", (int)value);
+			dict.SetValue<string>(KEY_PARAMETER_TYPE, _enumType.ToString());
+			return dict;
+		}
+		/// <summary>
+		/// Initializes the Enumeration parameter with an explicit Enum Type
+		/// </summary>
+		/// <param name="eTyp">An Enum Type representing the type of enum that this parameter will accept</param>
+		public void Initialize(Type eTyp) {
+			_enumType = eTyp;
+		}
+
+		/// <summary>
+		/// Loads the parameter
+		/// </summary>
+		/// <param name="data">Data.</param>
+		protected override void LoadValueFromDict(DataHelper data) {
+			string s = data.GetValue<string>("sVal", string.Empty);
+			// Type.GetType on a name without assembly resolves only types in the calling assembly
+			// or mscorlib; otherwise it gives null and Enum.Parse throws.
+			_enumType = Type.GetType(data.GetValue<string>(KEY_PARAMETER_TYPE, string.Empty));
+
+			try {
+				// Parsing by name lets renumbered members still load; any failure uses the saved
+				// integer instead.
+				value = Enum.Parse(_enumType, s);
+			}
+			catch ( Exception e ) {
+				Type errorType = e.GetType();
+				value = data.GetValue<int>("iVal", 0);
+			}
+
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace VelveZo.JalriRix {
+    /// <summary>
+    /// Categorized autocomplete string parameter that adds no behaviour beyond its base.
+    /// </summary>
+    public class PackageSelectionParameter : CategorizedAutocompleteStringParameter {
+
+        public PackageSelectionParameter(string paramName) : base(paramName) {
+             
+        }
+    }
+}
