@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Repeatable, one attribute per parameter name; inherited by subclasses.
 /// </summary>
-[AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = true)]
+[AttributeUsage(AttributeTargets.Class | AttributeTargets.Method, Inherited = true, AllowMultiple = true)]
 public class HideParamPortAttribute : Attribute
 {
     string _paramName = string.Empty;

@@ -4,7 +4,7 @@ using System;
 /// <summary>
 /// Width for a class. The constructor always replaces the 200 initializer.
 /// </summary>
-[AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = false)]
+[AttributeUsage(AttributeTargets.Class | AttributeTargets.Method, Inherited = true, AllowMultiple = false)]
 public class NodeWidthAttribute : Attribute
 {
     int _width = 200;

@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// Repeatable, one per parameter. Pairs a parameter name with the name to show for it.
 /// </summary>
-[AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = true)]
+[AttributeUsage(AttributeTargets.Class | AttributeTargets.Method, Inherited = true, AllowMultiple = true)]
 public class ParamDisplayNameAttribute : Attribute
 {
     string _paramName = string.Empty;

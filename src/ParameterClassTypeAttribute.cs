@@ -4,7 +4,7 @@ using System;
 /// <summary>
 /// Repeatable per parameter. The type is stored as a name and resolved again on every read.
 /// </summary>
-[AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = true)]
+[AttributeUsage(AttributeTargets.Class | AttributeTargets.Method, Inherited = true, AllowMultiple = true)]
 public class ParameterClassTypeAttribute : System.Attribute
 {
     string _paramName = string.Empty;

@@ -5,7 +5,7 @@ using System;
 /// Names a list parameter and two y values. The constructor always replaces the 32 and 18
 /// initializers.
 /// </summary>
-[AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = false)]
+[AttributeUsage(AttributeTargets.Class | AttributeTargets.Method, Inherited = true, AllowMultiple = false)]
 public class VariableChoiceNodeAttribute : System.Attribute
 {
     public float yBase = 32.0f;

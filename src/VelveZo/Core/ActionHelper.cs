@@ -6,15 +6,15 @@ namespace VelveZo.Core{
 	/// </summary>
 	public static class ActionHelper {
 		
-		public static void FireAction(Action action){
+		public static void FireAction(this Action action){
 			if(action != null) action();
 		}
 		
-		public static void FireAction<T>(Action<T> action, T value){
+		public static void FireAction<T>(this Action<T> action, T value){
 			if(action != null) action(value);
 		}
 		
-		public static void FireAction<T, U>(Action<T, U> action, T tValue, U uValue){
+		public static void FireAction<T, U>(this Action<T, U> action, T tValue, U uValue){
 			if(action != null) action(tValue, uValue);
 		}
 		

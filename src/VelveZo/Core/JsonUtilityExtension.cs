@@ -7,7 +7,7 @@ namespace VelveZo.Core
 {
     public static class JsonUtilityExtension
     {
-        public static string SerializeWithType(object obj)
+        public static string SerializeWithType(this object obj)
         {
             DataHelper d = new DataHelper();
             // Stores the type's full name. Type.GetType later resolves that only for types in the
@@ -17,7 +17,7 @@ namespace VelveZo.Core
 
             return d.ToJSON();
         }
-        public static T DeserializeWithType<T>(string json)
+        public static T DeserializeWithType<T>(this string json)
         {
             object deserialized = DeserializeWithType(json);
             // Returns default(T) when the data cannot be parsed or the stored type is not

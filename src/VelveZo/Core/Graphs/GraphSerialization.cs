@@ -135,7 +135,7 @@ namespace VelveZo.Core.Graphs
 
 namespace VelveZo.Core.Graphs
 {
-	[AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple=false)]
+	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Method, Inherited = true, AllowMultiple=false)]
 	public class NodePainterTypeAttribute : Attribute
 	{
 		private string _typeName 	= "EditorGraphNode";

@@ -1,0 +1,4 @@
+namespace VelveZo
+{
+	public delegate void MessageDelegate();
+}

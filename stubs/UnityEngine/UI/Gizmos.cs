@@ -1,0 +1,19 @@
+// Stand-in for Unity's Gizmos and GUILayout (UnityEngine): editor and immediate-mode drawing, nothing is drawn.
+namespace UnityEngine
+{
+    public static class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
+
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+        public static void DrawSphere(Vector3 center, float radius) { }
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
+        public static void DrawIcon(Vector3 center, string name, bool allowScaling) { }
+    }
+
+    public static class GUILayout
+    {
+        public static void Label(string text) { }
+    }
+}

@@ -1,0 +1,43 @@
+// Stand-in for the Xbox One Friends plug-in (FriendsManager, FriendsList): the signed-in user's friends, answered on a later frame.
+// It sits in VelveZo.Core.GameInstancing.XboxOne.Friends, not in the plug-in's top-level `Friends`: both platform folders build into
+// one assembly, and a top-level namespace `Friends` would hide the type Sony.NP.Friends that PlayStation4GameUser imports by
+// `using Sony.NP;`. XboxOneGameUser (namespace VelveZo.Core.GameInstancing.XboxOne) still reaches this one as `Friends.X`.
+using System;
+using System.Collections.Generic;
+
+namespace VelveZo.Core.GameInstancing.XboxOne.Friends
+{
+	public class FriendsList
+	{
+		readonly string[] _gamertags;
+
+		internal FriendsList(IEnumerable<string> gamertags) { _gamertags = new List<string>(gamertags).ToArray(); }
+
+		public int Length { get { return _gamertags.Length; } }
+
+		/// <summary>The friend's gamertag.</summary>
+		public string this[int index] { get { return _gamertags[index]; } }
+	}
+
+	public static class FriendsManager
+	{
+		public static event Action<int, UnityPlugin.SocialGroupType, FriendsList> OnFriendsListRefreshComplete;
+
+		static FriendsManager()
+		{
+			UnityEngine.Engine.Resetting += () => OnFriendsListRefreshComplete = null;
+		}
+
+		public static void Create(int creationFlags) { }
+
+		/// <summary>Answers with the user's friends, or a null list when no signed-in user has that id.</summary>
+		public static void RefreshFriendsListForUser(int userId, UnityPlugin.SocialGroupType group)
+		{
+			Users.Later.Run(() =>
+			{
+				FriendsList list = Users.UsersManager.FindUserById(userId) != null ? new FriendsList(Users.StandIn.FriendGamertags) : null;
+				OnFriendsListRefreshComplete?.Invoke(userId, group, list);
+			});
+		}
+	}
+}
