@@ -46,7 +46,7 @@ namespace VelveZo.Variables {
 		}
 
 		public override void Load(GameVariableSavedState savedState) {
-			// On unparsable or empty data TryParse leaves value false, not the variable's default.
+			// On unparsable data TryParse leaves value false, not the variable's default.
 			bool.TryParse(savedState.data, out value);
 		}
 

@@ -13,10 +13,11 @@ namespace VelveZo.Variables {
 
 		/// <summary>
 		/// Loading runs after CreateState, so saved data overrides the default whenever it parses.
+		/// Empty data means "not saved" and keeps the default.
 		/// </summary>
 		public GameVariableState CreateState(GameVariableSavedState savedState) {
 			GameVariableState gameVariableState = CreateState(savedState.id);
-			gameVariableState.Load(savedState);
+			if(!string.IsNullOrEmpty(savedState.data)) gameVariableState.Load(savedState);
 			return gameVariableState;
 		}
 

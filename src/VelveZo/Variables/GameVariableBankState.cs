@@ -32,8 +32,7 @@ namespace VelveZo.Variables {
 			for(int i = 0; i < _bank.variableCount; i++) {
 				GameVariableEntry entry = _bank.GetEntryAt(i);
 				GameVariable variable = entry.variable;
-				// A missing saved id returns an empty-data state; Boolean and integer states then
-				// load false or 0, not the default.
+				// A missing saved id returns an empty-data state, which keeps the default.
 				GameVariableSavedState savedState = saveBlob.RetrieveState(entry.id);
 				GameVariableState state = variable.CreateState(savedState);
 				_variableStates.Add(entry.id, state);

@@ -48,7 +48,7 @@ namespace VelveZo.Variables {
 		}
 
 		public override void Load(GameVariableSavedState savedState) {
-			// Unparsable or empty data gives 0, not the default.
+			// Unparsable data gives 0, not the default.
 			int.TryParse(savedState.data, out value);
 		}
 
