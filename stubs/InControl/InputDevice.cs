@@ -42,6 +42,7 @@ namespace InControl
         public InputControl Action2 => _controls[InputControlType.Action2];
         public InputControl Action3 => _controls[InputControlType.Action3];
         public InputControl Action4 => _controls[InputControlType.Action4];
+        public bool AnyButtonWasPressed => Action1.WasPressed || Action2.WasPressed || Action3.WasPressed || Action4.WasPressed;
         public InputControl LeftStickX => _controls[InputControlType.LeftStickX];
         public InputControl LeftStickY => _controls[InputControlType.LeftStickY];
 

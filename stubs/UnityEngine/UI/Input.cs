@@ -28,6 +28,7 @@ namespace UnityEngine
         public static Touch[] touches => (Touch[])_touches.Clone();
         public static int touchCount => _touches.Length;
 
+        public static bool anyKeyDown { get { Sync(); foreach (var id in _down) if (id[0] != 'b') return true; return false; } }
         public static bool GetKey(KeyCode key) => _held.Contains("k" + key);
         public static bool GetKeyDown(KeyCode key) => Down("k" + key);
         public static bool GetMouseButton(int button) => _held.Contains("m" + button);

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public static class ColorExtensions
+{
+    public static Color WithAlpha(this Color color, float alpha)
+    {
+        color.a = alpha;
+        return color;
+    }
+}
