@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace InControl
 {
-    public enum InputControlType { Action1, Action2, Action3, Action4, LeftStickX, LeftStickY, DPadX, DPadY }
+    public enum InputControlType { Action1, Action2, Action3, Action4, LeftStickX, LeftStickY, DPadX, DPadY, LeftStickLeft, LeftStickRight, LeftStickUp, LeftStickDown }
 
     /// <summary>A control with a value; pressed while |value| passes StateThreshold. WasPressed/WasReleased last until the frame ends.</summary>
     public class OneAxisInputControl

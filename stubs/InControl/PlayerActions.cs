@@ -34,7 +34,17 @@ namespace InControl
     {
         readonly InputControlType _control;
         public DeviceBindingSource(InputControlType control) { _control = control; }
-        internal override float GetValue(InputDevice device) => device.GetControl(_control).Value;
+        internal override float GetValue(InputDevice device)
+        {
+            switch (_control)
+            {
+                case InputControlType.LeftStickLeft: return device.LeftStick.Left.Value;
+                case InputControlType.LeftStickRight: return device.LeftStick.Right.Value;
+                case InputControlType.LeftStickUp: return device.LeftStick.Up.Value;
+                case InputControlType.LeftStickDown: return device.LeftStick.Down.Value;
+                default: return device.GetControl(_control).Value;
+            }
+        }
     }
 
     /// <summary>A set of actions; read from Device, or from InputManager.ActiveDevice while Device is null.</summary>
