@@ -16,9 +16,8 @@ public class ControllerButtonSprite : MonoBehaviour {
             // Keyboard and mouse mode always uses the keyboard sprite, whatever device is
             // attached.
             if(ControlModeManager.main.controlMode == ControlMode.Controller) {
-                // The active device is cast to UnityInputDevice; another device type would throw
-                // here.
-                UnityInputDevice device = (UnityInputDevice)InputManager.ActiveDevice;
+                // Only a UnityInputDevice picks a sprite; another device type keeps the old one.
+                UnityInputDevice device = InputManager.ActiveDevice as UnityInputDevice;
                 if(device != null) {
                     switch(device.DeviceStyle) {
                         case InputDeviceStyle.Xbox360:

@@ -4,6 +4,7 @@ using VelveZo.Core.Database;
 using InControl;
 
 // This data holder contains each button's Sprites.
+[System.Serializable]
 public class ControllerSpritesEntry : VelveZo.Core.Database.DatabaseEntry { 
     public Sprite genericSprite;
     public Sprite xboxSprite;

@@ -15,6 +15,8 @@ public class FadeParticle : MonoBehaviour {
 
     public void SetEmission(float percent) {
         foreach (var p in _particles.Keys) {
+            var emission = p.emission;
+            emission.rateOverTime = _particles[p] * percent;
         }
 
     }

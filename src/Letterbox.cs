@@ -13,7 +13,7 @@ public class Letterbox : SingletonBehaviour {
     {
         get
         {
-            getMain<Letterbox>(ref _main, null, false, false, false);
+            getMain<Letterbox>(ref _main, false, false, false);
             // Each access moves the letterbox far off the scene, away from world objects.
             _main.transform.position = new Vector3(10000.0f, 10000.0f, 0.0f);
             return _main;

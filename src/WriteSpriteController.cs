@@ -140,7 +140,7 @@ public class WriteSpriteController : MonoBehaviour {
 	        }
 	    }
 
-        sprite.material.SetFloat("Progress", 1);
+        sprite.material.SetFloat("_Progress", fadeOut ? 0 : 1);
     }
 
     /// <summary>
@@ -176,7 +176,7 @@ public class WriteSpriteController : MonoBehaviour {
 	        }
 	    }
 
-        mat.SetFloat("Progress", 1);
+        mat.SetFloat("_Progress", fadeOut ? 0 : 1);
     }
 
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Resources (UnityEngine): assets read from files under a root folder (UNITY_RESOURCES_PATH, else <app>/Resources).
+// Stand-in for Unity's Resources (UnityEngine): assets read from files under a root folder (UNITY_RESOURCES_PATH, else <app>/Resources); a mixer is {"__type":"AudioMixer","groups":[paths]}.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -45,6 +45,7 @@ namespace UnityEngine
                 if (type == typeof(TextAsset)) return new TextAsset(json);
                 var soType = typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract ? type : null;
                 var named = (JToken.Parse(json) as JObject)?["__type"]?.ToString();
+                if (named == "AudioMixer") return new Audio.AudioMixer(JObject.Parse(json)["groups"]?.ToObject<string[]>() ?? new string[0]);
                 if (named != null) soType = Serial.FindType(named);
                 if (soType != null && typeof(ScriptableObject).IsAssignableFrom(soType) && type.IsAssignableFrom(soType))
                 {
