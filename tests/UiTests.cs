@@ -30,6 +30,23 @@ public class UiTests : EngineTest
         Engine.Step();
     }
 
+    static object Get(object target, string field) =>
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+
+    static List<string> Errors()
+    {
+        var errors = new List<string>();
+        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
+        return errors;
+    }
+
+    static Sprite Art(string name)
+    {
+        var sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+        sprite.name = name;
+        return sprite;
+    }
+
     static Text Label(string name, Transform parent = null) => Make<Text>(name, parent);
 
     [Fact]
@@ -199,5 +216,148 @@ public class UiTests : EngineTest
         group.Enable(false);
         Engine.Run(0.3f);
         Assert.False(group.gameObject.activeSelf);
+    }
+
+    static UIColorScheme Scheme(Color main)
+    {
+        var scheme = ScriptableObject.CreateInstance<UIColorScheme>();
+        scheme.MainColor = main;
+        scheme.ButtonPressedColor = Color.black;
+        scheme.ButtonHighlightColor = Color.yellow;
+        scheme.ButtonDisabledColor = Color.gray;
+        return scheme;
+    }
+
+    [Fact]
+    public void ColourSchemesAndLayoutHelpersSetWhatTheyOwn()
+    {
+        UIColorizer colorizer = null;
+        EvenSpacing spacing = null;
+        GridLayoutGroup grid = null;
+        LayoutElement element = null;
+        Engine.Build(() =>
+        {
+            colorizer = Make<UIColorizer>("Title");
+            colorizer.gameObject.AddComponent<Button>();
+            colorizer.gameObject.AddComponent<Image>();
+            colorizer.TextComponent = Label("Caption", colorizer.transform);
+            colorizer.ColorizeButton = colorizer.ColorizeImage = true;
+            Set(colorizer, "_colorScheme", Scheme(Color.red));
+
+            spacing = Make<EvenSpacing>("Row");
+            spacing.Offset = new Vector3(0, -50, 0);
+            for (int i = 0; i < 3; i++) new GameObject("Child" + i).transform.SetParent(spacing.transform, false);
+
+            grid = Make<GridLayoutGroup>("Grid");
+            ((RectTransform)grid.transform).sizeDelta = new Vector2(1000, 400);
+            grid.constraint = GridLayoutGroup.Constraint.FixedColumnCount;
+            grid.constraintCount = 3;
+            grid.spacing = new Vector2(20, 10);
+            grid.gameObject.AddComponent<UIDynamicGridSize>();
+
+            element = Make<LayoutElement>("Badge");
+            ((RectTransform)element.transform).sizeDelta = new Vector2(50, 100);
+            element.preferredWidth = 0;
+            var aspect = element.gameObject.AddComponent<DynamicAspectRatioLayout>();
+            aspect.Ratio = 1.5f;
+        });
+        Engine.Step();
+
+        var button = colorizer.GetComponent<Button>();
+        Assert.Equal(Color.red, button.colors.normalColor);
+        Assert.Equal(Color.black, button.colors.pressedColor);
+        Assert.Equal(Color.gray, button.colors.disabledColor);
+        Assert.Equal(Color.red, colorizer.GetComponent<Image>().color);
+        Assert.NotEqual(Color.red, colorizer.TextComponent.color);
+        colorizer.ColorScheme = Scheme(Color.blue);
+        Assert.Equal(Color.blue, button.colors.normalColor);
+
+        Assert.Equal(new Vector3(0, -100, 0), spacing.transform.GetChild(2).localPosition);
+        Assert.Equal(new Vector2(320, 100), grid.cellSize);
+        Assert.Equal(150f, element.preferredWidth);
+        Assert.Equal(-1f, element.minWidth);
+    }
+
+    [Fact]
+    public void LetterboxEngagesItsBarsAndIsBuiltWhenTheSceneHasNone()
+    {
+        var scene = Make<Letterbox>("Letterbox");
+        Letterbox.main.Enable(true);
+        Assert.True(scene.GetComponent<Animator>().GetBool("Engaged"));
+        Assert.True(scene.isEnabled);
+        Assert.Equal(new Vector3(10000, 10000, 0), scene.transform.position);
+        Letterbox.main.Enable(false);
+        Assert.False(scene.isEnabled);
+
+        UnityEngine.Object.Destroy(scene.gameObject);
+        Engine.Step();
+        Letterbox.main.Enable(true);
+        Assert.True(Letterbox.main.isEnabled);
+        Assert.NotSame(scene, Letterbox.main);
+    }
+
+    [Fact]
+    public void PromptsFollowTheActiveDeviceAndControlMode()
+    {
+        var errors = Errors();
+        var db = ScriptableObject.CreateInstance<ControllerButtonSpriteManager>();
+        var sprites = new ControllerSpritesEntry { keyboardSprite = Art("key"), xboxSprite = Art("xbox"), psSprite = Art("ps"), genericSprite = Art("pad") };
+        db.Add(sprites);
+        Engine.RegisterResource("SingletonAssets/ControllerButtonSpriteManager", db);
+        var prompt = Make<ControllerButtonSprite>("Prompt");
+
+        var hintPrefab = Engine.NewPrefab("Hint");
+        hintPrefab.AddComponent<Animator>();
+        hintPrefab.AddComponent<CanvasGroup>();
+        OverheadTutorial tutorial = null;
+        Engine.Build(() =>
+        {
+            tutorial = Make<OverheadTutorial>("Door");
+            tutorial.tutorialUIPrefab = hintPrefab.GetComponent<Animator>();
+            tutorial.tutorials.Add(new TutorialEntry { id = "open", keyboardAnimation = "KeyE", xboxAnimation = "PadX" });
+        });
+        Engine.Step();
+        Assert.Equal("key", prompt.GetComponent<Image>().sprite.name);
+        Assert.Equal(ControlMode.KeyboardMouse, ControlModeManager.main.controlMode);
+        tutorial.TriggerTutorial("open");
+        var hint = (Animator)Get(tutorial, "_tutorialUI");
+        Assert.True(hint.GetCurrentAnimatorStateInfo(0).IsName("KeyE"));
+
+        // A press on a pad switches to controller mode; the hint replays with the pad's art.
+        var pad = new UnityInputDevice("Pad") { DeviceStyle = InputDeviceStyle.PlayStation4 };
+        InputManager.AttachDevice(pad);
+        pad.Action1.SetState(true);
+        Engine.Step();
+        Assert.Equal(ControlMode.Controller, ControlModeManager.main.controlMode);
+        Assert.True(hint.GetCurrentAnimatorStateInfo(0).IsName("PadX"));
+        prompt.gameObject.SetActive(false);
+        prompt.gameObject.SetActive(true);
+        Assert.Equal("ps", prompt.GetComponent<Image>().sprite.name);
+
+        // A device of another kind keeps the sprite it has.
+        var other = new InputDevice("Other") { DeviceStyle = InputDeviceStyle.XboxOne };
+        InputManager.AttachDevice(other);
+        other.Action2.SetState(true);
+        Engine.Step();
+        prompt.gameObject.SetActive(false);
+        prompt.gameObject.SetActive(true);
+        Assert.Equal("ps", prompt.GetComponent<Image>().sprite.name);
+
+        Input.SetKey(KeyCode.Space, true);
+        Engine.Step();
+        Assert.Equal(ControlMode.KeyboardMouse, ControlModeManager.main.controlMode);
+        Assert.True(hint.GetCurrentAnimatorStateInfo(0).IsName("KeyE"));
+        Assert.Empty(errors);
+
+        SystemInfo.SetDeviceModel("iPad8,1");
+        var tabletOnly = Make<ActivateBasedOnDevice>("Tablet Only");
+        tabletOnly.TestString = "IPAD";
+        tabletOnly.OnNoMatch = ActivateBasedOnDevice.ActivateCommand.DisableGameObject;
+        var phoneOnly = Make<ActivateBasedOnDevice>("Phone Only");
+        phoneOnly.TestString = "iphone";
+        phoneOnly.OnNoMatch = ActivateBasedOnDevice.ActivateCommand.DisableGameObject;
+        Engine.Step();
+        Assert.True(tabletOnly.gameObject.activeSelf);
+        Assert.False(phoneOnly.gameObject.activeSelf);
     }
 }

@@ -68,6 +68,7 @@ namespace UnityEngine
     public static class SystemInfo
     {
         static string _deviceModel = "PC";
+        static SystemInfo() { Engine.Resetting += () => _deviceModel = "PC"; }
         static string _deviceId;
 
         public static string deviceModel => _deviceModel;
@@ -76,7 +77,7 @@ namespace UnityEngine
             ? env : Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName))).ToLowerInvariant();
         public static string operatingSystem => RuntimeInformation.OSDescription;
 
-        // --- Stand-in only.
+        // --- Stand-in only (Engine.Reset restores "PC").
         public static void SetDeviceModel(string value) { _deviceModel = value; }
     }
 }
