@@ -1,0 +1,363 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using InControl;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class UiTests : EngineTest
+{
+    static T Make<T>(string name, Transform parent = null) where T : Component
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        if (parent != null) go.transform.SetParent(parent, false);
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
+    }
+
+    static void Set(object target, string field, object value) =>
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+
+    static void Press(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        Engine.Step();
+        Input.SetKey(key, false);
+        Engine.Step();
+    }
+
+    static object Get(object target, string field) =>
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+
+    static List<string> Errors()
+    {
+        var errors = new List<string>();
+        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
+        return errors;
+    }
+
+    static Sprite Art(string name)
+    {
+        var sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+        sprite.name = name;
+        return sprite;
+    }
+
+    static Text Label(string name, Transform parent = null) => Make<Text>(name, parent);
+
+    [Fact]
+    public void OverlayMenusStackAndCloseFromTheTopWithBack()
+    {
+        var stack = new GameObject("Main Menu").AddComponent<UIOverlayMenuStack>();
+        var a = Make<UIOverlayMenu>("A");
+        var b = Make<UIOverlayMenu>("B");
+
+        stack.PushOverlayMenu(a);
+        stack.PushOverlayMenu(b);
+        Assert.Same(b, stack.CurrentOverlayMenu);
+        Assert.Same(stack.transform, b.transform.parent);
+        Assert.Equal(1, b.transform.GetSiblingIndex());
+        Assert.True(b.gameObject.activeSelf);
+
+        Press(KeyCode.Escape);
+        Assert.True(b == null);
+        Assert.Same(a, stack.CurrentOverlayMenu);
+
+        // Showing replaces every open menu once they have hidden.
+        var c = Make<UIOverlayMenu>("C");
+        stack.ShowOverlayMenu(c);
+        Engine.Step(2);
+        Assert.True(a == null);
+        Assert.Same(c, stack.CurrentOverlayMenu);
+        Assert.False(stack.IsShowingOverlay<UITextDisplayOverlay>());
+
+        Press(KeyCode.Escape);
+        Assert.True(c == null);
+        Assert.Null(stack.CurrentOverlayMenu);
+        Press(KeyCode.Escape);
+    }
+
+    [Fact]
+    public void CreditsRollBuildsSectionsScrollsAndUnloadsOnBack()
+    {
+        UICredits credits = null;
+        Engine.RegisterScene("Credits", scene =>
+        {
+            credits = Make<UICredits>("Credits Canvas");
+            ((RectTransform)credits.transform).sizeDelta = new Vector2(600, 1000);
+            credits.CreditsText = new TextAsset("A\n\tB\n \n\t\tC");
+            credits.MainCanvasGroup = credits.gameObject.AddComponent<CanvasGroup>();
+            credits.FullCreditsTransform = Make<RectTransform>("Full", credits.transform);
+            credits.FullCreditsTransform.sizeDelta = new Vector2(600, 500);
+            credits.DynamicCreditsParent = Make<RectTransform>("Dynamic", credits.FullCreditsTransform);
+            credits.SectionPrototypes = new List<UICreditsSection>();
+            for (int i = 0; i < 2; i++)
+            {
+                var section = Make<UICreditsSection>("Level" + i, credits.DynamicCreditsParent);
+                section.text = section.gameObject.AddComponent<Text>();
+                section.text.color = i == 1 ? Color.red : Color.white;
+                credits.SectionPrototypes.Add(section);
+            }
+            credits.SpacerPrototype = new GameObject("Spacer", typeof(RectTransform));
+            credits.ScrollSpeed = 100f;
+        });
+        SceneManager.LoadSceneAsync("Credits", LoadSceneMode.Additive);
+        Engine.Step(2);
+
+        var built = credits.DynamicCreditsParent.Cast<Transform>().Where(t => t.gameObject.activeSelf).ToList();
+        Assert.Equal(new[] { "A", "B", "Spacer(Clone)", "C" }, built.Select(t => t.name));
+        Assert.Equal("C", built[3].GetComponent<UICreditsSection>().text.text);
+        Assert.Equal(Color.red, built[3].GetComponent<UICreditsSection>().text.color);
+        Assert.Equal(Color.red, built[1].GetComponent<UICreditsSection>().text.color);
+        Assert.NotEqual(Color.red, built[0].GetComponent<UICreditsSection>().text.color);
+
+        // Starts one screen below and rises at ScrollSpeed.
+        float start = credits.FullCreditsTransform.anchoredPosition.y;
+        Engine.Run(1f);
+        Assert.InRange(credits.FullCreditsTransform.anchoredPosition.y - start, 90f, 110f);
+        Assert.Equal(1f, credits.MainCanvasGroup.alpha);
+
+        Press(KeyCode.Escape);
+        Engine.Run(0.5f);
+        Assert.False(SceneManager.GetSceneByName("Credits").isLoaded);
+    }
+
+    static AudioSource Sound(GameObject on)
+    {
+        var source = on.AddComponent<AudioSource>();
+        source.playOnAwake = false;
+        source.clip = AudioClip.Create("blip", 5f);
+        return source;
+    }
+
+    [Fact]
+    public void ControllerMovesSelectionThroughAGroupSubmitsCancelsAndScrolls()
+    {
+        UIGroup group = null;
+        ScrollRect scroll = null;
+        var buttons = new Button[3];
+        int clicks = 0, cancels = 0;
+        Engine.Build(() =>
+        {
+            var module = Make<UIInputModule>("Message Screen");
+            module.horizontalAxis = "Horizontal"; module.verticalAxis = "Vertical";
+            module.submitButton = "Submit"; module.cancelButton = "Cancel";
+            group = Make<UIGroup>("Group", module.transform);
+            group.gameObject.AddComponent<CanvasGroup>();
+            scroll = Make<ScrollRect>("Scroll", group.transform);
+            ((RectTransform)scroll.transform).sizeDelta = new Vector2(300, 250);
+            scroll.content = Make<RectTransform>("Content", scroll.transform);
+            for (int i = 0; i < 3; i++)
+            {
+                buttons[i] = Make<Button>("Item" + i, scroll.content);
+                buttons[i].transform.localPosition = new Vector3(0, -150 * i, 0);
+                ((RectTransform)buttons[i].transform).sizeDelta = new Vector2(300, 50);
+                var audio = buttons[i].gameObject.AddComponent<ButtonAudio>();
+                audio.onSelect = Sound(buttons[i].gameObject);
+                audio.onSubmit = Sound(buttons[i].gameObject);
+                audio.onCancel = Sound(buttons[i].gameObject);
+                buttons[i].gameObject.AddComponent<OnCancelHandler>().onCancel = new UnityEngine.Events.UnityEvent();
+                buttons[i].GetComponent<OnCancelHandler>().onCancel.AddListener(() => cancels++);
+            }
+            buttons[2].onClick.AddListener(() => clicks++);
+            var to = module.gameObject.AddComponent<ScrollToActive>();
+            to.eventSystem = module.GetComponent<EventSystem>();
+            to.scrollRect = scroll;
+            group.defaultButton = buttons[0].gameObject;
+            group.gameObject.SetActive(false);
+        });
+
+        // The group fades in real time while the game is paused, then selects its default silently.
+        Time.timeScale = 0f;
+        group.Enable(true);
+        Engine.Step();
+        Assert.InRange(group.GetComponent<CanvasGroup>().alpha, 0.01f, 0.99f);
+        Engine.Run(0.3f);
+        Assert.Equal(1f, group.GetComponent<CanvasGroup>().alpha);
+        Assert.Same(buttons[0].gameObject, EventSystem.current.currentSelectedGameObject);
+        Assert.False(buttons[0].GetComponent<ButtonAudio>().onSelect.isPlaying);
+
+        // One move per push: a held stick moves once, and only after it returns near centre again.
+        Input.SetAxis("Vertical", -0.8f);
+        Engine.Step(5);
+        Assert.Same(buttons[1].gameObject, EventSystem.current.currentSelectedGameObject);
+        Assert.True(buttons[1].GetComponent<ButtonAudio>().onSelect.isPlaying);
+        Input.SetAxis("Vertical", -0.45f);
+        Engine.Step();
+        Input.SetAxis("Vertical", -0.8f);
+        Engine.Step();
+        Assert.Same(buttons[1].gameObject, EventSystem.current.currentSelectedGameObject);
+        Input.SetAxis("Vertical", 0f);
+        Engine.Step();
+        Input.SetAxis("Vertical", -0.8f);
+        Engine.Step();
+        Assert.Same(buttons[2].gameObject, EventSystem.current.currentSelectedGameObject);
+        Assert.Equal(100f, scroll.content.localPosition.y, 3);
+
+        Input.SetButton("Submit", true);
+        Engine.Step();
+        Input.SetButton("Cancel", true);
+        Engine.Step();
+        Assert.Equal(1, clicks);
+        Assert.Equal(1, cancels);
+        Assert.True(buttons[2].GetComponent<ButtonAudio>().onCancel.isPlaying);
+
+        // Lost selection comes back to the last item on a d-pad press, and fading out deactivates.
+        EventSystem.current.SetSelectedGameObject(null);
+        var pad = new UnityInputDevice("Pad");
+        InputManager.AttachDevice(pad);
+        pad.GetControl(InputControlType.DPadY).SetValue(1f);
+        Engine.Step();
+        Assert.Same(buttons[2].gameObject, EventSystem.current.currentSelectedGameObject);
+        group.Enable(false);
+        Engine.Run(0.3f);
+        Assert.False(group.gameObject.activeSelf);
+    }
+
+    static UIColorScheme Scheme(Color main)
+    {
+        var scheme = ScriptableObject.CreateInstance<UIColorScheme>();
+        scheme.MainColor = main;
+        scheme.ButtonPressedColor = Color.black;
+        scheme.ButtonHighlightColor = Color.yellow;
+        scheme.ButtonDisabledColor = Color.gray;
+        return scheme;
+    }
+
+    [Fact]
+    public void ColourSchemesAndLayoutHelpersSetWhatTheyOwn()
+    {
+        UIColorizer colorizer = null;
+        EvenSpacing spacing = null;
+        GridLayoutGroup grid = null;
+        LayoutElement element = null;
+        Engine.Build(() =>
+        {
+            colorizer = Make<UIColorizer>("Title");
+            colorizer.gameObject.AddComponent<Button>();
+            colorizer.gameObject.AddComponent<Image>();
+            colorizer.TextComponent = Label("Caption", colorizer.transform);
+            colorizer.ColorizeButton = colorizer.ColorizeImage = true;
+            Set(colorizer, "_colorScheme", Scheme(Color.red));
+
+            spacing = Make<EvenSpacing>("Row");
+            spacing.Offset = new Vector3(0, -50, 0);
+            for (int i = 0; i < 3; i++) new GameObject("Child" + i).transform.SetParent(spacing.transform, false);
+
+            grid = Make<GridLayoutGroup>("Grid");
+            ((RectTransform)grid.transform).sizeDelta = new Vector2(1000, 400);
+            grid.constraint = GridLayoutGroup.Constraint.FixedColumnCount;
+            grid.constraintCount = 3;
+            grid.spacing = new Vector2(20, 10);
+            grid.gameObject.AddComponent<UIDynamicGridSize>();
+
+            element = Make<LayoutElement>("Badge");
+            ((RectTransform)element.transform).sizeDelta = new Vector2(50, 100);
+            element.preferredWidth = 0;
+            var aspect = element.gameObject.AddComponent<DynamicAspectRatioLayout>();
+            aspect.Ratio = 1.5f;
+        });
+        Engine.Step();
+
+        var button = colorizer.GetComponent<Button>();
+        Assert.Equal(Color.red, button.colors.normalColor);
+        Assert.Equal(Color.black, button.colors.pressedColor);
+        Assert.Equal(Color.gray, button.colors.disabledColor);
+        Assert.Equal(Color.red, colorizer.GetComponent<Image>().color);
+        Assert.NotEqual(Color.red, colorizer.TextComponent.color);
+        colorizer.ColorScheme = Scheme(Color.blue);
+        Assert.Equal(Color.blue, button.colors.normalColor);
+
+        Assert.Equal(new Vector3(0, -100, 0), spacing.transform.GetChild(2).localPosition);
+        Assert.Equal(new Vector2(320, 100), grid.cellSize);
+        Assert.Equal(150f, element.preferredWidth);
+        Assert.Equal(-1f, element.minWidth);
+    }
+
+    [Fact]
+    public void LetterboxEngagesItsBarsAndIsBuiltWhenTheSceneHasNone()
+    {
+        var scene = Make<Letterbox>("Letterbox");
+        Letterbox.main.Enable(true);
+        Assert.True(scene.GetComponent<Animator>().GetBool("Engaged"));
+        Assert.True(scene.isEnabled);
+        Assert.Equal(new Vector3(10000, 10000, 0), scene.transform.position);
+        Letterbox.main.Enable(false);
+        Assert.False(scene.isEnabled);
+
+        UnityEngine.Object.Destroy(scene.gameObject);
+        Engine.Step();
+        Letterbox.main.Enable(true);
+        Assert.True(Letterbox.main.isEnabled);
+        Assert.NotSame(scene, Letterbox.main);
+    }
+
+    [Fact]
+    public void PromptsFollowTheActiveDeviceAndControlMode()
+    {
+        var errors = Errors();
+        var db = ScriptableObject.CreateInstance<ControllerButtonSpriteManager>();
+        var sprites = new ControllerSpritesEntry { keyboardSprite = Art("key"), xboxSprite = Art("xbox"), psSprite = Art("ps"), genericSprite = Art("pad") };
+        db.Add(sprites);
+        Engine.RegisterResource("SingletonAssets/ControllerButtonSpriteManager", db);
+        var prompt = Make<ControllerButtonSprite>("Prompt");
+
+        var hintPrefab = Engine.NewPrefab("Hint");
+        hintPrefab.AddComponent<Animator>();
+        hintPrefab.AddComponent<CanvasGroup>();
+        OverheadTutorial tutorial = null;
+        Engine.Build(() =>
+        {
+            tutorial = Make<OverheadTutorial>("Door");
+            tutorial.tutorialUIPrefab = hintPrefab.GetComponent<Animator>();
+            tutorial.tutorials.Add(new TutorialEntry { id = "open", keyboardAnimation = "KeyE", xboxAnimation = "PadX" });
+        });
+        Engine.Step();
+        Assert.Equal("key", prompt.GetComponent<Image>().sprite.name);
+        Assert.Equal(ControlMode.KeyboardMouse, ControlModeManager.main.controlMode);
+        tutorial.TriggerTutorial("open");
+        var hint = (Animator)Get(tutorial, "_tutorialUI");
+        Assert.True(hint.GetCurrentAnimatorStateInfo(0).IsName("KeyE"));
+
+        // A press on a pad switches to controller mode; the hint replays with the pad's art.
+        var pad = new UnityInputDevice("Pad") { DeviceStyle = InputDeviceStyle.PlayStation4 };
+        InputManager.AttachDevice(pad);
+        pad.Action1.SetState(true);
+        Engine.Step();
+        Assert.Equal(ControlMode.Controller, ControlModeManager.main.controlMode);
+        Assert.True(hint.GetCurrentAnimatorStateInfo(0).IsName("PadX"));
+        prompt.gameObject.SetActive(false);
+        prompt.gameObject.SetActive(true);
+        Assert.Equal("ps", prompt.GetComponent<Image>().sprite.name);
+
+        // A device of another kind keeps the sprite it has.
+        var other = new InputDevice("Other") { DeviceStyle = InputDeviceStyle.XboxOne };
+        InputManager.AttachDevice(other);
+        other.Action2.SetState(true);
+        Engine.Step();
+        prompt.gameObject.SetActive(false);
+        prompt.gameObject.SetActive(true);
+        Assert.Equal("ps", prompt.GetComponent<Image>().sprite.name);
+
+        Input.SetKey(KeyCode.Space, true);
+        Engine.Step();
+        Assert.Equal(ControlMode.KeyboardMouse, ControlModeManager.main.controlMode);
+        Assert.True(hint.GetCurrentAnimatorStateInfo(0).IsName("KeyE"));
+        Assert.Empty(errors);
+
+        SystemInfo.SetDeviceModel("iPad8,1");
+        var tabletOnly = Make<ActivateBasedOnDevice>("Tablet Only");
+        tabletOnly.TestString = "IPAD";
+        tabletOnly.OnNoMatch = ActivateBasedOnDevice.ActivateCommand.DisableGameObject;
+        var phoneOnly = Make<ActivateBasedOnDevice>("Phone Only");
+        phoneOnly.TestString = "iphone";
+        phoneOnly.OnNoMatch = ActivateBasedOnDevice.ActivateCommand.DisableGameObject;
+        Engine.Step();
+        Assert.True(tabletOnly.gameObject.activeSelf);
+        Assert.False(phoneOnly.gameObject.activeSelf);
+    }
+}
