@@ -1101,7 +1101,7 @@ public static class StaticScriptCommands
     
     [NodePainterType("PlayLinesCommandPainter")]
     [ParameterClassType("package", "PackageSelectionParameter")]
-    [ParameterClassType("lineKeys", "DialogLinesListParameter")]
+    [ParameterClassType("lineKeys", "DialogueLinesListParameter")]
     [HideParamPort("package")]
     [HideParamPort("lineKeys")]
     [CommandCategory("Dialogue")]

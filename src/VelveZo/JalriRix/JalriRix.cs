@@ -240,12 +240,13 @@ namespace VelveZo.JalriRix
                 _scriptState = ScriptState.Running;
              
                 // Iterates over a copy because Run can finish a thread at once, and
-                // OnThreadFinished then removes it from _currentThreads.
+                // OnThreadFinished then removes it from _currentThreads. A thread still running
+                // through a soft pause is left to finish once.
                 ScriptThread[] tArray = _currentThreads.ToArray();
                 int tnum = tArray.Length;
                 for (int i = 0; i < tnum; i++)
                 {
-                    if (tArray[i] != null)
+                    if (tArray[i] != null && !tArray[i].isRunning)
                         tArray[i].Run();
                 }
             }

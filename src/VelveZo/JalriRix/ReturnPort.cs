@@ -112,11 +112,17 @@ namespace VelveZo.JalriRix
             // With _store false every call re-evaluates the node; with _store true the first value
             // is reused until SetStoredValue replaces it.
             if ( _storedReturnValue == System.DBNull.Value || _store == false ) {
-                ScriptCommandNodeContent n = (ScriptCommandNodeContent)selfNode;
+                ScriptCommandNodeContent n = selfNode as ScriptCommandNodeContent;
 
                 if ( n != null ) {
                     // Evaluated with fresh metadata built from null, not the caller's thread data.
                     _storedReturnValue = n.GetValue(context, new ScriptThreadMetaData(null));
+                } else if ( selfNode is ArithmeticNodeContent ) {
+                    _storedReturnValue = ((ArithmeticNodeContent)selfNode).GetValue(context);
+                } else if ( selfNode is ComparisonNodeContent ) {
+                    _storedReturnValue = ((ComparisonNodeContent)selfNode).GetValue(context);
+                } else if ( selfNode is BooleanOpNodeContent ) {
+                    _storedReturnValue = ((BooleanOpNodeContent)selfNode).GetValue(context);
                 }
             }
 

@@ -172,7 +172,7 @@ namespace VelveZo.JalriRix
 
             bool hideNextLastPorts = (_cmd.GetAttribute<HideNextLastPortsAttribute>() != null) ? true : false;
             List<string> hiddenParameterNames = new List<string>();
-            HideParamPortAttribute[] hiddenParamPortAttributes = _cmd.GetAttributes<HideParamPortAttribute>();
+            List<HideParamPortAttribute> hiddenParamPortAttributes = _cmd.GetAttributes<HideParamPortAttribute>();
             foreach(HideParamPortAttribute hiddenParamPortAttribute in hiddenParamPortAttributes)
             {
                 hiddenParameterNames.Add(hiddenParamPortAttribute.paramName);

@@ -76,6 +76,7 @@ namespace VelveZo.JalriRix
         public void Stop()
         {
             _isContinuing = false;
+            _isRunning = false;
             _metaData.TriggerCancel( false );
             if( _coroutine != null ){
                 AsyncHelper.StopCoroutine( _coroutine );

@@ -250,7 +250,7 @@ namespace VelveZo.NightDraft {
                                 break;
                             }
                         } else if (node is NightDraftIfElse) {
-                            foreach (NightDraftObject subNode in currentStack.Peek().Value.children) {
+                            foreach (NightDraftObject subNode in node.children) {
                                 if (subNode is NightDraftChoiceOption) {
                                     if (subNode.id == RalraniaGameInstance.current.GetChoiceRecord(draft.name, currentStack.Peek().Value.id)) {
                                         if (subNode.children.First != null) {

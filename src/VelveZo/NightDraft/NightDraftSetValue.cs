@@ -64,6 +64,8 @@ namespace VelveZo.NightDraft
         /// </summary>
         public void Set(GameVariableStateManager manager)
         {
+            // A loaded draft is built without constructors, so the variable is resolved here.
+            if (variableReference.cachedVariable == null) { variableReference.ReloadVariableFromIDs(_draftRef); }
             if (variableReference.cachedVariable == null) { return; }
 
             if (variableReference.cachedVariable is IntegerGameVariable)

@@ -106,11 +106,13 @@ namespace VelveZo.Progression
                     // Contexts are layered in order: the calling context, then the map context,
                     // then the director's local context.
                     CompoundSceneContext fullContext =  _currentContext.Overlay( _map._context )
-                                                               .Overlay( _currentState.currentNode.director.localContext );
+                                                               .Overlay( _currentState.currentNode.director != null ? _currentState.currentNode.director.localContext : new SceneContext() );
                     Debug.Log( "Resuming from state! " + _recordedNDStack.Count );
                     // The recorded draft stack resumes a saved position. For a fresh tracker it is
                     // empty.
                     _currentDraftPlayer.RunFromState( fullContext, _recordedNDStack );
+                    // Used once: a later Begin starts the node from its beginning.
+                    _recordedNDStack = new List<int>();
                 }else{
                     StaticScriptCommands.ShowEnvironment( null );
                 }
@@ -155,7 +157,7 @@ namespace VelveZo.Progression
                         _currentDraftPlayer = _createPlayerFunction.Invoke( _currentState.currentNode.draft, _currentState.currentNode.director, OnScriptEnd ); 
                         
                         CompoundSceneContext fullContext =  _currentContext.Overlay( _map._context )
-                                                                   .Overlay( _currentState.currentNode.director.localContext );
+                                                                   .Overlay( _currentState.currentNode.director != null ? _currentState.currentNode.director.localContext : new SceneContext() );
                         // After a transition the new node starts with Run, so the recorded draft
                         // stack is used only by Begin.
                         _currentDraftPlayer.Run( fullContext );

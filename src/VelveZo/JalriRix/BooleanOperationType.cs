@@ -1,0 +1,4 @@
+namespace VelveZo.JalriRix
+{
+    public enum BooleanOperationType { And, Or, Xor, Not }
+}

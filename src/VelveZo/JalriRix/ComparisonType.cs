@@ -1,0 +1,4 @@
+namespace VelveZo.JalriRix
+{
+    public enum ComparisonType { Equal, Greater, GreaterEqual, Less, LessEqual }
+}

@@ -1,0 +1,4 @@
+namespace VelveZo.JalriRix
+{
+    public enum ScriptState { Idle, Running, Paused, Cancelling }
+}

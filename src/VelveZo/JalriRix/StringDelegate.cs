@@ -1,0 +1,4 @@
+namespace VelveZo.JalriRix
+{
+    public delegate void StringDelegate(string s);
+}
