@@ -42,14 +42,14 @@ public class UIConfirmationOverlay : UIOverlayMenu {
 
 		// Setup the close button
 		CloseButton.onClick.AddListener(delegate {
-			CloseMenu(_noCallback);
+			CloseMenu();
 		});
 
 		ScrimButton.onClick.AddListener(delegate {
-			CloseMenu(_noCallback);
+			CloseMenu();
 		});
 
-		// Added for every close, so after Yes the no callback also runs.
+		// Runs on every close; Yes clears the no callback first.
 		OnMenuHideSelf += delegate {
 			if (_noCallback != null) {
 				_noCallback();
@@ -72,10 +72,11 @@ public class UIConfirmationOverlay : UIOverlayMenu {
 
 		// Listeners pile up on each Init call, as in the achievement popup.
 		YesButton.onClick.AddListener(delegate {
+			_noCallback = null;
 			CloseMenu(_yesCallback);
 		});
 		NoButton.onClick.AddListener(delegate {
-			CloseMenu(_noCallback);
+			CloseMenu();
 		});
 	}
 

@@ -144,8 +144,8 @@ public class UIStoreOverlay : UIOverlayMenu
     }
 
     /// <summary>
-    /// Wording gets coarser as the span grows. For example, 7.6 h gives "8 hours", 1.5 h gives "2
-    /// hours, 30 minutes" because TotalHours is rounded, and 45 s gives "45 seconds ".
+    /// Wording gets coarser as the span grows. For example, 7.6 h gives "8 hours", 1.5 h gives "1
+    /// hour, 30 minutes", and 45 s gives "45 seconds ".
     /// </summary>
     public static string ToReadableString(TimeSpan span)
     {
@@ -161,9 +161,7 @@ public class UIStoreOverlay : UIOverlayMenu
 
         if (span.TotalHours >= 1)
         {
-            // The hour figure is TotalHours rounded, not truncated, so a span of 1 h 40 m reads "2
-            // hours, 40 minutes".
-            formatted = string.Format("{0:0} hour{1}, {2} minute{3}", span.TotalHours, Mathf.Approximately((float)span.TotalHours, 1f) ? string.Empty : "s", span.Minutes, span.Minutes == 1 ? string.Empty : "s");
+            formatted = string.Format("{0:0} hour{1}, {2} minute{3}", span.Hours, span.Hours == 1 ? string.Empty : "s", span.Minutes, span.Minutes == 1 ? string.Empty : "s");
 
             return formatted;
         }
@@ -177,7 +175,7 @@ public class UIStoreOverlay : UIOverlayMenu
 
         if (span.TotalMinutes >= 1)
         {
-            formatted = string.Format("{0:0} minute{1}, {2} second{3} ", span.TotalMinutes, Mathf.Approximately((float)span.TotalMinutes, 1f) ? string.Empty : "s", span.Seconds, span.Seconds == 1 ? string.Empty : "s");
+            formatted = string.Format("{0:0} minute{1}, {2} second{3} ", span.Minutes, span.Minutes == 1 ? string.Empty : "s", span.Seconds, span.Seconds == 1 ? string.Empty : "s");
         }
         else
         {

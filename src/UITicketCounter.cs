@@ -83,13 +83,14 @@ public class UITicketCounter: MonoBehaviour
                 _delayBeforeShowingTimer -= Time.deltaTime;
             }
 
-            // On expiry, drop the recharge info and fetch the count again. Null info keeps this
-            // branch off until new info arrives.
+            // On expiry, drop the recharge info and fetch the count and the next recharge time
+            // again. Null info keeps this branch off until new info arrives.
             if (_estimatedRechargeTime == null || _estimatedRechargeTime <= DateTime.Now)
             {
                 _rechargeInfo = null;
                 _estimatedRechargeTime = null;
                 UpdateTicketCounter();
+                UpdateCountdownInfo();
                 _timerText.text = "00:00:00";
             }
             else

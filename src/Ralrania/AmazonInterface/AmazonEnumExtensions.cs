@@ -111,7 +111,8 @@ namespace Ralrania.AmazonInterface
         /// <param name="useAutomaticRegionDetection">Uses automatic region detection to route to the best bucket.</param>
         public static string ToUrl(this BucketEnum be, string regionDisplayName = "us-west-1", bool useAutomaticRegionDetection = false)
         {
-            var root = string.Format("https://s3-{0}.amazonaws.com/", regionDisplayName);
+            // The setting S3_ROOT_URL points the buckets elsewhere, e.g. at this machine.
+            var root = string.Format(System.Environment.GetEnvironmentVariable("S3_ROOT_URL") ?? "https://s3-{0}.amazonaws.com/", regionDisplayName);
             // No account info is passed. So with useAutomaticRegionDetection true, Deploy logs an
             // error and uses the us-west-1 name.
             return root + be.ToBucketName(useAutomaticRegionDetection) + "/";

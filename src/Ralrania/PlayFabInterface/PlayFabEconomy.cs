@@ -3,6 +3,7 @@ using PlayFab;
 using PlayFab.ClientModels;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Ralrania.Purchasing;
 using UnityEngine;
 
@@ -134,7 +135,7 @@ namespace Ralrania.PlayFabInterface
 
         public void ForcefullyRemoveAllSeasonPassCurrencies(Action<bool> callback = null)
         {
-            List<Seasons> allSeasons = new List<Seasons>((Seasons[])Enum.GetValues(typeof(Seasons)));
+            List<Seasons> allSeasons = new List<Seasons>(((Seasons[])Enum.GetValues(typeof(Seasons))).Distinct());
 
             int currenciesToClear = 0;
             bool success = true;

@@ -200,7 +200,7 @@ namespace Ralrania.PlayFabInterface
             {
                 case PlayFabErrorCode.NotAuthenticated:
                 case PlayFabErrorCode.InvalidSessionTicket:
-					RalraniaGameController gameController = (RalraniaGameController)GameInstancing.GameManager.main.gameController;
+					RalraniaGameController gameController = (RalraniaGameController)VelveZo.Core.GameInstancing.GameManager.main.gameController;
                     if (gameController != null)
                     {
                         gameController.ReconnectPlayFab();

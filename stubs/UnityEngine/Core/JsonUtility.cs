@@ -176,6 +176,8 @@ namespace UnityEngine
             {
                 if (typeof(Object).IsAssignableFrom(t))
                 {
+                    // A shipped asset names another asset it references by its Resources path.
+                    if (tok.Type == JTokenType.String) { val = Resources.Load((string)tok, t); return true; }
                     var id = (tok as JObject)?["instanceID"];
                     var obj = id == null ? null : Object.FindById((int)id);
                     if (obj != null && t.IsInstanceOfType(obj)) val = obj;

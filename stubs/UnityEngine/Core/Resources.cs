@@ -1,4 +1,4 @@
-// Stand-in for Unity's Resources (UnityEngine): assets read from files under a root folder (UNITY_RESOURCES_PATH, else <app>/Resources).
+// Stand-in for Unity's Resources (UnityEngine): assets read from files under a root folder (UNITY_RESOURCES_PATH, else <app>/Resources); an asset's field may name another asset by its path.
 using System;
 using System.Collections.Generic;
 using System.IO;

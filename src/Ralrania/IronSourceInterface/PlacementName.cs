@@ -1,0 +1,9 @@
+namespace Ralrania.IronSourceInterface
+{
+    public enum PlacementName
+    {
+        DefaultRewardedVideo,
+        OpenAppVideo,
+        StoreVideo
+    }
+}

@@ -1,0 +1,3 @@
+namespace Ralrania.PlayFabInterface.Inventory
+{
+}

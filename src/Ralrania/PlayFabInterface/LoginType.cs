@@ -1,0 +1,10 @@
+namespace Ralrania.PlayFabInterface
+{
+    public enum LoginType
+    {
+        Android,
+        Custom,
+        iOS,
+        Unknown
+    }
+}

@@ -1,0 +1,3 @@
+namespace VelveZo.Core.Utilities.Common
+{
+}
