@@ -230,3 +230,6 @@ namespace DG.Tweening
         }
     }
 }
+
+// DOTween.Core holds nothing src uses; a using directive needs the namespace to exist.
+namespace DG.Tweening.Core { internal static class CoreNamespace { } }
