@@ -63,8 +63,8 @@ public class EnvironmentAction : MonoBehaviour
 
     void SetupLine()
     {
-        // Requires an EdgeCollider2D on this object or a child. Without one, the next line throws.
-        _lineShape = gameObject.GetComponentsInChildren<EdgeCollider2D>().Where(x => x.gameObject != this).FirstOrDefault();
+        // Requires an EdgeCollider2D on a child. Without one, the next line throws.
+        _lineShape = gameObject.GetComponentsInChildren<EdgeCollider2D>().Where(x => x.gameObject != gameObject).FirstOrDefault();
         _lineShape.enabled = false;
         _line = _lineShape.gameObject.AddComponent<LineRenderer>();
         _line.enabled = false;
@@ -93,6 +93,7 @@ public class EnvironmentAction : MonoBehaviour
             // Capped at the points still missing, so GetRange never reads past the end.
             int pointsToAdd = Mathf.Min(_lineCurvePoints.Count - points.Count, (int)(timeSinceLastUpdate / interval));
             points.AddRange(_lineCurvePoints.GetRange(points.Count, pointsToAdd));
+            lastUpdateTime += pointsToAdd * interval;
             _line.positionCount = points.Count;
             _line.SetPositions(points.ToArray());
             yield return new WaitForSeconds(interval);
@@ -112,6 +113,7 @@ public class EnvironmentAction : MonoBehaviour
             // first point.
             pointsToRemove = Mathf.Min(points.Count, (int)(timeSinceLastUpdate / interval));
             points.RemoveRange(0, pointsToRemove);
+            lastUpdateTime += pointsToRemove * interval;
             _line.positionCount = points.Count;
             _line.SetPositions(points.ToArray());
             yield return new WaitForSeconds(interval);
@@ -214,7 +216,7 @@ public class EnvironmentAction : MonoBehaviour
     void OnDrawGizmos()
     {
         Gizmos.color = Color.red;
-        var edgeCollider = gameObject.GetComponentsInChildren<EdgeCollider2D>().Where(x => x.gameObject != this).FirstOrDefault();
+        var edgeCollider = gameObject.GetComponentsInChildren<EdgeCollider2D>().Where(x => x.gameObject != gameObject).FirstOrDefault();
         if (edgeCollider != null)
         {
             List<Vector3> points = null;

@@ -167,6 +167,11 @@ namespace VelveZo.CameraRig{
 			if(_lockCamera) return;
 			
 			velocity = Vector3.zero;
+			// z carries the orthographic size (see CutToCam); an orthographic camera sits at ZPOS_IF_ORTHO.
+			if(_cam.orthographic){
+				orthSize = pos.z;
+				pos.z = ZPOS_IF_ORTHO;
+			}
 			ResetTo(pos);
 			Activate();
 		}

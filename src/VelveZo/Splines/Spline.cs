@@ -106,7 +106,7 @@ namespace VelveZo.Splines
     [System.Serializable]
     public class SplineRow
     {
-        Spline _parent;
+        [SerializeField] Spline _parent;
         public List<SplineNode> nodes = new List<SplineNode>();
         public SplineRow(Spline parent)
         {
@@ -152,13 +152,13 @@ namespace VelveZo.Splines
             var newRow = new SplineRow(this);
             for(int v = 0; v < _vMax; v++)
             {
-                Vector3 pos = transform.position + transform.right * 3f;
+                Vector3 pos = Vector3.right * 3f;
                 // The first row starts 3 units to the spline's right. Later rows extend 3 units
                 // past the previous row's node at the same v.
                 if (_rows.Count > 0)
                 {
                     // Get the direction of the last node
-                    Vector3 dir = _rows.Count > 1 ? (_rows[_uMax - 1].GetNode(v).localPosition - transform.position).normalized : transform.right;
+                    Vector3 dir = _rows.Count > 1 ? (_rows[_uMax - 1].GetNode(v).localPosition).normalized : Vector3.right;
                  
                     pos = _rows[_uMax - 1].GetNode(v).localPosition + (dir*3);
                 }

@@ -66,7 +66,7 @@ namespace VelveZo.Splines
 
 			// Stops at Count - 2 so UStart + 1 stays in range; past the last segment the final
 			// pair is used and InverseLerp clamps the fraction to 1.
-			for(UStart = 0; UStart < uMapped.Count - 2; UStart++)
+			for(UStart = 0; UStart < uMapped.Count - 1; UStart++)
 			{
 				startU = uMapped[UStart];
 				endU = uMapped[UStart + 1];
@@ -78,13 +78,13 @@ namespace VelveZo.Splines
 					break;
 				}
 
-				if(localPlayer.x <= endU)
+				if(localPlayer.x <= endU || UStart == uMapped.Count - 2)
 				{
 					break;
 				}
 			}
 
-			for(VStart = 0; VStart < vMapped.Count - 2; VStart++)
+			for(VStart = 0; VStart < vMapped.Count - 1; VStart++)
 			{
 				startV = vMapped[VStart];
 				endV = vMapped[VStart + 1];
@@ -94,7 +94,7 @@ namespace VelveZo.Splines
 					break;
 				}
 
-				if(localPlayer.z <= endV)
+				if(localPlayer.z <= endV || VStart == vMapped.Count - 2)
 				{
 					break;
 				}

@@ -51,9 +51,9 @@ namespace VelveZo.ZoneManagement {
 			yield return loadSeq.ExecuteCriticalLoad();
 
 			for(int i = 0; i < zone.sceneCount; i++) {
-				// Loads are started without waiting or additive mode, so finish-load actions may
-				// run before scenes are ready.
-				SceneManager.LoadSceneAsync(zone.GetScene(i).buildIndex);
+				// Loads are started without waiting, so finish-load actions may run before scenes
+				// are ready.
+				SceneManager.LoadSceneAsync(zone.sceneNameList[i], LoadSceneMode.Additive);
 			}
 
 			yield return loadSeq.ExecuteFinishLoad();
