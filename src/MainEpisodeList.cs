@@ -35,6 +35,8 @@ public class MainEpisodeList : MonoBehaviour
         {
             _instance = null;
         }
+        RalraniaGameReloader.OnHardReload -= RequestEpisodeList;
+        RalraniaGameReloader.OnSoftReload -= RequestEpisodeList;
     }
 
     private void Start()

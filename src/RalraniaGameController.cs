@@ -191,7 +191,7 @@ public class RalraniaGameController : GameController {
             // A failed temp load leaves _tempLoadedData null, so startup falls back to the main
             // menu instead of resuming.
             _tempSaveInterface.LoadAsync<RalraniaSaveData>((success, data) => {
-                if (success) {
+                if (success && data != null) {
                     _tempLoadedData = data.Copy<RalraniaSaveData>();
                 }
                 _mainSaveInterface.LoadAsync<RalraniaMainSaveData>(OnFirstDataLoad);
@@ -213,8 +213,8 @@ public class RalraniaGameController : GameController {
 
                 if (productDatabaseObject != null)
                 {
-                    // The downloaded object is cast through object to ProductDatabase.
-                    productDatabase = (ProductDatabase)(object)productDatabaseObject;
+                    // An object of another type gives null here and is reported below.
+                    productDatabase = productDatabaseObject as ProductDatabase;
 
                     if (productDatabase != null)
                     {
@@ -530,9 +530,9 @@ public class RalraniaGameController : GameController {
         AsyncHelper.StartCoroutine(SceneManager.LoadSceneAsync("HomeMenu", LoadSceneMode.Additive), () => {
             Debug.Log("Loading Main Menu");
             RalraniaMainMenu mainMenu = Object.FindObjectOfType<RalraniaMainMenu>();
-            _menuAudio = mainMenu.MusicSource;
 
             if (mainMenu != null) {
+                _menuAudio = mainMenu.MusicSource;
                 mainMenu.onPlayEpisode += LoadGameInstanceForChapter;
                 mainMenu.Setup(_canonProgress, _achievementManager, _nextEpisode, _nextChapter, _episodeInProgress, _chapterInProgress);
             } else {
@@ -568,7 +568,7 @@ public class RalraniaGameController : GameController {
                 summaryMenu.onReplayLastChapter += LoadGameInstanceForChapter;
                 summaryMenu.Setup(_canonProgress, _achievementManager, lastEpisodeIndex, lastChapterIndex, nextEpisodeIndex, nextChapterIndex);
             } else {
-                Debug.LogError("Could not find RalraniaMainMenu!");
+                Debug.LogError("Could not find RalraniaSummaryMenu!");
             }
 
             if (onMenuLoaded != null) {
@@ -690,6 +690,7 @@ public class RalraniaGameController : GameController {
     /// resume data is discarded.
     /// </summary>
     private IEnumerator _QuitChapter() {
+        string quitChapterNum = _episodeInProgress.ToString() + "-" + _chapterInProgress.ToString();
         _episodeInProgress = -1;
         _chapterInProgress = -1;
 
@@ -711,13 +712,12 @@ public class RalraniaGameController : GameController {
         Debug.Log("Quitting chapter");
         LoadMainMenu();
 
-        // This event is built after the in-progress indices have been reset to -1, so any
-        // chapter_num added here reads "-1--1".
+        // The in-progress indices are -1 by now, so chapter_num uses the ones taken at the start.
         Dictionary<string, object> attr = _adjustManager.GetAttributionAsDictionary();
         attr.Add("chapter", mainRalraniaInstance == null || mainRalraniaInstance.currentChapter == null ? "Menu" : mainRalraniaInstance.currentChapter.FullTitle);
 
 		if (mainRalraniaInstance != null && mainRalraniaInstance.currentChapter != null) { 
-			attr.Add ("chapter_num", _episodeInProgress.ToString () + "-" + _chapterInProgress.ToString ());
+			attr.Add ("chapter_num", quitChapterNum);
 			attr.Add ("latest_script", RalraniaNightDraftPlayer.latestScript);
 			attr.Add ("latest_choice", RalraniaNightDraftPlayer.latestNightDraftChoice);
 			attr.Add ("latest_option_selected", RalraniaNightDraftPlayer.latestNightDraftChoiceOptionSelected);

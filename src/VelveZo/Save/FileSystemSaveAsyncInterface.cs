@@ -36,13 +36,14 @@ namespace VelveZo.Save
                 _data = Encoding.UTF8.GetBytes(serialized);
                 
                 var userState = new object();
-                fileStream.BeginWrite(_data, 0, _data.Length, result =>
+                // Ended here, so the callback runs on the caller's thread once the write is done.
+                IAsyncResult result = fileStream.BeginWrite(_data, 0, _data.Length, null, userState);
+                fileStream.EndWrite(result);
                 {
-                    // The stream is closed inside the completion callback, before the result is
-                    // reported.
+                    // The stream is closed before the result is reported.
                     fileStream.Close();
                     callback.Invoke(result.IsCompleted);
-                }, userState);
+                }
             }
             else
             {
@@ -67,7 +68,9 @@ namespace VelveZo.Save
                     _data = new byte[fileStream.Length];
                     var userState = new object();
 
-                    fileStream.BeginRead(_data, 0, _data.Length, result =>
+                    // Ended here, so the callback runs on the caller's thread once the read is done.
+                    IAsyncResult result = fileStream.BeginRead(_data, 0, _data.Length, null, userState);
+                    fileStream.EndRead(result);
                     {
                         // Decodes as UTF-8 to match the encoding SaveAsync writes.
                         var dataString = Encoding.UTF8.GetString(_data);
@@ -77,7 +80,7 @@ namespace VelveZo.Save
                         fileStream.Close();
 
                         callback.Invoke(result.IsCompleted, loadedData);
-                    }, userState);
+                    }
                 }
                 else
                 {
@@ -88,8 +91,8 @@ namespace VelveZo.Save
             }
             catch (Exception e)
             {
-                // Catches only errors raised while opening or starting the read. Exceptions inside
-                // the completion callback do not reach this handler.
+                // Catches errors raised while opening or reading, and also one thrown by the
+                // callback, which then runs a second time with no data.
                 Debug.Log("Could not load file at " + _path + "\n\n" + e.Message + "\n" + e.StackTrace);
                 if (fileStream != null) fileStream.Close();
                 callback.Invoke(false, default(T));

@@ -1,4 +1,5 @@
-// Stand-in for Unity's WWW (UnityEngine): reads local files and fetches http(s) only from this machine (localhost/127.0.0.1); any other host answers "unreachable host". Completes on a later frame.
+// Stand-in for Unity's WWW (UnityEngine): reads local files and fetches http(s) only from this machine (localhost/127.0.0.1);
+// any other host is answered from the web root folder (Engine.WebRoot): <root>/<host>/<path>. Completes on a later frame.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -17,6 +18,7 @@ namespace UnityEngine
         string _error;
         bool _done;
         Texture2D _texture;
+        AssetBundle _assetBundle;
 
         public WWW(string url)
         {
@@ -50,6 +52,8 @@ namespace UnityEngine
             }
         }
 
+        public AssetBundle assetBundle => !_done || _error != null ? null : _assetBundle ??= AssetBundle.FromBytes(bytes);
+
         public void Dispose() { Engine.Updated -= Poll; }
 
         void Poll()
@@ -71,8 +75,12 @@ namespace UnityEngine
                 catch (Exception e) { return Task.FromResult<(byte[], string)>((null, "Cannot open file " + path + ": " + e.Message)); }
             }
             bool web = uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps;
-            if (!web || (uri.Host != "localhost" && uri.Host != "127.0.0.1"))
-                return Task.FromResult<(byte[], string)>((null, "unreachable host"));
+            if (!web) return Task.FromResult<(byte[], string)>((null, "unreachable host"));
+            if (uri.Host != "localhost" && uri.Host != "127.0.0.1")
+            {
+                string file = Path.Combine(Engine.WebRootFolder, uri.Host, Uri.UnescapeDataString(uri.AbsolutePath.TrimStart('/')));
+                return Task.FromResult<(byte[], string)>(File.Exists(file) ? (File.ReadAllBytes(file), null) : (null, "404 Not Found"));
+            }
             return Task.Run(async () =>
             {
                 try

@@ -1,0 +1,24 @@
+using System;
+using UnityEngine.SceneManagement;
+using VelveZo.Core;
+
+/// <summary>
+/// Restarts the game. A hard reload starts again from the first scene, whose GameManager builds a
+/// new game controller; what outlives the reload listens to OnHardReload to refresh itself.
+/// </summary>
+public static class RalraniaGameReloader
+{
+    public static event Action OnHardReload;
+    public static event Action OnSoftReload;
+
+    public static void ReloadGame()
+    {
+        AsyncHelper.StopCoroutines();
+        SceneManager.LoadScene(0);
+
+        if (OnHardReload != null)
+        {
+            OnHardReload();
+        }
+    }
+}
