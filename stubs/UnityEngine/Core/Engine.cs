@@ -24,9 +24,6 @@ namespace UnityEngine
         // Settings read by Application and Resources; null means the default (env var, then built-in default).
         public static string PersistentDataPath { get; set; }
         public static string ResourcesPath { get; set; }
-        // Folder answering web requests to hosts other than this machine (WWW): UNITY_WEB_ROOT, else <app>/WebRoot.
-        public static string WebRoot { get; set; }
-        internal static string WebRootFolder => WebRoot ?? Environment.GetEnvironmentVariable("UNITY_WEB_ROOT") ?? System.IO.Path.Combine(AppContext.BaseDirectory, "WebRoot");
         public static NetworkReachability InternetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static RuntimePlatform Platform { get; set; } =
             Enum.TryParse(Environment.GetEnvironmentVariable("UNITY_PLATFORM"), true, out RuntimePlatform p) ? p : RuntimePlatform.LinuxPlayer;

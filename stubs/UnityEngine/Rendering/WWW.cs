@@ -1,5 +1,4 @@
-// Stand-in for Unity's WWW (UnityEngine): reads local files and fetches http(s) only from this machine (localhost/127.0.0.1);
-// any other host is answered from the web root folder (Engine.WebRoot): <root>/<host>/<path>. Completes on a later frame.
+// Stand-in for Unity's WWW (UnityEngine): reads local files and fetches http(s) only from this machine (localhost/127.0.0.1); any other host answers "unreachable host". Completes on a later frame.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -75,12 +74,8 @@ namespace UnityEngine
                 catch (Exception e) { return Task.FromResult<(byte[], string)>((null, "Cannot open file " + path + ": " + e.Message)); }
             }
             bool web = uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps;
-            if (!web) return Task.FromResult<(byte[], string)>((null, "unreachable host"));
-            if (uri.Host != "localhost" && uri.Host != "127.0.0.1")
-            {
-                string file = Path.Combine(Engine.WebRootFolder, uri.Host, Uri.UnescapeDataString(uri.AbsolutePath.TrimStart('/')));
-                return Task.FromResult<(byte[], string)>(File.Exists(file) ? (File.ReadAllBytes(file), null) : (null, "404 Not Found"));
-            }
+            if (!web || (uri.Host != "localhost" && uri.Host != "127.0.0.1"))
+                return Task.FromResult<(byte[], string)>((null, "unreachable host"));
             return Task.Run(async () =>
             {
                 try
