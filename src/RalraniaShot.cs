@@ -5,6 +5,7 @@ using System.Collections.Generic;
 
 using VelveZo;
 using VelveZo.Core;
+using VelveZo.Characters;
 
 /// <summary>
 /// Base shot: routes lines to per-character bubble slots and sets up choice bubbles.

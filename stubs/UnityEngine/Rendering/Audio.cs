@@ -11,6 +11,16 @@ namespace UnityEngine
         public float length { get; private set; }
         public int frequency { get; private set; }
         public int samples => (int)(length * frequency);
+        float[] _data;
+
+        // Mono sample data; a clip with none is silent.
+        public bool SetData(float[] data, int offsetSamples)
+        {
+            _data ??= new float[samples];
+            Array.Copy(data, 0, _data, offsetSamples, Math.Min(data.Length, _data.Length - offsetSamples));
+            return true;
+        }
+        internal float Sample(int i) => _data != null && i >= 0 && i < _data.Length ? _data[i] : 0f;
 
         // --- Stand-in only: a silent clip of the given length.
         public static AudioClip Create(string name, float lengthSeconds, int frequency = 44100) =>
@@ -71,6 +81,14 @@ namespace UnityEngine
             if (clip == null) return;
             if (!isActiveAndEnabled) { Debug.LogWarning("Can not play a disabled audio source"); return; }
             _oneShotEnd = Math.Max(_oneShotEnd, Now + clip.length / Rate);
+        }
+
+        // The last samples.Length samples played, scaled by volume; silence when not playing.
+        public void GetOutputData(float[] samples, int channel)
+        {
+            int end = isPlaying && _clip != null ? timeSamples : 0;
+            for (int i = 0; i < samples.Length; i++)
+                samples[i] = end > 0 ? _clip.Sample(end - samples.Length + i) * _volume : 0f;
         }
 
         public void Stop() { _playing = _paused = _seeked = false; _pos = 0f; _oneShotEnd = float.NegativeInfinity; }
