@@ -12,7 +12,7 @@ public class PreloadBust : MonoBehaviour
     {
         yield return null;
 
-        while(RalraniaGameInstance.current == null)
+        while(!RalraniaGameInstance.currentExists)
         {
             yield return null;
         }

@@ -276,9 +276,8 @@ public class RalraniaCharacterShot : RalraniaShot {
                     return;
                 }
             }
+            Debug.LogError("Could not find bust '" + charID + "' with costume ID '" + costumeID);
         }
-        // Also logged when the bust was already cached, since only a fresh load returns early.
-        Debug.LogError("Could not find bust '" + charID + "' with costume ID '" + costumeID);
     }
 
     private void SetCharacter(string charID, ShotFraming framing, ShotDistance distance){

@@ -105,6 +105,7 @@ public class RalraniaMainMenu : MonoBehaviour
         pData.episodeObject = episodeList.Episodes[episodeIndex];
         pData.chapterObject = pData.episodeObject.Chapters[chapterIndex];
         pData.isResuming = isInProgress;
+        pData.LoadAchievementState(_achievementManager);
 
         NextChapterSelector.Init(pData, OnChapterTapped);
     }

@@ -231,6 +231,8 @@ public class RalraniaShotManager
             shot = GameObject.Instantiate(shot);
         }
 
+        if (shot is RalraniaCharacterShot)
+            (shot as RalraniaCharacterShot).costumeOverrides = bustOverrides;
 
         if (_currentShot != null)
         {

@@ -144,7 +144,7 @@ public class RalraniaSpeechBubble : MonoBehaviour
     }
 
     /// <summary>
-    /// minWait is not passed on: AnimateText is always started with 0.
+    /// A tap finishes the text only after minWait seconds.
     /// </summary>
     public void ShowText(string text, System.Action onComplete, float minWait = 0f)
     {
@@ -197,7 +197,7 @@ public class RalraniaSpeechBubble : MonoBehaviour
         // With textSpeed 0 or less the text appears at once and onComplete runs synchronously.
         if (textSpeed > 0)
         {
-            StartCoroutine(AnimateText(t, text, onComplete, 0));
+            StartCoroutine(AnimateText(t, text, onComplete, minWait));
         }
         else
         {

@@ -113,6 +113,12 @@ public class RalraniaSummaryMenu : MonoBehaviour
                 PlayChapter(_lastChapterData,onReplayLastChapter,unlocked);
             });
                 
+            // A next chapter past the end of a shorter episode is the next episode's first one.
+            if (nextEpisodeIndex < episodeList.Count && nextChapterIndex >= episodeList[nextEpisodeIndex].Chapters.Count)
+            {
+                nextEpisodeIndex++;
+                nextChapterIndex = 0;
+            }
             // Past the last episode there is no next chapter, so _nextChapterData stays null and
             // the "no more chapters" panel is shown instead.
             if (nextEpisodeIndex >= episodeList.Count)
