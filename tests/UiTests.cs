@@ -360,4 +360,114 @@ public class UiTests : EngineTest
         Assert.True(tabletOnly.gameObject.activeSelf);
         Assert.False(phoneOnly.gameObject.activeSelf);
     }
+
+    [Fact]
+    public void DisplaySettingsChangeTheScreenAndAreSaved()
+    {
+        Screen.SetResolutions(new Resolution { width = 1920, height = 1080, refreshRate = 60 }, new Resolution { width = 2560, height = 1440, refreshRate = 60 });
+        ResolutionSetting setting = null;
+        Toggle windowed = null;
+        Engine.Build(() =>
+        {
+            setting = Make<ResolutionSetting>("Resolution");
+            setting.gameObject.AddComponent<Slider>();
+            setting.resolutionText = Label("Value", setting.transform);
+            setting.applyText = Label("Apply", setting.transform);
+            windowed = Make<Toggle>("Windowed");
+            var toggle = windowed.gameObject.AddComponent<WindowedToggle>();
+            windowed.onValueChanged.AddListener(toggle.SetWindowed);
+        });
+        Engine.Step();
+
+        var slider = setting.GetComponent<Slider>();
+        Assert.Equal(2f, slider.maxValue);
+        Assert.Equal(0f, slider.value);
+        Assert.Equal("1920 x 1080", setting.resolutionText.text);
+        Assert.Equal("Click or ENTER to apply", setting.applyText.text);
+
+        setting.SetSetting(1);
+        Assert.Equal("2560 x 1440", setting.resolutionText.text);
+        Assert.True(setting.applyText.gameObject.activeSelf);
+        setting.ApplySetting();
+        Assert.Equal(2560, Screen.currentResolution.width);
+        Assert.Equal(60, Screen.currentResolution.refreshRate);
+        Assert.Equal(1440, PlayerPrefs.GetInt("resolution_height"));
+        setting.SetSetting(1);
+        Assert.False(setting.applyText.gameObject.activeSelf);
+
+        var pad = new UnityInputDevice("Pad");
+        InputManager.AttachDevice(pad);
+        pad.Action1.SetState(true);
+        Engine.Step();
+        Assert.Equal("Press A to apply", setting.applyText.text);
+
+        Assert.False(windowed.isOn);
+        windowed.isOn = true;
+        Assert.False(Screen.fullScreen);
+        Assert.Equal(1, PlayerPrefs.GetInt("is_windowed"));
+    }
+
+    [Fact]
+    public void ResolutionFallsBackToTheSavedChoiceWhenTheDisplayModeIsNotListed()
+    {
+        Screen.SetResolutions(new Resolution { width = 1280, height = 720, refreshRate = 60 }, new Resolution { width = 2560, height = 1440, refreshRate = 144 });
+        PlayerPrefs.SetInt("resolution_width", 2560);
+        PlayerPrefs.SetInt("resolution_height", 1440);
+        PlayerPrefs.SetInt("resolution_refresh", 144);
+        ResolutionSetting setting = null;
+        Engine.Build(() =>
+        {
+            setting = Make<ResolutionSetting>("Resolution");
+            setting.gameObject.AddComponent<Slider>();
+            setting.resolutionText = Label("Value", setting.transform);
+            setting.applyText = Label("Apply", setting.transform);
+        });
+
+        Assert.Equal(1f, setting.GetComponent<Slider>().value);
+        Assert.Equal(1f, setting.GetComponent<Slider>().maxValue);
+        Assert.Equal("1920 x 1080", setting.resolutionText.text);
+    }
+
+    [Fact]
+    public void AudioSwitchesDriveTheMixerAndMusicLayersCrossfade()
+    {
+        var audio = new AudioManager();
+        audio.MusicEnabled = false;
+        audio.EffectsEnabled = true;
+        Assert.True(audio.Mixer.GetFloat("MusicVolume", out float music));
+        Assert.Equal(-80f, music);
+        Assert.True(audio.Mixer.GetFloat("EffectsVolume", out float effects));
+        Assert.Equal(0f, effects);
+        Assert.Equal("Music", audio.MusicMixerGroup.name);
+        Assert.Equal("Effects", audio.EffectsMixerGroup.name);
+        Assert.Equal("Flute and Strings", audio.StringsMixerGroup.name);
+
+        MusicManager manager = null;
+        Engine.Build(() =>
+        {
+            manager = Make<MusicManager>("Music");
+            foreach (var field in new[] { "drums", "strings", "drone", "brass", "drums2", "strings2", "drone2", "brass2" })
+            {
+                var source = Sound(new GameObject(field));
+                source.volume = 0f;
+                Set(manager, field, source);
+            }
+        });
+        Engine.Step();
+        MusicManager.main.SyncedPlayDrums(AudioClip.Create("A", 30f), 2f);
+        Assert.True(manager.drums.isPlaying);
+        Engine.Run(1f);
+        Assert.InRange(manager.drums.volume, 0.2f, 0.3f);
+        Engine.Run(1.1f);
+        Assert.Equal(0.5f, manager.drums.volume);
+
+        // The next clip starts on the idle source in step with the playing one.
+        MusicManager.main.SyncedPlayDrums(AudioClip.Create("B", 30f), 1f);
+        Assert.Equal("B", manager.drums2.clip.name);
+        Assert.True(manager.drums2.timeSamples > 0);
+        Assert.InRange(manager.drums2.timeSamples, manager.drums.timeSamples - 2, manager.drums.timeSamples + 2);
+        Engine.Run(1.1f);
+        Assert.Equal(0f, manager.drums.volume);
+        Assert.Equal(0.5f, manager.drums2.volume);
+    }
 }
