@@ -470,4 +470,99 @@ public class UiTests : EngineTest
         Assert.Equal(0f, manager.drums.volume);
         Assert.Equal(0.5f, manager.drums2.volume);
     }
+
+    static Material Mat(string property, float value)
+    {
+        var material = new Material(Shader.Find("Effect"));
+        material.SetFloat(property, value);
+        return material;
+    }
+
+    [Fact]
+    public void EffectsDriveWhatTheyOwnFrameByFrame()
+    {
+        Engine.RegisterResource("WriteEffects/InkSplaterDraw", Mat("_Progress", 1f));
+        var ink = Make<SpriteRenderer>("Ink").gameObject.AddComponent<WriteSpriteController>();
+        var inkMaterial = ink.GetComponent<Renderer>().material;
+        ink.RunFadeInAnimation();
+        Engine.Run(0.4f);
+        Assert.Equal(0f, inkMaterial.GetFloat("_Progress"));
+        Engine.Run(1.6f);
+        Assert.InRange(inkMaterial.GetFloat("_Progress"), 0.45f, 0.55f);
+        Engine.Run(1.6f);
+        Assert.Equal(1f, inkMaterial.GetFloat("_Progress"));
+
+        FadeParticle particles = null;
+        ParticleSystem ember = null;
+        Engine.Build(() =>
+        {
+            particles = Make<FadeParticle>("Embers");
+            ember = Make<ParticleSystem>("Ember", particles.transform);
+        });
+        particles.StartCoroutine(particles.FadeEmission(0.5f, 1f));
+        Engine.Run(0.5f);
+        Assert.InRange(ember.emission.rateOverTime.constant, 7f, 8f);
+        Engine.Run(0.6f);
+        Assert.Equal(5f, ember.emission.rateOverTime.constant);
+
+        var prefab = Engine.NewPrefab("Puff").AddComponent<ParticleSystem>();
+        prefab.loop = false;
+        prefab.duration = prefab.startLifetime = 0.5f;
+        var spawner = Make<SpawnParticles>("Spawner");
+        spawner.ParticlesPrefab = prefab;
+        Engine.Step();
+        Assert.Equal(1, spawner.transform.childCount);
+        Engine.Run(1.5f);
+        Assert.Equal(0, spawner.transform.childCount);
+
+        var wobble = Make<Wobble>("Sign");
+        wobble.wobbleSpeed = Mathf.PI;
+        wobble.wobbleAmount = 30f;
+        Engine.Step(3);
+        Assert.True(Quaternion.Angle(Quaternion.AngleAxis(Mathf.Sin(Time.time * Mathf.PI) * 30f, Vector3.back), wobble.transform.rotation) < 0.5f);
+        Assert.True(Quaternion.Angle(Quaternion.identity, wobble.transform.rotation) > 20f);
+
+        GlowingObject glow = null;
+        Light light = null;
+        Engine.Build(() =>
+        {
+            glow = Make<GlowingObject>("Lamp");
+            Make<SpriteRenderer>("Shade", glow.transform).sharedMaterial = Mat("_Intensity", 0f);
+            light = Make<Light>("Bulb", glow.transform);
+            glow.lightMultiplier = 0.5f;
+            glow.startingColor = Color.yellow;
+        });
+        var shade = glow.GetComponentInChildren<SpriteRenderer>().material;
+        Assert.Equal(Color.yellow, shade.color);
+        glow.intensity = 2f;
+        Assert.Equal(2f, shade.GetFloat("_Intensity"));
+        Assert.Equal(1f, light.intensity);
+        glow.FadeIntensity(0f, 1f);
+        Engine.Run(0.5f);
+        Assert.InRange(shade.GetFloat("_Intensity"), 0.9f, 1.1f);
+        Engine.Run(0.6f);
+        Assert.Equal(0f, light.intensity);
+    }
+
+    [Fact]
+    public void InkRevealEndsDrawnOrHiddenEvenWithNoAnimationTime()
+    {
+        Engine.RegisterResource("WriteEffects/Quote", Mat("_Progress", 0.7f));
+        WriteSpriteController shown = null, hidden = null;
+        Engine.Build(() =>
+        {
+            hidden = Make<Text>("Quote").gameObject.AddComponent<WriteSpriteController>();
+            hidden.exitFade = true;
+            hidden.animTime = 0f;
+            shown = Make<Image>("Splat").gameObject.AddComponent<WriteSpriteController>();
+            shown.setMaterials = false;
+            shown.GetComponent<Image>().material = Mat("_Progress", 0.3f);
+            shown.animTime = 0f;
+        });
+        hidden.RunFadeInAnimation();
+        shown.RunFadeInAnimation();
+        Engine.Run(0.6f);
+        Assert.Equal(0f, hidden.GetComponent<Text>().material.GetFloat("_Progress"));
+        Assert.Equal(1f, shown.GetComponent<Image>().material.GetFloat("_Progress"));
+    }
 }
