@@ -565,4 +565,61 @@ public class UiTests : EngineTest
         Assert.Equal(0f, hidden.GetComponent<Text>().material.GetFloat("_Progress"));
         Assert.Equal(1f, shown.GetComponent<Image>().material.GetFloat("_Progress"));
     }
+
+    [Fact]
+    public void DebugToolsShowLogLinesVersionsAndSettings()
+    {
+        DebugConsole console = null;
+        Engine.Build(() =>
+        {
+            console = Make<DebugConsole>("Console");
+            console.MaxLineCount = 2;
+            console.ConsoleParent = new GameObject("Lines", typeof(RectTransform));
+            console.ConsoleParent.transform.SetParent(console.transform, false);
+            var line = Make<DebugConsoleLine>("Line", console.ConsoleParent.transform);
+            line.CanvasGroup = line.gameObject.AddComponent<CanvasGroup>();
+            line.MessageText = line.gameObject.AddComponent<Text>();
+        });
+        var lines = console.GetComponentsInChildren<DebugConsoleLine>(true);
+        Assert.Equal(2, lines.Length);
+        Assert.False(console.ConsoleParent.activeSelf);
+        Debug.LogError("broken");
+        Debug.Log("one");
+        Debug.LogWarning("two");
+        Assert.Equal("<color=#FFBB00>two</color>", lines[0].MessageText.text);
+        Assert.Equal("<color=white>one</color>", lines[1].MessageText.text);
+        console.Toggle();
+        Assert.True(console.ConsoleParent.activeSelf);
+        // Not a debug build: the console removes itself.
+        Engine.Step();
+        Assert.True(console == null);
+
+        var version = Make<Text>("Version");
+        version.gameObject.SetActive(false);
+        version.gameObject.AddComponent<VersionText>();
+        version.gameObject.AddComponent<SimpleVersionText>();
+        var full = Make<Text>("Full Version");
+        full.gameObject.SetActive(false);
+        full.gameObject.AddComponent<VersionText>();
+        version.GetComponent<VersionText>().versionOnly = true;
+        version.gameObject.SetActive(true);
+        full.gameObject.SetActive(true);
+        Assert.Equal(Application.version, version.text);
+        Assert.Equal(Application.version + "\nSCHEME: \nOPTIONS: \n", full.text);
+
+        PlayerPrefs.SetInt("subtitles", 0);
+        SettingToggle setting = null;
+        Engine.Build(() =>
+        {
+            setting = Make<Toggle>("Subtitles").gameObject.AddComponent<SettingToggle>();
+            setting.settingName = "subtitles";
+            setting.defaultState = true;
+            setting.GetComponent<Toggle>().isOn = true;
+            setting.GetComponent<Toggle>().onValueChanged.AddListener(setting.SetSetting);
+        });
+        Engine.Step();
+        Assert.False(setting.GetComponent<Toggle>().isOn);
+        setting.GetComponent<Toggle>().isOn = true;
+        Assert.Equal(1, PlayerPrefs.GetInt("subtitles"));
+    }
 }
