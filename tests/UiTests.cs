@@ -622,4 +622,61 @@ public class UiTests : EngineTest
         setting.GetComponent<Toggle>().isOn = true;
         Assert.Equal(1, PlayerPrefs.GetInt("subtitles"));
     }
+
+    [Fact]
+    public void InputSamplesFollowTheDevicesControls()
+    {
+        var errors = Errors();
+        var pad = new UnityInputDevice("Pad");
+        var second = new UnityInputDevice("Second");
+        InputManager.AttachDevice(pad);
+        InputManager.AttachDevice(second);
+        var cube = Make<SpriteRenderer>("Cube").gameObject.AddComponent<BasicExample.BasicExample>();
+        var basic = Make<SpriteRenderer>("Player One").gameObject.AddComponent<MultiplayerBasicExample.Player>();
+        basic.Device = second;
+        var bound = Make<SpriteRenderer>("Player Two").gameObject.AddComponent<MultiplayerWithBindingsExample.Player>();
+        bound.Actions = new MultiplayerWithBindingsExample.PlayerActions { Device = second };
+        var idle = Make<SpriteRenderer>("Player Three").gameObject.AddComponent<MultiplayerWithBindingsExample.Player>();
+        Make<SpriteRenderer>("Keyboard Cube").gameObject.AddComponent<KeyboardAndMouseExample.CubeController>();
+
+        second.Action3.SetState(true);
+        second.LeftStickY.SetValue(-1f);
+        pad.LeftStickX.SetValue(1f);
+        pad.Action1.SetState(true);
+        Engine.Run(0.5f);
+        Assert.Equal(new Color(1f, 0.5f, 0.5f), cube.GetComponent<Renderer>().material.color);
+        Assert.True(Quaternion.Angle(Quaternion.AngleAxis(250f, Vector3.down), cube.transform.rotation) < 0.5f);
+        Assert.True(Quaternion.Angle(Quaternion.AngleAxis(-250f, Vector3.right), basic.transform.rotation) < 0.5f);
+        Assert.Equal(Color.blue, basic.GetComponent<Renderer>().material.color);
+        Assert.Equal(Color.blue, bound.GetComponent<Renderer>().material.color);
+        Assert.Equal(basic.transform.rotation, bound.transform.rotation);
+        Assert.Equal(new Color(1f, 1f, 1f, 0.2f), idle.GetComponent<Renderer>().material.color);
+        Assert.Equal(new[] { "Custom profiles are now deprecated. This example is left blank to prevent errors when importing new versions of InControl." }, errors);
+
+        bound.gameObject.SetActive(false);
+        Engine.Step();
+        Assert.False(bound.Actions.Blue);
+
+        // A d-pad press moves focus one step; the focus marker glides there and the button lights up.
+        InterfaceMovement.ButtonManager menu = null;
+        InterfaceMovement.Button left = null, right = null;
+        Transform focus = null;
+        Engine.Build(() =>
+        {
+            menu = Make<InterfaceMovement.ButtonManager>("Buttons");
+            left = Make<SpriteRenderer>("Left", menu.transform).gameObject.AddComponent<InterfaceMovement.Button>();
+            right = Make<SpriteRenderer>("Right", menu.transform).gameObject.AddComponent<InterfaceMovement.Button>();
+            right.transform.position = new Vector3(3, 0, 0);
+            left.right = right;
+            right.left = left;
+            menu.focusedButton = left;
+            focus = Make<InterfaceMovement.ButtonFocus>("Focus", menu.transform).transform;
+        });
+        pad.GetControl(InputControlType.DPadX).SetValue(1f);
+        Engine.Run(1f);
+        Assert.Same(right, menu.focusedButton);
+        Assert.Equal(right.transform.position, focus.position);
+        Assert.Equal(1f, right.GetComponent<Renderer>().material.color.a);
+        Assert.Equal(0.5f, left.GetComponent<Renderer>().material.color.a);
+    }
 }
