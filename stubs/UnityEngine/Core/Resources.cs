@@ -1,4 +1,4 @@
-// Stand-in for Unity's Resources (UnityEngine): assets read from files under a root folder (UNITY_RESOURCES_PATH, else <app>/Resources); a mixer is {"__type":"AudioMixer","groups":[paths]}.
+// Stand-in for Unity's Resources (UnityEngine): assets read from files under a root folder (UNITY_RESOURCES_PATH, else <app>/Resources); a mixer is {"__type":"AudioMixer","groups":[paths]}; an asset's field may name another asset by its path.
 using System;
 using System.Collections.Generic;
 using System.IO;
