@@ -349,6 +349,21 @@ public class UiTests : EngineTest
         Assert.True(hint.GetCurrentAnimatorStateInfo(0).IsName("KeyE"));
         Assert.Empty(errors);
 
+        // An interactable's prompt follows its target and shows how close the player is.
+        var promptPrefab = Engine.NewPrefab("Button Prompt");
+        promptPrefab.AddComponent<Animator>();
+        new GameObject("Label", typeof(Text)).transform.SetParent(promptPrefab.transform, false);
+        var label = UnityEngine.Object.Instantiate(promptPrefab.AddComponent<ButtonPrompt>());
+        var door = new GameObject("Door").transform;
+        label.SetTargetObject(door);
+        label.label = "Open";
+        door.position = new Vector3(4, 2, 0);
+        Engine.Step();
+        Assert.Equal(door.position, label.transform.position);
+        Assert.Equal("Open", label.GetComponentInChildren<Text>().text);
+        label.OnNearby();
+        Assert.Equal(1, label.GetComponent<Animator>().GetInteger("ProximityRank"));
+
         SystemInfo.SetDeviceModel("iPad8,1");
         var tabletOnly = Make<ActivateBasedOnDevice>("Tablet Only");
         tabletOnly.TestString = "IPAD";
