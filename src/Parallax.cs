@@ -65,7 +65,7 @@ public class Parallax : MonoBehaviour {
             // Relative mode adds each frame's delta to the current position, so calling it twice
             // in one frame is harmless because _cameraOrigin is reset after each step.
             if (relative) { //if relative is true, just move by the same amount the camera moves in world space
-                Vector3 offset = _cameraOrigin - environmentCamera.transform.position;
+                Vector3 offset = environmentCamera.transform.position - _cameraOrigin;
                 offset.z = 0;
 
                 transform.position += Vector3.Scale(offset, parallaxMultiplier);
