@@ -12,9 +12,9 @@ namespace VelveZo.Core.GameInstancing
         protected Type              _gameType;
 
         /// <summary>
-        /// Throws when no session has begun, because _currentSession is still null.
+        /// Returns null until BeginSession has run.
         /// </summary>
-        protected GAME_USER_TYPE    _currentPrimaryGameUser             { get { return _currentSession.primaryUser; } }
+        protected GAME_USER_TYPE    _currentPrimaryGameUser             { get { return _currentSession == null ? null : _currentSession.primaryUser; } }
         /// <summary>
         /// Returns null until BeginSession has run.
         /// </summary>

@@ -1,5 +1,7 @@
+using System.Text;
 using Steamworks;
 using UnityEngine;
+using VelveZo.Core;
 using VelveZo.Save;
 using VelveZo.Core.GameInstancing;
 
@@ -49,11 +51,10 @@ namespace VelveZo.Save.Android
                 return;
             };
 
-            SteamAPICall_t handle = SteamRemoteStorage.FileWriteAsync(_container + ".nts", new byte[0], (uint)_fileSize);
+            byte[] fileBytes = Encoding.UTF8.GetBytes(data.SerializeWithType());
+            SteamAPICall_t handle = SteamRemoteStorage.FileWriteAsync(_container + ".nts", fileBytes, (uint)fileBytes.Length);
 
             _onsave.Set(handle);
-
-            _saveCallback.Invoke(true);
         }
 
         public override void DeleteAsync(DeleteCallback callback)
@@ -64,32 +65,34 @@ namespace VelveZo.Save.Android
             callback.Invoke(success);
         }
 
-        void OnLoad(SteamAPICall_t pCallback, bool success)
+        void OnLoad(SteamAPICall_t pCallback, bool ioFailure)
         {
             // Ignores results whose handle differs from the latest request.
             if (pCallback == _onload.Handle)
             {
-                if (success)
+                if (!ioFailure)
                 {
                     // The buffer is sized from the file size captured when the request was made.
                     byte[] data = new byte[_fileSize];
 
                     SteamRemoteStorage.FileReadAsyncComplete(_onload.Handle, data, (uint)_fileSize);
 
-                    _loadCallback.Invoke(true, new SaveData());
+                    SaveData loaded = Encoding.UTF8.GetString(data).DeserializeWithType<SaveData>();
+                    _loadCallback.Invoke(loaded != null, loaded);
                 }
                 else
                 {
                     Debug.LogError("Error Loading data!");
+                    _loadCallback.Invoke(false, null);
                 }
             }
         }
 
-        void OnSave(SteamAPICall_t pCallback, bool success)
+        void OnSave(SteamAPICall_t pCallback, bool ioFailure)
         {
             if (pCallback == _onsave.Handle)
             {
-                _loadCallback.Invoke(true, new SaveData());
+                _saveCallback.Invoke(!ioFailure);
             }
         }
     }

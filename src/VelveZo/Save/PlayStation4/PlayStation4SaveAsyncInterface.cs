@@ -3,6 +3,7 @@ using UnityEngine;
 using System.Text;
 using MiniJSON;
 using Sony.PS4.SavedGame;
+using VelveZo.Core;
 using VelveZo.Core.GameInstancing;
 
 namespace VelveZo.Save.PlayStation4
@@ -24,7 +25,7 @@ namespace VelveZo.Save.PlayStation4
 		public PlayStation4SaveAsyncInterface(GameLocalUser user, string container) : base(user, container)
 		{
 			// Handlers are attached to static plugin events, so every instance receives results
-			// for every slot.
+			// for every slot; only the instance with a pending callback answers.
 			SaveLoad.OnGameLoaded += OnGameLoad;
 			SaveLoad.OnLoadError += OnGameLoad;
 			SaveLoad.OnLoadNoData += OnGameLoad;
@@ -37,38 +38,36 @@ namespace VelveZo.Save.PlayStation4
 
 		public override void SaveAsync<T>(T data, SaveCallback<T> callback)
 		{
-			// Only data.blobs is stored, as UTF-8 JSON; load rebuilds a SaveData from that
-			// dictionary.
-			string blobsString = MiniJSON.Json.Serialize(data.blobs);
+			string blobsString = data.SerializeWithType();
 
 			byte[] saveData = System.Text.Encoding.UTF8.GetBytes(blobsString);
-			_saveCallback = delegate (bool success) { callback(success); };
+			_saveCallback = delegate (bool success) { _saveCallback = null; callback(success); };
 			SaveLoad.SaveGame(saveData, CreateParams(), false);
 		}
 
 		public override void LoadAsync<T>(LoadCallback<T> callback)
 		{
-			_loadCallback = delegate (bool success, SaveData data) { callback(success, data as T); } ;
+			_loadCallback = delegate (bool success, SaveData data) { _loadCallback = null; callback(success, data as T); } ;
 			SaveLoad.LoadGame(CreateParams(), false);
 		}
 
 		public override void DeleteAsync (DeleteCallback callback)
 		{
-			_deleteCallback = callback;
+			_deleteCallback = delegate (bool success) { _deleteCallback = null; callback(success); };
 			SaveLoad.Delete(CreateParams(), false);
 		}
 
 		void OnGameDelete( Sony.PS4.SavedGame.Messages.PluginMessage msg ) 
 		{		
+			if (_deleteCallback == null) return;
 			Debug.Log( "Deletion Success!" );
-			// Throws if a deletion message arrives when no delete was requested, since the
-			// callback is called unchecked.
 			_deleteCallback(true);
 		}
 		
 		
 		void OnGameSave( Sony.PS4.SavedGame.Messages.PluginMessage msg ) 
 		{
+			if (_saveCallback == null) return;
 			if( msg.type == Sony.PS4.SavedGame.Messages.MessageType.OnGameSaved )
 			{
 				Debug.Log( "Success (Save)" );
@@ -83,6 +82,7 @@ namespace VelveZo.Save.PlayStation4
 
 		void OnGameLoad( Sony.PS4.SavedGame.Messages.PluginMessage msg ) 
 		{
+			if (_loadCallback == null) return;
 			if( msg.type != Sony.PS4.SavedGame.Messages.MessageType.OnGameLoaded )
 			{
 				Debug.LogError( "Load error! " + msg.type );
@@ -94,17 +94,9 @@ namespace VelveZo.Save.PlayStation4
 				// Get the data here.
 				byte[] rawData = SaveLoad.GetLoadedGame();
 				string jsonString = System.Text.Encoding.UTF8.GetString( rawData );
-				object loadObj = MiniJSON.Json.Deserialize( jsonString );				
-				Dictionary<string, object> blobDict = new Dictionary<string, object>();
-				// If the JSON is not an object, the cast throws; an unparsable file gives null and
-				// loads as an empty dictionary.
-				if(loadObj != null && (Dictionary<string, object>)loadObj != null)
-					blobDict = (Dictionary<string, object>)loadObj;
+				SaveData loadData = jsonString.DeserializeWithType<SaveData>();
 
-
-				SaveData loadData = new SaveData(blobDict);
-
-				_loadCallback(true, loadData);
+				_loadCallback(loadData != null, loadData);
 				Debug.Log( "Load successful." );
 			}
 

@@ -1,4 +1,6 @@
+using System.Text;
 using UnityEngine;
+using VelveZo.Core;
 using VelveZo.Core.GameInstancing;
 using Steamworks;
 
@@ -41,12 +43,9 @@ namespace VelveZo.Save.Steam
 			_fileSize = SteamRemoteStorage.GetFileSize(_container + ".nts");
 			_saveCallback = delegate (bool success) { callback(success); } ;
 
-			// Writes an empty array with the old file's size as the length.
-			SteamAPICall_t c = SteamRemoteStorage.FileWriteAsync(_container + ".nts", new byte[0], (uint) _fileSize);
+			byte[] fileBytes = Encoding.UTF8.GetBytes(data.SerializeWithType());
+			SteamAPICall_t c = SteamRemoteStorage.FileWriteAsync(_container + ".nts", fileBytes, (uint) fileBytes.Length);
 			_onsave.Set( c );
-			
-			// Reports success at once, before the write result arrives in OnSave.
-			_saveCallback(true);
 		}
 		
 		public override void DeleteAsync (DeleteCallback callback)
@@ -55,31 +54,31 @@ namespace VelveZo.Save.Steam
 			callback(wasRemoved);
 		}
 
-		void OnLoad( SteamAPICall_t pCallback, bool success)
+		void OnLoad( SteamAPICall_t pCallback, bool ioFailure)
 		{
 			// Ignores results from an earlier read that a later call has replaced.
 			if( pCallback == _onload.Handle )
 			{
-				if(success)
+				if(!ioFailure)
 				{
 					byte[] fileBytes = new byte[_fileSize];
 					SteamRemoteStorage.FileReadAsyncComplete( _onload.Handle, fileBytes, (uint)_fileSize );
 
-					// Read bytes are not passed on; the caller always gets an empty SaveData.
-					_loadCallback(true, new SaveData());
+					SaveData loaded = Encoding.UTF8.GetString(fileBytes).DeserializeWithType<SaveData>();
+					_loadCallback(loaded != null, loaded);
 				} else {
 					// Handle error here
 					Debug.LogError( "Error Loading data!" );
+					_loadCallback(false, null);
 				}
 			}
 		}
 
-		void OnSave( SteamAPICall_t pCallback, bool success)
+		void OnSave( SteamAPICall_t pCallback, bool ioFailure)
 		{
 			if( pCallback == _onsave.Handle )
 			{
-				// Calls the load callback, not the save one; throws if no load has been requested.
-				_loadCallback(true, new SaveData());
+				_saveCallback(!ioFailure);
 			}
 		}
 	}

@@ -1,6 +1,7 @@
 namespace VelveZo.Save.XboxOne
 {
 	using Core;
+	using Core.GameInstancing;
 	using Storage;
 	using UnityEngine;
 
@@ -49,9 +50,8 @@ namespace VelveZo.Save.XboxOne
 				return;
 			}
 
-			// Only blobs are written; containerName is not stored and is restored from the
-			// container on load.
-			string json = MiniJSON.Json.Serialize(saveData.blobs);
+			// containerName is restored from the container on load.
+			string json = JsonUtilityExtension.SerializeWithType(saveData);
 			saveBytes = System.Text.Encoding.UTF8.GetBytes(json);
 			
 			DataMap map = DataMap.Create();

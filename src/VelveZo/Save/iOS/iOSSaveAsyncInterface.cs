@@ -1,6 +1,8 @@
 namespace VelveZo.Save.iOS
 {
+	using System.Text;
 	using Core;
+	using Core.GameInstancing;
 	using Steamworks;
 	using UnityEngine;
 
@@ -8,24 +10,29 @@ namespace VelveZo.Save.iOS
 	{
 		private SaveCallback _saveCallback;
 		private LoadCallback _loadCallback;
+		private CallResult<SteamAPICall_t> _onload;
+		private CallResult<SteamAPICall_t> _onsave;
+		private int _fileSize;
 
 		public iOSSaveAsyncInterface(GameLocalUser user, string container)
 			:base(user, container)
 		{
+			_onload = new CallResult<SteamAPICall_t>(OnLoad);
+			_onsave = new CallResult<SteamAPICall_t>(OnSave);
 		}
 
 		public override void LoadAsync<T>(LoadCallback<T> callback)
 		{
-			// Loading always reports failure with no data.
 			_loadCallback = (bool success, SaveData data) => callback(success, data as T);			
-			_loadCallback(false, null);
+			_fileSize = SteamRemoteStorage.GetFileSize(_container + ".nts");
+			_onload.Set(SteamRemoteStorage.FileReadAsync(_container + ".nts", 0, (uint)_fileSize));
 		}
 
 		public override void SaveAsync<T>(T data, SaveCallback<T> callback)
 		{
 			_saveCallback = (bool success) => callback(success);
-			// Saving always reports success and stores nothing.
-			_saveCallback(true);
+			byte[] bytes = Encoding.UTF8.GetBytes(data.SerializeWithType());
+			_onsave.Set(SteamRemoteStorage.FileWriteAsync(_container + ".nts", bytes, (uint)bytes.Length));
 		}
 
 		public override void DeleteAsync(DeleteCallback callback)
@@ -36,11 +43,17 @@ namespace VelveZo.Save.iOS
 			callback(success);
 		}
 
-		private void OnLoad(SteamAPICall_t pCallback, bool success)
+		private void OnLoad(SteamAPICall_t pCallback, bool ioFailure)
 		{
+			byte[] bytes = new byte[_fileSize];
+			SaveData loaded = null;
+			if (!ioFailure && SteamRemoteStorage.FileReadAsyncComplete(pCallback, bytes, (uint)_fileSize))
+				loaded = Encoding.UTF8.GetString(bytes).DeserializeWithType<SaveData>();
+			_loadCallback(loaded != null, loaded);
 		}
-		private void OnSave(SteamAPICall_t pCallback, bool success)
+		private void OnSave(SteamAPICall_t pCallback, bool ioFailure)
 		{
+			_saveCallback(!ioFailure);
 		}
 	}
 }

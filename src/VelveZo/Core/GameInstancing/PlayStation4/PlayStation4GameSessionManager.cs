@@ -4,6 +4,8 @@ using UnityEngine.SocialPlatforms;
 using InControl;
 using Sony.NP;
 using VelveZo.Core.GameInstancing;
+using VelveZo.Save;
+using VelveZo.Save.PlayStation4;
 
 namespace VelveZo.Core.GameInstancing.PlayStation4
 {
@@ -82,6 +84,11 @@ namespace VelveZo.Core.GameInstancing.PlayStation4
 		public override void EndSession ()
 		{
 		}
+
+		public override SaveAsyncInterface CreateSaveInterface (string profileName)
+		{
+			return new PlayStation4SaveAsyncInterface(_currentPrimaryGameUser, profileName);
+		}
 		
 		/// <summary>
 		/// The toolkit dispatches its callbacks from Main.Update, so no NP event fires unless this
@@ -141,8 +148,7 @@ namespace VelveZo.Core.GameInstancing.PlayStation4
 		
 		void OnPS4UserSignOut( Sony.NP.Messages.PluginMessage msg)
 		{
-			// Reads _currentSession, which is null if a sign-out arrives before BeginSession.
-			if (!_currentSession.isPrimaryUserLoggedIn)
+			if (_currentSession == null || !_currentSession.isPrimaryUserLoggedIn)
 			{
 				// Your current user signed out.
 			}

@@ -1,6 +1,8 @@
 using UnityEngine;
 using VelveZo.Core.GameInstancing;
 using Steamworks;
+using VelveZo.Save;
+using VelveZo.Save.Steam;
 
 namespace VelveZo.Core.GameInstancing.Steam
 {
@@ -28,13 +30,17 @@ namespace VelveZo.Core.GameInstancing.Steam
 		
 		public override void BeginSession (GameInstance inst)
 		{
-			// The session starts with no user attached.
-			_currentSession = new SteamGameSession(inst, null);
+			_currentSession = new SteamGameSession(inst, new SteamGameUser(SteamUser.GetSteamID()));
 		}
 		
 		public override void EndSession ()
 		{
 
+		}
+
+		public override SaveAsyncInterface CreateSaveInterface (string profileName)
+		{
+			return new SteamSaveAsyncInterface(_currentPrimaryGameUser, profileName);
 		}
 	}
 }

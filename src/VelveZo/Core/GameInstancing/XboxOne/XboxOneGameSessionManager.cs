@@ -2,6 +2,8 @@ using UnityEngine;
 using System;
 using System.Runtime.InteropServices;
 using VelveZo.Core.GameInstancing;
+using VelveZo.Save;
+using VelveZo.Save.XboxOne;
 
 namespace VelveZo.Core.GameInstancing.XboxOne
 {
@@ -82,14 +84,17 @@ namespace VelveZo.Core.GameInstancing.XboxOne
 		public override void EndSession ()
 		{
 		}
+
+		public override SaveAsyncInterface CreateSaveInterface (string profileName)
+		{
+			return new XboxOneSaveAsyncInterface(_currentPrimaryGameUser, profileName);
+		}
 		
-		/// <summary>
-		/// Throws if BeginSession created no session, since _currentSession is used unchecked.
-		/// </summary>
 		public override void Update ()
 		{
 			Gamepad.GamepadPlugin.UpdatePlugin();
-			_currentSession.Update();
+			if (_currentSession != null)
+				_currentSession.Update();
 		}
 		#endregion
 		
@@ -100,7 +105,7 @@ namespace VelveZo.Core.GameInstancing.XboxOne
 		private void OnXboxUserSignIn(int localUserID)
 		{
 			// A negative id is treated as no user and only logged.
-			if(localUserID >= 0)
+			if(localUserID >= 0 && _currentSession != null)
 			{
 				XboxOneGameUser user = new XboxOneGameUser(Users.UsersManager.FindUserById(localUserID));
 				
@@ -116,7 +121,7 @@ namespace VelveZo.Core.GameInstancing.XboxOne
 		/// </summary>
 		private void OnXboxSignInComplete(int result, int localUserID)
 		{
-			if(localUserID >= 0)
+			if(localUserID >= 0 && _currentSession != null)
 			{
 				// Create a new local user for the now logged in user.
 				XboxOneGameUser user = new XboxOneGameUser(Users.UsersManager.FindUserById(localUserID));
@@ -131,9 +136,10 @@ namespace VelveZo.Core.GameInstancing.XboxOne
 		{
 			// Removal happens before the primary-user check so that the check sees the updated
 			// session.
-			_currentSession.RemoveUser (localUserID);
+			if (_currentSession != null)
+				_currentSession.RemoveUser (localUserID);
 			
-			if(!_currentSession.isPrimaryUserLoggedIn)
+			if(_currentSession == null || !_currentSession.isPrimaryUserLoggedIn)
 			{
 			}
 			PrintCurrentAppUserInfo("OnXboxUserSignOut: userID: " + localUserID );

@@ -177,8 +177,7 @@ namespace VelveZo.Core.GameInstancing.XboxOne
 				_cachedImage.GetNativeTexturePtr(),
 				delegate(uint hresult, System.IntPtr texPtr, int userID)
 				{
-				// Any nonzero hresult is reported as success, and zero as failure.
-				callback(hresult != 0);
+				callback(hresult == 0);
 				// This function will be called when image is loaded (NOTE : about 5 frames TIMEOUT !!!)
 				});
 			Debug.Log("Got user picture? " + retVal);

@@ -2,6 +2,9 @@ namespace VelveZo.Core.GameInstancing.iOS
 {
 	using System;
 	using UnityEngine;
+	using Steamworks;
+	using VelveZo.Save;
+	using VelveZo.Save.iOS;
 
 	public class iOSGameSessionManager : GameSessionManager<iOSGameSession, iOSGameUser>
 	{
@@ -23,12 +26,16 @@ namespace VelveZo.Core.GameInstancing.iOS
 
 		public override void BeginSession(GameInstance inst)
 		{
-			// Sessions always start with no user attached.
-			_currentSession = new iOSGameSession(inst, null);
+			_currentSession = new iOSGameSession(inst, new iOSGameUser(SteamUser.GetSteamID()));
 		}
 
 		public override void EndSession()
 		{
+		}
+
+		public override SaveAsyncInterface CreateSaveInterface(string profileName)
+		{
+			return new iOSSaveAsyncInterface(_currentPrimaryGameUser, profileName);
 		}
 	}
 }
