@@ -377,8 +377,9 @@ namespace VelveZo.JalriRix
         //script should stop when 1) no threads are running and 2) script state is not Paused
         void TryFinishScript()
         {
-            // The node walk must also be empty, not just the thread list.
-            if (_currentThreads.Count == 0 && _nodeQueue.Count == 0 && _scriptState != ScriptState.Paused)
+            // The node walk must also be empty, not just the thread list. A run already finished
+            // (Idle) is not finished again by the callers further up the walk.
+            if (_currentThreads.Count == 0 && _nodeQueue.Count == 0 && _scriptState != ScriptState.Paused && _scriptState != ScriptState.Idle)
             {
                 _scriptState = ScriptState.Idle;
                 if (debug)

@@ -67,6 +67,10 @@ namespace VelveZo.JalriRix
 
         void Process()
         {
+            // OnDone fires when this run of the script completes.
+            MessageDelegate done = null;
+            done = () => { script.onComplete -= done; OnDone.Trigger(); };
+            script.onComplete += done;
             script.RunWithContext(objectContext);
         }
 
