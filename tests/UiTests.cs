@@ -349,6 +349,21 @@ public class UiTests : EngineTest
         Assert.True(hint.GetCurrentAnimatorStateInfo(0).IsName("KeyE"));
         Assert.Empty(errors);
 
+        // An interactable's prompt follows its target and shows how close the player is.
+        var promptPrefab = Engine.NewPrefab("Button Prompt");
+        promptPrefab.AddComponent<Animator>();
+        new GameObject("Label", typeof(Text)).transform.SetParent(promptPrefab.transform, false);
+        var label = UnityEngine.Object.Instantiate(promptPrefab.AddComponent<ButtonPrompt>());
+        var door = new GameObject("Door").transform;
+        label.SetTargetObject(door);
+        label.label = "Open";
+        door.position = new Vector3(4, 2, 0);
+        Engine.Step();
+        Assert.Equal(door.position, label.transform.position);
+        Assert.Equal("Open", label.GetComponentInChildren<Text>().text);
+        label.OnNearby();
+        Assert.Equal(1, label.GetComponent<Animator>().GetInteger("ProximityRank"));
+
         SystemInfo.SetDeviceModel("iPad8,1");
         var tabletOnly = Make<ActivateBasedOnDevice>("Tablet Only");
         tabletOnly.TestString = "IPAD";
@@ -359,5 +374,324 @@ public class UiTests : EngineTest
         Engine.Step();
         Assert.True(tabletOnly.gameObject.activeSelf);
         Assert.False(phoneOnly.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void DisplaySettingsChangeTheScreenAndAreSaved()
+    {
+        Screen.SetResolutions(new Resolution { width = 1920, height = 1080, refreshRate = 60 }, new Resolution { width = 2560, height = 1440, refreshRate = 60 });
+        ResolutionSetting setting = null;
+        Toggle windowed = null;
+        Engine.Build(() =>
+        {
+            setting = Make<ResolutionSetting>("Resolution");
+            setting.gameObject.AddComponent<Slider>();
+            setting.resolutionText = Label("Value", setting.transform);
+            setting.applyText = Label("Apply", setting.transform);
+            windowed = Make<Toggle>("Windowed");
+            var toggle = windowed.gameObject.AddComponent<WindowedToggle>();
+            windowed.onValueChanged.AddListener(toggle.SetWindowed);
+        });
+        Engine.Step();
+
+        var slider = setting.GetComponent<Slider>();
+        Assert.Equal(2f, slider.maxValue);
+        Assert.Equal(0f, slider.value);
+        Assert.Equal("1920 x 1080", setting.resolutionText.text);
+        Assert.Equal("Click or ENTER to apply", setting.applyText.text);
+
+        setting.SetSetting(1);
+        Assert.Equal("2560 x 1440", setting.resolutionText.text);
+        Assert.True(setting.applyText.gameObject.activeSelf);
+        setting.ApplySetting();
+        Assert.Equal(2560, Screen.currentResolution.width);
+        Assert.Equal(60, Screen.currentResolution.refreshRate);
+        Assert.Equal(1440, PlayerPrefs.GetInt("resolution_height"));
+        setting.SetSetting(1);
+        Assert.False(setting.applyText.gameObject.activeSelf);
+
+        var pad = new UnityInputDevice("Pad");
+        InputManager.AttachDevice(pad);
+        pad.Action1.SetState(true);
+        Engine.Step();
+        Assert.Equal("Press A to apply", setting.applyText.text);
+
+        Assert.False(windowed.isOn);
+        windowed.isOn = true;
+        Assert.False(Screen.fullScreen);
+        Assert.Equal(1, PlayerPrefs.GetInt("is_windowed"));
+    }
+
+    [Fact]
+    public void ResolutionFallsBackToTheSavedChoiceWhenTheDisplayModeIsNotListed()
+    {
+        Screen.SetResolutions(new Resolution { width = 1280, height = 720, refreshRate = 60 }, new Resolution { width = 2560, height = 1440, refreshRate = 144 });
+        PlayerPrefs.SetInt("resolution_width", 2560);
+        PlayerPrefs.SetInt("resolution_height", 1440);
+        PlayerPrefs.SetInt("resolution_refresh", 144);
+        ResolutionSetting setting = null;
+        Engine.Build(() =>
+        {
+            setting = Make<ResolutionSetting>("Resolution");
+            setting.gameObject.AddComponent<Slider>();
+            setting.resolutionText = Label("Value", setting.transform);
+            setting.applyText = Label("Apply", setting.transform);
+        });
+
+        Assert.Equal(1f, setting.GetComponent<Slider>().value);
+        Assert.Equal(1f, setting.GetComponent<Slider>().maxValue);
+        Assert.Equal("1920 x 1080", setting.resolutionText.text);
+    }
+
+    [Fact]
+    public void AudioSwitchesDriveTheMixerAndMusicLayersCrossfade()
+    {
+        var audio = new AudioManager();
+        audio.MusicEnabled = false;
+        audio.EffectsEnabled = true;
+        Assert.True(audio.Mixer.GetFloat("MusicVolume", out float music));
+        Assert.Equal(-80f, music);
+        Assert.True(audio.Mixer.GetFloat("EffectsVolume", out float effects));
+        Assert.Equal(0f, effects);
+        Assert.Equal("Music", audio.MusicMixerGroup.name);
+        Assert.Equal("Effects", audio.EffectsMixerGroup.name);
+        Assert.Equal("Flute and Strings", audio.StringsMixerGroup.name);
+
+        MusicManager manager = null;
+        Engine.Build(() =>
+        {
+            manager = Make<MusicManager>("Music");
+            foreach (var field in new[] { "drums", "strings", "drone", "brass", "drums2", "strings2", "drone2", "brass2" })
+            {
+                var source = Sound(new GameObject(field));
+                source.volume = 0f;
+                Set(manager, field, source);
+            }
+        });
+        Engine.Step();
+        MusicManager.main.SyncedPlayDrums(AudioClip.Create("A", 30f), 2f);
+        Assert.True(manager.drums.isPlaying);
+        Engine.Run(1f);
+        Assert.InRange(manager.drums.volume, 0.2f, 0.3f);
+        Engine.Run(1.1f);
+        Assert.Equal(0.5f, manager.drums.volume);
+
+        // The next clip starts on the idle source in step with the playing one.
+        MusicManager.main.SyncedPlayDrums(AudioClip.Create("B", 30f), 1f);
+        Assert.Equal("B", manager.drums2.clip.name);
+        Assert.True(manager.drums2.timeSamples > 0);
+        Assert.InRange(manager.drums2.timeSamples, manager.drums.timeSamples - 2, manager.drums.timeSamples + 2);
+        Engine.Run(1.1f);
+        Assert.Equal(0f, manager.drums.volume);
+        Assert.Equal(0.5f, manager.drums2.volume);
+    }
+
+    static Material Mat(string property, float value)
+    {
+        var material = new Material(Shader.Find("Effect"));
+        material.SetFloat(property, value);
+        return material;
+    }
+
+    [Fact]
+    public void EffectsDriveWhatTheyOwnFrameByFrame()
+    {
+        Engine.RegisterResource("WriteEffects/InkSplaterDraw", Mat("_Progress", 1f));
+        var ink = Make<SpriteRenderer>("Ink").gameObject.AddComponent<WriteSpriteController>();
+        var inkMaterial = ink.GetComponent<Renderer>().material;
+        ink.RunFadeInAnimation();
+        Engine.Run(0.4f);
+        Assert.Equal(0f, inkMaterial.GetFloat("_Progress"));
+        Engine.Run(1.6f);
+        Assert.InRange(inkMaterial.GetFloat("_Progress"), 0.45f, 0.55f);
+        Engine.Run(1.6f);
+        Assert.Equal(1f, inkMaterial.GetFloat("_Progress"));
+
+        FadeParticle particles = null;
+        ParticleSystem ember = null;
+        Engine.Build(() =>
+        {
+            particles = Make<FadeParticle>("Embers");
+            ember = Make<ParticleSystem>("Ember", particles.transform);
+        });
+        particles.StartCoroutine(particles.FadeEmission(0.5f, 1f));
+        Engine.Run(0.5f);
+        Assert.InRange(ember.emission.rateOverTime.constant, 7f, 8f);
+        Engine.Run(0.6f);
+        Assert.Equal(5f, ember.emission.rateOverTime.constant);
+
+        var prefab = Engine.NewPrefab("Puff").AddComponent<ParticleSystem>();
+        prefab.loop = false;
+        prefab.duration = prefab.startLifetime = 0.5f;
+        var spawner = Make<SpawnParticles>("Spawner");
+        spawner.ParticlesPrefab = prefab;
+        Engine.Step();
+        Assert.Equal(1, spawner.transform.childCount);
+        Engine.Run(1.5f);
+        Assert.Equal(0, spawner.transform.childCount);
+
+        var wobble = Make<Wobble>("Sign");
+        wobble.wobbleSpeed = Mathf.PI;
+        wobble.wobbleAmount = 30f;
+        Engine.Step(3);
+        Assert.True(Quaternion.Angle(Quaternion.AngleAxis(Mathf.Sin(Time.time * Mathf.PI) * 30f, Vector3.back), wobble.transform.rotation) < 0.5f);
+        Assert.True(Quaternion.Angle(Quaternion.identity, wobble.transform.rotation) > 20f);
+
+        GlowingObject glow = null;
+        Light light = null;
+        Engine.Build(() =>
+        {
+            glow = Make<GlowingObject>("Lamp");
+            Make<SpriteRenderer>("Shade", glow.transform).sharedMaterial = Mat("_Intensity", 0f);
+            light = Make<Light>("Bulb", glow.transform);
+            glow.lightMultiplier = 0.5f;
+            glow.startingColor = Color.yellow;
+        });
+        var shade = glow.GetComponentInChildren<SpriteRenderer>().material;
+        Assert.Equal(Color.yellow, shade.color);
+        glow.intensity = 2f;
+        Assert.Equal(2f, shade.GetFloat("_Intensity"));
+        Assert.Equal(1f, light.intensity);
+        glow.FadeIntensity(0f, 1f);
+        Engine.Run(0.5f);
+        Assert.InRange(shade.GetFloat("_Intensity"), 0.9f, 1.1f);
+        Engine.Run(0.6f);
+        Assert.Equal(0f, light.intensity);
+    }
+
+    [Fact]
+    public void InkRevealEndsDrawnOrHiddenEvenWithNoAnimationTime()
+    {
+        Engine.RegisterResource("WriteEffects/Quote", Mat("_Progress", 0.7f));
+        WriteSpriteController shown = null, hidden = null;
+        Engine.Build(() =>
+        {
+            hidden = Make<Text>("Quote").gameObject.AddComponent<WriteSpriteController>();
+            hidden.exitFade = true;
+            hidden.animTime = 0f;
+            shown = Make<Image>("Splat").gameObject.AddComponent<WriteSpriteController>();
+            shown.setMaterials = false;
+            shown.GetComponent<Image>().material = Mat("_Progress", 0.3f);
+            shown.animTime = 0f;
+        });
+        hidden.RunFadeInAnimation();
+        shown.RunFadeInAnimation();
+        Engine.Run(0.6f);
+        Assert.Equal(0f, hidden.GetComponent<Text>().material.GetFloat("_Progress"));
+        Assert.Equal(1f, shown.GetComponent<Image>().material.GetFloat("_Progress"));
+    }
+
+    [Fact]
+    public void DebugToolsShowLogLinesVersionsAndSettings()
+    {
+        DebugConsole console = null;
+        Engine.Build(() =>
+        {
+            console = Make<DebugConsole>("Console");
+            console.MaxLineCount = 2;
+            console.ConsoleParent = new GameObject("Lines", typeof(RectTransform));
+            console.ConsoleParent.transform.SetParent(console.transform, false);
+            var line = Make<DebugConsoleLine>("Line", console.ConsoleParent.transform);
+            line.CanvasGroup = line.gameObject.AddComponent<CanvasGroup>();
+            line.MessageText = line.gameObject.AddComponent<Text>();
+        });
+        var lines = console.GetComponentsInChildren<DebugConsoleLine>(true);
+        Assert.Equal(2, lines.Length);
+        Assert.False(console.ConsoleParent.activeSelf);
+        Debug.LogError("broken");
+        Debug.Log("one");
+        Debug.LogWarning("two");
+        Assert.Equal("<color=#FFBB00>two</color>", lines[0].MessageText.text);
+        Assert.Equal("<color=white>one</color>", lines[1].MessageText.text);
+        console.Toggle();
+        Assert.True(console.ConsoleParent.activeSelf);
+        // Not a debug build: the console removes itself.
+        Engine.Step();
+        Assert.True(console == null);
+
+        var version = Make<Text>("Version");
+        version.gameObject.SetActive(false);
+        version.gameObject.AddComponent<VersionText>();
+        version.gameObject.AddComponent<SimpleVersionText>();
+        var full = Make<Text>("Full Version");
+        full.gameObject.SetActive(false);
+        full.gameObject.AddComponent<VersionText>();
+        version.GetComponent<VersionText>().versionOnly = true;
+        version.gameObject.SetActive(true);
+        full.gameObject.SetActive(true);
+        Assert.Equal(Application.version, version.text);
+        Assert.Equal(Application.version + "\nSCHEME: \nOPTIONS: \n", full.text);
+
+        PlayerPrefs.SetInt("subtitles", 0);
+        SettingToggle setting = null;
+        Engine.Build(() =>
+        {
+            setting = Make<Toggle>("Subtitles").gameObject.AddComponent<SettingToggle>();
+            setting.settingName = "subtitles";
+            setting.defaultState = true;
+            setting.GetComponent<Toggle>().isOn = true;
+            setting.GetComponent<Toggle>().onValueChanged.AddListener(setting.SetSetting);
+        });
+        Engine.Step();
+        Assert.False(setting.GetComponent<Toggle>().isOn);
+        setting.GetComponent<Toggle>().isOn = true;
+        Assert.Equal(1, PlayerPrefs.GetInt("subtitles"));
+    }
+
+    [Fact]
+    public void InputSamplesFollowTheDevicesControls()
+    {
+        var errors = Errors();
+        var pad = new UnityInputDevice("Pad");
+        var second = new UnityInputDevice("Second");
+        InputManager.AttachDevice(pad);
+        InputManager.AttachDevice(second);
+        var cube = Make<SpriteRenderer>("Cube").gameObject.AddComponent<BasicExample.BasicExample>();
+        var basic = Make<SpriteRenderer>("Player One").gameObject.AddComponent<MultiplayerBasicExample.Player>();
+        basic.Device = second;
+        var bound = Make<SpriteRenderer>("Player Two").gameObject.AddComponent<MultiplayerWithBindingsExample.Player>();
+        bound.Actions = new MultiplayerWithBindingsExample.PlayerActions { Device = second };
+        var idle = Make<SpriteRenderer>("Player Three").gameObject.AddComponent<MultiplayerWithBindingsExample.Player>();
+        Make<SpriteRenderer>("Keyboard Cube").gameObject.AddComponent<KeyboardAndMouseExample.CubeController>();
+
+        second.Action3.SetState(true);
+        second.LeftStickY.SetValue(-1f);
+        pad.LeftStickX.SetValue(1f);
+        pad.Action1.SetState(true);
+        Engine.Run(0.5f);
+        Assert.Equal(new Color(1f, 0.5f, 0.5f), cube.GetComponent<Renderer>().material.color);
+        Assert.True(Quaternion.Angle(Quaternion.AngleAxis(250f, Vector3.down), cube.transform.rotation) < 0.5f);
+        Assert.True(Quaternion.Angle(Quaternion.AngleAxis(-250f, Vector3.right), basic.transform.rotation) < 0.5f);
+        Assert.Equal(Color.blue, basic.GetComponent<Renderer>().material.color);
+        Assert.Equal(Color.blue, bound.GetComponent<Renderer>().material.color);
+        Assert.Equal(basic.transform.rotation, bound.transform.rotation);
+        Assert.Equal(new Color(1f, 1f, 1f, 0.2f), idle.GetComponent<Renderer>().material.color);
+        Assert.Equal(new[] { "Custom profiles are now deprecated. This example is left blank to prevent errors when importing new versions of InControl." }, errors);
+
+        bound.gameObject.SetActive(false);
+        Engine.Step();
+        Assert.False(bound.Actions.Blue);
+
+        // A d-pad press moves focus one step; the focus marker glides there and the button lights up.
+        InterfaceMovement.ButtonManager menu = null;
+        InterfaceMovement.Button left = null, right = null;
+        Transform focus = null;
+        Engine.Build(() =>
+        {
+            menu = Make<InterfaceMovement.ButtonManager>("Buttons");
+            left = Make<SpriteRenderer>("Left", menu.transform).gameObject.AddComponent<InterfaceMovement.Button>();
+            right = Make<SpriteRenderer>("Right", menu.transform).gameObject.AddComponent<InterfaceMovement.Button>();
+            right.transform.position = new Vector3(3, 0, 0);
+            left.right = right;
+            right.left = left;
+            menu.focusedButton = left;
+            focus = Make<InterfaceMovement.ButtonFocus>("Focus", menu.transform).transform;
+        });
+        pad.GetControl(InputControlType.DPadX).SetValue(1f);
+        Engine.Run(1f);
+        Assert.Same(right, menu.focusedButton);
+        Assert.Equal(right.transform.position, focus.position);
+        Assert.Equal(1f, right.GetComponent<Renderer>().material.color.a);
+        Assert.Equal(0.5f, left.GetComponent<Renderer>().material.color.a);
     }
 }
