@@ -29,7 +29,6 @@ public class RalraniaAchievementSaveBlob : SaveBlob
     public RalraniaAchievementSaveBlob(DataHelper data)
         : base("Achievements", data)
     {
-        // Reads the list stored under the key "unlockedIDs", which differs from this field's name.
-        this.unlockedAchievementIDs = data.GetList<string>("unlockedIDs");
+        this.unlockedAchievementIDs = data.GetList<string>("unlockedAchievementIDs");
     }
 }

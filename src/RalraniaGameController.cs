@@ -484,6 +484,7 @@ public class RalraniaGameController : GameController {
             _audioManager.MusicEnabled = true;
             _disableAchievementModeWarning = false;
             _hasLoadedAppForFirstTime = false;
+            chaptersWhereAPromptWasSeen = new List<int>();
 
             // The first save is started before the first chapter loads, so the new profile exists
             // on disk even if the player quits during that chapter.
