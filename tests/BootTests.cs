@@ -32,9 +32,15 @@ public class BootTests : EngineTest
         ConnectionError.Reset();
     }
 
+    // The game's statics outlive the engine reset: objects go with their OnDestroy (GameManager and
+    // MainEpisodeList drop their handlers there), and the bundle initializer stops listening for reloads.
     public override void Dispose()
     {
         Environment.SetEnvironmentVariable("S3_ROOT_URL", _s3Root);
+        foreach (GameObject go in Resources.FindObjectsOfTypeAll<GameObject>())
+            if (go != null && go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
+        RalraniaGameReloader.OnHardReload -= AssetBundleInitializer.Initialize;
+        RalraniaGameReloader.OnSoftReload -= AssetBundleInitializer.Initialize;
         base.Dispose();
     }
 
