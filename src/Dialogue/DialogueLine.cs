@@ -12,8 +12,6 @@ public class DialogueLine
     public string               text                    = string.Empty;
 
     [NonSerialized] bool        _isLoaded;
-    [NonSerialized] SystemLanguage
-                                _language               = SystemLanguage.English;
 
     public DialogueLine(string lineID, string text)
     {
@@ -23,15 +21,13 @@ public class DialogueLine
 
     public string               lineID                  { get { return _lineID; } set { _lineID = value; } }
     public bool                 isLoaded                { get { return _isLoaded; } }
-    public SystemLanguage       language                { get { return _language; } }
 
     /// <summary>
-    /// Readies the line for playing in the given language. The package asset holds the text, so
-    /// nothing is waited for whether or not sync is asked.
+    /// Readies the line for playing. The package asset holds its text, so nothing is fetched or
+    /// waited for, whatever the language or sync asked.
     /// </summary>
     public void Load(SystemLanguage lang, bool sync)
     {
-        _language   = lang;
         _isLoaded   = true;
     }
 }

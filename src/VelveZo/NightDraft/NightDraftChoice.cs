@@ -14,8 +14,6 @@ namespace VelveZo.NightDraft
 
         public NightDraftChoice(NightDraft draft) : base(draft) { }
 
-        public override List<string> allowedChildren { get { return new List<string> { "NightDraftChoiceOption", "NightDraftIfElse" }; } }
-
         public override bool isEmpty { get { return children.Count == 0; } }
 
         /// <summary>

@@ -20,27 +20,6 @@ namespace VelveZo.NightDraft
 
         public override LinkedList<NightDraftObject> children { get { return _children; } }
 
-        public override bool allowAddChildren { get { return true; } }
-
-        /// <summary>
-        /// A null afterObject puts the child first.
-        /// </summary>
-        public override void AddChildAfter(NightDraftObject afterObject, NightDraftObject child)
-        {
-            base.AddChildAfter(afterObject, child);
-            LinkedListNode<NightDraftObject> after = afterObject == null ? null : _children.Find(afterObject);
-            if (after != null)
-                _children.AddAfter(after, child);
-            else
-                _children.AddFirst(child);
-        }
-
-        public override void RemoveChild(NightDraftObject child)
-        {
-            base.RemoveChild(child);
-            _children.Remove(child);
-        }
-
         public void OnBeforeSerialize()
         {
             List<string> newList = new List<string>();

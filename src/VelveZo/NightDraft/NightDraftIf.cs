@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using VelveZo.Core.GameInstancing;
 using VelveZo.JalriRix;
 using VelveZo.Variables;
@@ -13,8 +12,6 @@ namespace VelveZo.NightDraft
     public class NightDraftIf : NightDraftContainer
     {
         public NightDraftIf(NightDraft draft) : base(draft) { }
-
-        public override List<string> allowedChildren { get { return new List<string> { "NightDraftIfElse" }; } }
 
         public override bool isEmpty { get { return children.Count == 0; } }
 
