@@ -94,6 +94,18 @@ public class CoreTests : EngineTest
         Assert.Equal(runningAt + 3, untagged);
     }
 
+    [Fact]
+    public void GlobalVariablesAreSetAndReadAndAnUnknownNameLogs()
+    {
+        string logged = "";
+        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Error) logged += text; };
+
+        GlobalVariableManager.main.SetInt("coins", 3);
+        Assert.Equal(3, GlobalVariableManager.main.GetInt("coins"));
+        Assert.Equal(0, GlobalVariableManager.main.GetInt("missing"));
+        Assert.Contains("Error getting value of variable 'missing'", logged);
+    }
+
     static IEnumerator Count(Action tick)
     {
         while (true) { tick(); yield return null; }
