@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using InControl;
@@ -8,10 +9,61 @@ using UnityEngine.Audio;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using VelveZo.AssetBundleManagement;
+using VelveZo.Core.GameInstancing;
+using VelveZo.Save;
 using Xunit;
 
 public class UiTests : EngineTest
 {
+    readonly List<string> _log = new List<string>();
+    readonly string _s3Root = Environment.GetEnvironmentVariable("S3_ROOT_URL");
+
+    public UiTests()
+    {
+        Environment.SetEnvironmentVariable("S3_ROOT_URL", new Uri(Path.Combine(AppContext.BaseDirectory, "AssetBundles") + "/").AbsoluteUri);
+        Application.logMessageReceived += (text, stack, type) => _log.Add(text);
+    }
+
+    // A booted game leaves handlers on statics: its objects go with their OnDestroy first.
+    public override void Dispose()
+    {
+        Environment.SetEnvironmentVariable("S3_ROOT_URL", _s3Root);
+        foreach (GameObject go in Resources.FindObjectsOfTypeAll<GameObject>())
+            if (go != null && go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
+        RalraniaGameReloader.OnHardReload -= AssetBundleInitializer.Initialize;
+        RalraniaGameReloader.OnSoftReload -= AssetBundleInitializer.Initialize;
+        base.Dispose();
+    }
+
+    // Starts the game as the player does, with a save (to the main menu) or without (into the first chapter).
+    RalraniaGameController Boot(bool withSave)
+    {
+        if (withSave) new FileSystemSaveAsyncInterface("gamesave").SaveAsync(new RalraniaMainSaveData(), ok => Assert.True(ok));
+        Player.Start();
+        string until = withSave ? "Loading Main Menu" : "No progression managers found in this scene!";
+        Assert.True(Engine.RunUntil(() => _log.Contains(until), 20), string.Join("\n", _log));
+        return (RalraniaGameController)GameManager.main.gameController;
+    }
+
+    static void Click(Component target) =>
+        ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+
+    // An overlay prefab as its scene sets it up: every UI reference on it is a child of the window.
+    static T Overlay<T>(string name) where T : Component
+    {
+        var prefab = Engine.NewPrefab(name);
+        prefab.AddComponent<RectTransform>();
+        var overlay = prefab.AddComponent<T>();
+        foreach (var field in typeof(T).GetFields())
+            if (typeof(Component).IsAssignableFrom(field.FieldType))
+            {
+                var child = Engine.NewPrefab(field.Name);
+                child.transform.SetParent(prefab.transform, false);
+                field.SetValue(overlay, field.FieldType == typeof(RectTransform) ? child.AddComponent<RectTransform>() : child.AddComponent(field.FieldType));
+            }
+        return overlay;
+    }
     static T Make<T>(string name, Transform parent = null) where T : Component
     {
         var go = new GameObject(name, typeof(RectTransform));
@@ -622,6 +674,30 @@ public class UiTests : EngineTest
         Assert.Equal(Application.version, version.text);
         Assert.Equal(Application.version + "\nSCHEME: \nOPTIONS: \n", full.text);
 
+        GlobalVariableManager.main.SetFlag("ui_lantern", true);
+        GlobalVariableManager.main.SetFlag("ui_gate", false);
+        var flags = GlobalVariableManager.main.GetVariableNameList(typeof(bool));
+        RectTransform panel = null;
+        FlagToggle first = null;
+        Engine.Build(() =>
+        {
+            panel = Make<RectTransform>("Flags");
+            first = Make<Toggle>("Flag", panel).gameObject.AddComponent<FlagToggle>();
+            first.gameObject.AddComponent<Text>();
+            first.GetComponent<Toggle>().onValueChanged.AddListener(first.OnToggle);
+            Make<PopulateFlagUI>("Debug Flags").first = first;
+        });
+        Engine.Step();
+        panel.gameObject.SetActive(false);
+        panel.gameObject.SetActive(true);
+        var toggles = panel.GetComponentsInChildren<FlagToggle>();
+        Assert.Equal(flags, toggles.Select(t => t.GetComponent<Text>().text));
+        Assert.All(toggles, t => Assert.Equal(GlobalVariableManager.main.GetFlag(t.flag), t.GetComponent<Toggle>().isOn));
+        Assert.Contains(toggles, t => t.flag == "ui_lantern" && t.GetComponent<Toggle>().isOn);
+        bool was = GlobalVariableManager.main.GetFlag(first.flag);
+        Click(first);
+        Assert.Equal(!was, GlobalVariableManager.main.GetFlag(first.flag));
+
         PlayerPrefs.SetInt("subtitles", 0);
         SettingToggle setting = null;
         Engine.Build(() =>
@@ -693,5 +769,115 @@ public class UiTests : EngineTest
         Assert.Equal(right.transform.position, focus.position);
         Assert.Equal(1f, right.GetComponent<Renderer>().material.color.a);
         Assert.Equal(0.5f, left.GetComponent<Renderer>().material.color.a);
+    }
+
+    [Fact]
+    public void SettingsOverlaySwitchesAudioSavesOpensTextsAndCreditsAndClearsData()
+    {
+        var controller = Boot(true);
+        var settingsPrefab = Overlay<UISettingsOverlay>("Settings");
+        settingsPrefab.ScrimColor = new Color(0, 0, 0, 0.5f);
+        settingsPrefab.TermsOfUseAndroid = new TextAsset("Terms\nBe kind.\nShare.");
+        foreach (Selectable item in new Selectable[] { settingsPrefab.SupportButton, settingsPrefab.TermsOfUseButton, settingsPrefab.CreditsButton, settingsPrefab.MusicToggle, settingsPrefab.EffectsToggle })
+            item.transform.SetParent(settingsPrefab.ButtonParent, false);
+        RalraniaMainMenu menu = null;
+        Engine.Build(() =>
+        {
+            menu = Make<RalraniaMainMenu>("Main Menu");
+            menu.SettingsButton = Make<Button>("Settings Button", menu.transform);
+            menu.MainParent = Make<RectTransform>("Main", menu.transform);
+            menu.SettingsOverlayPrefab = settingsPrefab;
+            menu.TextDisplayOverlayPrefab = Overlay<UITextDisplayOverlay>("Text");
+            menu.ConfirmationOverlayPrefab = Overlay<UIConfirmationOverlay>("Confirmation");
+        });
+        Engine.RegisterScene("Credits", scene => { });
+
+        Click(menu.SettingsButton);
+        var settings = UnityEngine.Object.FindObjectOfType<UISettingsOverlay>();
+        Assert.False(settings.MusicToggle.interactable);
+        Engine.Run(0.3f);
+        Assert.Equal(Vector3.one, settings.Window.localScale);
+        Assert.True(settings.MusicToggle.isOn);
+
+        Click(settings.MusicToggle);
+        Assert.False(controller.audioManager.MusicEnabled);
+        Assert.True(controller.audioManager.Mixer.GetFloat("MusicVolume", out float music));
+        Assert.Equal(-80f, music);
+        Click(settings.SupportButton);
+        Assert.Contains("OpenURL: " + settings.CustomerServiceLink, _log);
+
+        Click(settings.TermsOfUseButton);
+        Engine.Run(0.3f);
+        var terms = UnityEngine.Object.FindObjectOfType<UITextDisplayOverlay>();
+        Assert.Equal("Terms", terms.TitleText.text);
+        Assert.Equal("Be kind.\nShare.", terms.MessageText.text);
+        Press(KeyCode.Escape);
+        Engine.Run(0.3f);
+        Assert.True(terms == null);
+
+        // Credits load over the menu and the settings close, saving the audio switches.
+        Click(settings.CreditsButton);
+        Engine.Run(0.5f);
+        Assert.True(SceneManager.GetSceneByName("Credits").isLoaded);
+        Assert.True(settings == null);
+        Assert.Contains("\"musicEnabled\":false", File.ReadAllText(Path.Combine(dataPath, "save", "gamesave.nts")));
+
+        // Clearing data asks first; yes deletes the saves and reloads into a first launch.
+        Click(menu.SettingsButton);
+        Engine.Run(0.3f);
+        UnityEngine.Object.FindObjectOfType<UISettingsOverlay>().ClearSavedData();
+        var confirm = UnityEngine.Object.FindObjectOfType<UIConfirmationOverlay>();
+        Assert.Equal("CLEAR DATA", confirm.TitleText.text);
+        Assert.True(File.Exists(Path.Combine(dataPath, "save", "gamesave.nts")));
+        Engine.Run(0.3f);
+        Click(confirm.YesButton);
+        Assert.True(Engine.RunUntil(() => _log.Contains("No save data. Creating new files."), 10));
+        Assert.NotSame(controller, GameManager.main.gameController);
+    }
+
+    [Fact]
+    public void ScenePiecesJoinTheRunningGame()
+    {
+        var controller = Boot(false);
+        var drums = Make<AudioSource>("Drums");
+        drums.gameObject.AddComponent<AudioMixerLinker>().Type = AudioMixerLinker.AudioType.Drums;
+        var effects = Make<AudioSource>("Door Creak");
+        effects.gameObject.AddComponent<AudioMixerLinker>().Type = AudioMixerLinker.AudioType.SceneEffects;
+        var animator = Make<Animator>("Torch");
+        animator.gameObject.AddComponent<AnimationPauseHelper>();
+        Engine.Step();
+        Assert.Same(controller.audioManager.DrumsMixerGroup, drums.outputAudioMixerGroup);
+        Assert.Same(controller.audioManager.SceneEffectsMixerGroup, effects.outputAudioMixerGroup);
+
+        controller.mainRalraniaInstance.Paused = true;
+        Assert.Equal(0f, animator.speed);
+        controller.mainRalraniaInstance.Paused = false;
+        Assert.Equal(1f, animator.speed);
+    }
+
+    [Fact]
+    public void ParallaxLayersMoveWithTheEnvironmentCamera()
+    {
+        Camera cam = null;
+        Parallax hills = null, clouds = null;
+        Engine.Build(() =>
+        {
+            var rig = Make<RalraniaEnvironmentRig>("Environment");
+            cam = Make<Camera>("Rig Camera", rig.transform);
+            Set(rig, "_camera", cam);
+            hills = Make<Parallax>("Hills");
+            hills.transform.position = new Vector3(1, 0, 5);
+            clouds = Make<Parallax>("Clouds");
+            clouds.relative = true;
+            hills.parallaxMultiplier = clouds.parallaxMultiplier = new Vector3(0.5f, 0.5f, 0);
+        });
+        cam.transform.position += new Vector3(4, 2, 0);
+        Engine.Step();
+        Assert.Equal(new Vector3(3, 1, 5), hills.transform.position);
+        Assert.Equal(new Vector3(2, 1, 0), clouds.transform.position);
+        cam.transform.position += new Vector3(-2, 0, 3);
+        Engine.Step();
+        Assert.Equal(new Vector3(2, 1, 5), hills.transform.position);
+        Assert.Equal(new Vector3(1, 1, 0), clouds.transform.position);
     }
 }
