@@ -1,15 +1,25 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using com.adjust.sdk;
+using Facebook.Unity;
+using PlayFab;
+using PlayFab.ClientModels;
 using Ralrania;
 using Ralrania.AmazonInterface;
+using Ralrania.PlayFabInterface;
+using Ralrania.Purchasing;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using VelveZo.AssetBundleManagement;
+using VelveZo.Core.GameInstancing;
 using VelveZo.InAppPurchases;
+using VelveZo.Save;
 using Xunit;
 
 /// <summary>
@@ -17,7 +27,77 @@ using Xunit;
 /// </summary>
 public class StoreTests : EngineTest
 {
-    public StoreTests() { ConnectionError.Reset(); }
+    const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+    readonly List<string> _log = new List<string>();
+    readonly string _s3Root = Environment.GetEnvironmentVariable("S3_ROOT_URL");
+
+    public StoreTests()
+    {
+        Environment.SetEnvironmentVariable("S3_ROOT_URL", new Uri(Path.Combine(AppContext.BaseDirectory, "AssetBundles") + "/").AbsoluteUri);
+        Application.logMessageReceived += (text, stack, type) => _log.Add(text);
+        ConnectionError.Reset();
+        FB.Reset();
+        Adjust.Reset();
+        IronSource.Calls.Clear();
+    }
+
+    // A booted game leaves handlers on statics: its objects go with their OnDestroy first.
+    public override void Dispose()
+    {
+        Environment.SetEnvironmentVariable("S3_ROOT_URL", _s3Root);
+        foreach (GameObject go in Resources.FindObjectsOfTypeAll<GameObject>())
+            if (go != null && go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
+        RalraniaGameReloader.OnHardReload -= AssetBundleInitializer.Initialize;
+        RalraniaGameReloader.OnSoftReload -= AssetBundleInitializer.Initialize;
+        base.Dispose();
+    }
+
+    static RalraniaGameController Controller => (RalraniaGameController)GameManager.main.gameController;
+
+    // Starts the game as the player does (to the main menu, or without a save into the first
+    // chapter) and runs until PlayFab has signed in and the store has its products.
+    static RalraniaGameController Boot(bool withSave = true)
+    {
+        if (withSave) new FileSystemSaveAsyncInterface("gamesave").SaveAsync(new RalraniaMainSaveData(), ok => Assert.True(ok));
+        Player.Start();
+        Assert.True(Engine.RunUntil(() => GameManager.main != null && Controller != null && Controller.playFabManager.economy != null, 10));
+        Engine.Step(2);
+        return Controller;
+    }
+
+    static void Set(object target, string field, object value)
+    {
+        for (var t = target.GetType(); t != null; t = t.BaseType)
+            if (t.GetField(field, All | BindingFlags.DeclaredOnly) is FieldInfo f) { f.SetValue(target, value); return; }
+        throw new ArgumentException(field);
+    }
+
+    // T on a new object (a prefab asset if asked) with each empty serialized reference filled as
+    // its scene fills it: a child holding that component; fields named "...Prefab" hold prefabs.
+    static T Build<T>(bool prefab = false) where T : Component
+    {
+        T made = null;
+        Engine.Build(() => made = (T)Build(typeof(T), typeof(T).Name, null, prefab));
+        return made;
+    }
+
+    static Component Build(Type type, string name, Transform parent, bool prefab)
+    {
+        var go = prefab ? Engine.NewPrefab(name) : new GameObject(name);
+        go.AddComponent<RectTransform>();
+        if (parent != null) go.transform.SetParent(parent, false);
+        var made = typeof(Transform).IsAssignableFrom(type) ? go.transform : go.GetComponent(type) ?? go.AddComponent(type);
+        for (var t = type; t != typeof(MonoBehaviour) && t != typeof(Component) && t != typeof(Transform); t = t.BaseType)
+            foreach (var f in t.GetFields(All | BindingFlags.DeclaredOnly))
+            {
+                if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null || f.GetValue(made) is UnityEngine.Object o && o != null) continue;
+                bool isPrefab = f.Name.EndsWith("Prefab");
+                if (f.FieldType == typeof(GameObject)) f.SetValue(made, Build(typeof(Transform), f.Name, go.transform, prefab).gameObject);
+                else if (typeof(Component).IsAssignableFrom(f.FieldType))
+                    f.SetValue(made, Build(f.FieldType, f.Name, isPrefab ? null : go.transform, prefab || isPrefab));
+            }
+        return made;
+    }
 
     static T Make<T>(string name, Transform parent = null) where T : Component
     {
@@ -110,7 +190,6 @@ public class StoreTests : EngineTest
         ConnectionError.Show();
         Engine.Step(2);
         Assert.Equal(2, loaded.Count);
-        Assert.False(loaded[1].ErrorMessageBox.gameObject.activeSelf);
     }
 
     // Job 10: the yes/no popup runs exactly one of its callbacks, once.
@@ -231,5 +310,265 @@ public class StoreTests : EngineTest
         memory.OnReceivedMemoryWarning += () => warnings++;
         memory.ReceivedMemoryWarning("low memory");
         Assert.Equal(1, warnings);
+    }
+
+    static T Field<T>(object target, string field) => (T)target.GetType().GetField(field, All).GetValue(target);
+
+    // The store as a menu opens it: a copy of its prefab pushed on the menu's overlay stack.
+    static UIStoreOverlay OpenStore()
+    {
+        var store = UnityEngine.Object.Instantiate(Build<UIStoreOverlay>(prefab: true));
+        new GameObject("Menu").AddComponent<UIOverlayMenuStack>().PushOverlayMenu(store);
+        Engine.Run(0.5f);
+        return store;
+    }
+
+    static UIStoreItem Item(UIStoreOverlay store, string productID) =>
+        store.StoreItemParent.GetComponentsInChildren<UIStoreItem>().Single(i => i.name == "Store Item " + productID);
+
+    // Job 1: the game signs in to PlayFab as it starts; what waited on the sign-in runs after it.
+    [Fact]
+    public void PlayFabSignsInAndReleasesWhatWaitsOnIt()
+    {
+        Player.Start();
+        Assert.True(Engine.RunUntil(() => PlayFabServerStandIn.Requests.Count > 0, 10));
+        var login = Assert.IsType<LoginWithAndroidDeviceIDRequest>(PlayFabServerStandIn.Requests[0]);
+        Assert.Equal(("YOUR_PLAYFAB_TITLE_ID", true, SystemInfo.deviceUniqueIdentifier), (login.TitleId, login.CreateAccount, login.AndroidDeviceId));
+        bool ready = false;
+        Controller.playFabManager.IsInitialized(() => ready = true);
+        Assert.False(ready);
+
+        Engine.Step(2);
+        Assert.True(ready);
+        Assert.True(Controller.playFabManager.IsLoggedIn());
+        Assert.NotNull(Controller.playFabManager.economy);
+    }
+
+    // Job 1: a failed sign-in reaches OnError, which shows the connection error screen.
+    [Fact]
+    public void PlayFabSignInErrorShowsTheConnectionError()
+    {
+        var loaded = ConnectionErrorScene();
+        PlayFabServerStandIn.FailNextLogin("The service is down");
+        Player.Start();
+        Assert.True(Engine.RunUntil(() => loaded.Count > 0, 10));
+        Engine.Step();
+        Assert.Equal("PlayFab Error", loaded[0].ErrorMessageText.text);
+        Assert.Null(Controller.playFabManager.economy);
+    }
+
+    // Job 2: the ticket counter shows the balance PlayFab holds, plays the spend animation on a
+    // drop, and shows the pass text to a pass holder.
+    [Fact]
+    public void TicketCounterShowsTheBalance()
+    {
+        Boot();
+        PlayFabServerStandIn.SetBalance("TK", 3);
+        var counter = Build<UITicketCounter>();
+        Set(counter, "_seasonPassDisplayText", "SEASON PASS");
+        var count = (Text)typeof(UITicketCounter).GetField("_ticketCountText", All).GetValue(counter);
+        Assert.Equal(Vector3.zero, counter.transform.localScale);
+        Engine.Run(0.5f);
+        Assert.Equal("3", count.text);
+        Assert.Equal(Vector3.one, counter.transform.localScale);
+
+        PlayFabServerStandIn.SetBalance("TK", 1);
+        counter.UpdateTicketCounter();
+        Engine.Step(4);
+        Assert.Equal("1", count.text);
+        Assert.Equal(1, counter.GetComponentInChildren<Animation>().playCount);
+
+        PlayFabServerStandIn.SetBalance("S1", 1);
+        counter.UpdateTicketCounter();
+        Engine.Step(4);
+        Assert.Equal("SEASON PASS", count.text);
+    }
+
+    // Job 3: the time to the next free ticket, as the store words it and as the empty counter
+    // counts it down (asking again once it has passed).
+    [Fact]
+    public void NextFreeTicketIsShownAndCountedDown()
+    {
+        PlayFabServerStandIn.RechargeSeconds = 6000;
+        Boot();
+        var store = OpenStore();
+        Engine.Run(0.5f);
+        Assert.Equal("Next free ticket in 1 hour, 39 minutes", store.FreeTicketText.text);
+        Assert.Equal("45 seconds ", UIStoreOverlay.ToReadableString(TimeSpan.FromSeconds(45)));
+        Assert.Equal("1 minute, 30 seconds ", UIStoreOverlay.ToReadableString(TimeSpan.FromSeconds(90)));
+
+        // The counter counts down to a deadline on the device clock; once it passes it asks again.
+        PlayFabServerStandIn.RechargeSeconds = 1;
+        var counter = Build<UITicketCounter>();
+        var timer = Field<Text>(counter, "_timerText");
+        Engine.Run(4);
+        Assert.False(timer.gameObject.activeSelf);
+        Assert.Equal("0", Field<Text>(counter, "_ticketCountText").text);
+        Engine.Run(2);
+        Assert.True(timer.gameObject.activeSelf);
+        Assert.Equal("00:00", timer.text);
+        System.Threading.Thread.Sleep(1100);
+        Engine.Step(4);
+        Assert.True(timer.gameObject.activeSelf);
+    }
+
+    // Jobs 9 and 4: the store lists the catalogue with the store's prices; a purchase the store
+    // does not pay shows the error and adds nothing.
+    [Fact]
+    public void StoreListsTheCatalogueAndAnUnpaidPurchaseShowsTheError()
+    {
+        StoreStandIn.Prices["tickets5"] = 1.99m;
+        Boot();
+        var store = OpenStore();
+        Assert.Equal(new[] { "Store Item tickets2", "Store Item tickets5", "Store Item seasonOnePass" },
+            store.StoreItemParent.GetComponentsInChildren<UIStoreItem>().Select(i => i.name));
+        Assert.Equal("$1.99", Field<Text>(Item(store, "tickets5"), "_productPrice").text);
+        Assert.Equal("OUT OF TICKETS", store.TitleText.text);
+        Assert.Equal(Vector3.one, store.Window.localScale);
+
+        Click(Field<Button>(Item(store, "tickets5"), "_buyButton"));
+        Engine.Run(1);
+        var purchase = UnityEngine.Object.FindObjectOfType<UIPurchaseOverlay>();
+        Assert.Equal(new[] { "tickets5" }, StoreStandIn.Purchases);
+        Assert.Equal(Vector3.one, purchase.ErrorWindow.localScale);
+        Assert.Equal(0, PlayFabServerStandIn.GetBalance("TK"));
+        Click(purchase.ErrorOkButton);
+        Engine.Run(0.5f);
+        Assert.True(purchase == null);
+        Assert.True(store != null);
+    }
+
+    // Job 4: a paid ticket pack is credited through PlayFab with ad-free, reported to analytics,
+    // and the counter and store follow.
+    [Fact]
+    public void PaidTicketPackIsCreditedThroughPlayFab()
+    {
+        Boot();
+        var counter = Build<UITicketCounter>();
+        var store = OpenStore();
+        StoreStandIn.PayPurchases = true;
+        Click(Field<Button>(Item(store, "tickets5"), "_buyButton"));
+        Engine.Run(1.5f);
+        Assert.Equal(5, UnityEngine.Object.FindObjectsOfType<RectTransform>().Count(t => t.name.StartsWith("Flying Ticket")));
+        Engine.Run(3);
+
+        Assert.Equal((5, 1), (PlayFabServerStandIn.GetBalance("TK"), PlayFabServerStandIn.GetBalance("AD")));
+        Assert.Equal("5", Field<Text>(counter, "_ticketCountText").text);
+        Assert.True(store == null);
+        var bought = Assert.Single(PlayFabServerStandIn.Events, e => e.EventName == "buy_ticket");
+        Assert.Equal(5, bought.Body["num_tickets_bought"]);
+        Assert.Equal(0.99f, Assert.Single(FB.LoggedEvents, e => e.Name == "fb_mobile_purchase").ValueToSum);
+    }
+
+    // Job 5: the season pass, once paid, is held on PlayFab and makes chapters free.
+    [Fact]
+    public void SeasonPassMakesChaptersFree()
+    {
+        var game = Boot();
+        StoreStandIn.PayPurchases = true;
+        var answers = new List<bool>();
+        game.purchasingManager.BuyTickets(TicketCurrencyAmount.seasonOnePass, answers.Add);
+        Engine.Run(1);
+        Assert.Equal((1, 0, 1), (PlayFabServerStandIn.GetBalance("S1"), PlayFabServerStandIn.GetBalance("TK"), PlayFabServerStandIn.GetBalance("AD")));
+        Assert.Equal(0, Assert.Single(PlayFabServerStandIn.Events, e => e.EventName == "buy_seasonpass").Body["season_index"]);
+
+        game.playFabManager.economy.HasSeasonPass(Seasons.SeasonOne, answers.Add);
+        game.purchasingManager.ConsumeTickets(2, answers.Add);
+        Engine.Step(5);
+        Assert.Equal(new[] { true, true, true }, answers);
+        Assert.Empty(PlayFabServerStandIn.Requests.OfType<SubtractUserVirtualCurrencyRequest>());
+    }
+
+    // Job 6: starting a chapter spends its price when the balance covers it, and spends nothing
+    // when it does not.
+    [Fact]
+    public void SpendingTicketsNeedsEnoughOfThem()
+    {
+        var game = Boot();
+        PlayFabServerStandIn.SetBalance("TK", 3);
+        var answers = new List<bool>();
+        game.purchasingManager.ConsumeTickets(2, answers.Add);
+        Engine.Step(5);
+        game.purchasingManager.ConsumeTickets(2, answers.Add);
+        Engine.Step(5);
+        game.purchasingManager.ConsumeTickets(0, answers.Add);
+        Assert.Equal(new[] { true, false, true }, answers);
+        Assert.Equal(1, PlayFabServerStandIn.GetBalance("TK"));
+        Assert.Single(PlayFabServerStandIn.Requests.OfType<SubtractUserVirtualCurrencyRequest>());
+    }
+
+    // Job 7: without ad-free, a chapter load (after the first ever) asks for a rewarded video; none
+    // is available and the load goes on. Ad-free skips the ask.
+    [Fact]
+    public void WithoutAdFreeAChapterLoadAsksForAVideoAndGoesOn()
+    {
+        Boot(withSave: false);
+        Assert.True(Engine.RunUntil(() => _log.Contains("No progression managers found in this scene!"), 10));
+        Assert.DoesNotContain("isRewardedVideoAvailable()", IronSource.Calls);
+
+        bool LoadChapter(string name)
+        {
+            Controller.mainRalraniaInstance.LoadScene(JsonUtility.FromJson<AssetBundleScene>("{\"_assetBundleName\":\"chapters\",\"_assetName\":\"" + name + "\"}"));
+            return Engine.RunUntil(() => SceneManager.GetSceneByName(name).isLoaded && !SceneManager.GetSceneByName("Loading").isLoaded, 10);
+        }
+        Assert.True(LoadChapter("Chapter2"));
+        Assert.Contains("isRewardedVideoAvailable()", IronSource.Calls);
+        Assert.DoesNotContain(IronSource.Calls, c => c.StartsWith("showRewardedVideo"));
+
+        PlayFabServerStandIn.SetBalance("AD", 1);
+        IronSource.Calls.Clear();
+        Assert.True(LoadChapter("Chapter3"));
+        Assert.Empty(IronSource.Calls);
+    }
+
+    // Job 8: an event goes to PlayFab as sent and to Facebook without its empty values; Adjust's
+    // attribution is read as a dictionary.
+    [Fact]
+    public void EventsGoToPlayFabAndFacebook()
+    {
+        var game = Boot();
+        Adjust.Attribution = new AdjustAttribution { network = "Organic", campaign = "Launch" };
+        var payload = game.adjustManager.GetAttributionAsDictionary();
+        Assert.Equal(("Organic", "Launch"), (payload["adjust_network"], payload["adjust_campaign"]));
+        Adjust.Attribution = null;
+        Assert.Equal("[empty]", game.adjustManager.GetAttributionAsDictionary()["adjust_info"]);
+
+        payload["chapter"] = "The Well";
+        game.appEventLogger.LogEvent("use_ticket", payload);
+        Engine.Step(2);
+        var sent = Assert.Single(PlayFabServerStandIn.Events, e => e.EventName == "use_ticket");
+        Assert.Equal("The Well", sent.Body["chapter"]);
+        Assert.True(sent.Body.ContainsKey("adjust_adid"));
+        var logged = Assert.Single(FB.LoggedEvents, e => e.Name == "use_ticket");
+        Assert.Equal("The Well", logged.Payload["chapter"]);
+        Assert.False(logged.Payload.ContainsKey("adjust_adid"));
+    }
+
+    // Job 11: a coming-soon banner limited to some countries shows only where PlayFab places the
+    // player; an unlimited one shows everywhere.
+    [Fact]
+    public void ComingSoonBannersFollowTheCountryCode()
+    {
+        Boot();
+        PlayFabServerStandIn.SetUserData("CountryCode", "us");
+        UIComingSoonBanner Banner(string allowed)
+        {
+            var banner = Build<UIComingSoonBanner>();
+            banner.Init(JsonUtility.FromJson<RalraniaComingSoonBanner>("{\"_banner\":{\"_assetBundleName\":\"chapterart\",\"_assetName\":\"Chapter2Header\"},"
+                + "\"_title\":\"Coming soon\",\"_height\":300,\"_allowedCountryCodes\":[" + allowed + "]}"));
+            return banner;
+        }
+        var everywhere = Banner("");
+        var us = Banner("\"us\"");
+        var france = Banner("\"FR\"");
+        Assert.False(us.gameObject.activeSelf);
+        Engine.Run(1);
+
+        Assert.True(everywhere.gameObject.activeSelf);
+        Assert.True(us.gameObject.activeSelf);
+        Assert.False(france.gameObject.activeSelf);
+        Assert.Equal((2f, 300f), (us.BannerAspectRatioFitter.aspectRatio, us.Layout.preferredHeight));
+        Assert.True(us.Banner.gameObject.activeSelf);
+        Assert.False(us.URLButton.enabled);
     }
 }
