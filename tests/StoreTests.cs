@@ -571,4 +571,19 @@ public class StoreTests : EngineTest
         Assert.True(us.Banner.gameObject.activeSelf);
         Assert.False(us.URLButton.enabled);
     }
+
+    // SeasonOne and S1 are one season: clearing every season pass clears it once and answers once.
+    [Fact]
+    public void ClearingSeasonPassesTakesTheOneSeasonOnce()
+    {
+        var game = Boot();
+        var loaded = ConnectionErrorScene();
+        PlayFabServerStandIn.SetBalance("S1", 1);
+        var answers = new List<bool>();
+        game.playFabManager.economy.ForcefullyRemoveAllSeasonPassCurrencies(answers.Add);
+        Engine.Step(5);
+        Assert.Equal(new[] { true }, answers);
+        Assert.Equal(0, PlayFabServerStandIn.GetBalance("S1"));
+        Assert.Empty(loaded);
+    }
 }
