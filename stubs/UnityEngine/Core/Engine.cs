@@ -119,9 +119,11 @@ namespace UnityEngine
         public static void SendFocus(bool focus) => Broadcast("OnApplicationFocus", focus);
         public static void SendPause(bool pause) => Broadcast("OnApplicationPause", pause);
 
-        // For tests: drops every object at once (no messages), one empty active scene "Main", clocks and caches reset.
+        // For tests: ends the play session as Unity does (live objects get OnDisable and OnDestroy), then drops
+        // whatever is left, one empty active scene "Main", clocks and caches reset.
         public static void Reset()
         {
+            foreach (var go in Objects.Where(o => !o._destroyed && o.transform.parent == null).ToList()) DestroyNow(go);
             try { Resetting?.Invoke(); } catch (Exception e) { Debug.LogException(e); }
             foreach (var go in Objects)
             {
