@@ -58,7 +58,7 @@ namespace Sony.PS4.SavedGame
 		{
 			string path = PathOf(slot);
 			byte[] copy = (byte[])data.Clone();
-			Later.Run(() =>
+			Engine.Later(() =>
 			{
 				try
 				{
@@ -73,7 +73,7 @@ namespace Sony.PS4.SavedGame
 		public static void LoadGame(SavedGameSlotParams slot, bool useDialogs)
 		{
 			string path = PathOf(slot);
-			Later.Run(() =>
+			Engine.Later(() =>
 			{
 				if (!File.Exists(path)) { Answer(OnLoadNoData, Messages.MessageType.OnLoadNoData); return; }
 				try { _loaded = File.ReadAllBytes(path); }
@@ -89,7 +89,7 @@ namespace Sony.PS4.SavedGame
 		public static void Delete(SavedGameSlotParams slot, bool useDialogs)
 		{
 			string path = PathOf(slot);
-			Later.Run(() =>
+			Engine.Later(() =>
 			{
 				if (File.Exists(path))
 					File.Delete(path);

@@ -80,7 +80,7 @@ namespace Steamworks
 		static SteamAPICall_t Issue(Func<ulong, bool> work)
 		{
 			SteamAPICall_t call = new SteamAPICall_t { m_SteamAPICall = ++_lastCall };
-			Later.Run(() =>
+			Engine.Later(() =>
 			{
 				bool ok;
 				try { ok = work(call.m_SteamAPICall); }

@@ -33,7 +33,7 @@ namespace VelveZo.Core.GameInstancing.XboxOne.Friends
 		/// <summary>Answers with the user's friends, or a null list when no signed-in user has that id.</summary>
 		public static void RefreshFriendsListForUser(int userId, UnityPlugin.SocialGroupType group)
 		{
-			Users.Later.Run(() =>
+			UnityEngine.Engine.Later(() =>
 			{
 				FriendsList list = Users.UsersManager.FindUserById(userId) != null ? new FriendsList(Users.StandIn.FriendGamertags) : null;
 				OnFriendsListRefreshComplete?.Invoke(userId, group, list);

@@ -58,14 +58,14 @@ namespace Storage
 			ConnectedStorageCreationFlags flags, string serviceConfigurationId)
 		{
 			ConnectedStorage storage = new ConnectedStorage(userId, containerName);
-			Users.Later.Run(() => callback(storage, new CreateConnectedStorageOp { Success = true }));
+			Engine.Later(() => callback(storage, new CreateConnectedStorageOp { Success = true }));
 		}
 
 		/// <summary>Writes every buffer of the map and removes the named blobs, as one update.</summary>
 		public void SubmitUpdatesAsync(DataMap updates, string[] blobsToDelete, Action<ContainerContext, SubmitDataMapUpdatesAsyncOp> callback)
 		{
 			Dictionary<string, byte[]> buffers = new Dictionary<string, byte[]>(updates._buffers);
-			Users.Later.Run(() =>
+			Engine.Later(() =>
 			{
 				bool ok = true;
 				try
@@ -84,7 +84,7 @@ namespace Storage
 		/// <summary>Reads the named blobs; fails when one of them is missing.</summary>
 		public void GetAsync(string[] blobNames, Action<ContainerContext, GetDataMapViewAsyncOp, DataMapView> callback)
 		{
-			Users.Later.Run(() =>
+			Engine.Later(() =>
 			{
 				DataMapView view = new DataMapView();
 				bool ok = true;

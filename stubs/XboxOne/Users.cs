@@ -98,7 +98,7 @@ namespace Users
 			User user = StandIn.SignedIn.Find(u => u.Index == userIndex);
 			if (user == null)
 				return false;
-			Later.Run(() =>
+			Engine.Later(() =>
 			{
 				// The plug-in writes into the native texture: here, the live Texture2D behind that pointer.
 				Texture2D tex = Array.Find(Resources.FindObjectsOfTypeAll<Texture2D>(), t => t.GetNativeTexturePtr() == texturePtr);

@@ -88,6 +88,7 @@ namespace UnityEngine
                 SendAll("Update");
                 Coroutines.RunInvokes();
                 Coroutines.Resume(Coroutines.Phase.Update);
+                RunLater();
                 try { Updated?.Invoke(); } catch (Exception e) { Debug.LogException(e); }
                 SendAll("LateUpdate");
                 CurrentPhase = Coroutines.Phase.EndOfFrame;
@@ -95,6 +96,21 @@ namespace UnityEngine
                 ProcessDestroys();
             }
             finally { InStep = false; }
+        }
+
+        // Stand-in only: an outside service's answer, run after Update on a later frame than the call.
+        public static void Later(Action answer) => _later.Add(new KeyValuePair<int, Action>(Time.frameCount, answer));
+        static readonly List<KeyValuePair<int, Action>> _later = new List<KeyValuePair<int, Action>>();
+
+        static void RunLater()
+        {
+            var due = _later.FindAll(q => q.Key < Time.frameCount);
+            _later.RemoveAll(q => q.Key < Time.frameCount);
+            foreach (var q in due)
+            {
+                try { q.Value(); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
         }
 
         public static void Step(int frames) { for (int i = 0; i < frames && !QuitRequested; i++) Step(); }
@@ -133,6 +149,7 @@ namespace UnityEngine
             Objects.Clear();
             PendingDestroys.Clear();
             PendingStarts.Clear();
+            _later.Clear();
             _held.Clear();
             _hold = 0;
             _building = null;
