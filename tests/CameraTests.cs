@@ -1,19 +1,38 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using VelveZo.Core;
+using VelveZo.Core.GameInstancing;
+using VelveZo.NightDraft;
+using VelveZo.Variables;
 using VelveZo.CameraRig;
 using VelveZo.Splines;
 using VelveZo.ZoneManagement;
 using Xunit;
 
+/// <summary>
+/// Camera rig, splines, zones, environment actions and taps.
+/// </summary>
 public class CameraTests : EngineTest
 {
+    const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+    readonly List<string> _log = new List<string>();
+
     public CameraTests()
     {
         CameraRig.LockCamera(false);
+        typeof(RalraniaGameInstance).GetField("_current", All).SetValue(null, null);
+        typeof(GameInstance).GetField("_current", All).SetValue(null, null);
+        Application.logMessageReceived += (text, stack, type) => _log.Add(type + ": " + text);
     }
+
+    static void Set(object target, string field, object value) => target.GetType().GetField(field, All).SetValue(target, value);
 
     static void Near(Vector3 expected, Vector3 actual, float eps = 1e-3f)
     {
@@ -250,5 +269,415 @@ public class CameraTests : EngineTest
             "pre:Main", "critical:Main", "finish:Main", "post:Main,A1,A2",
             "pre:Main,A1,A2", "critical:Main,A1,A2", "finish:Main", "post:Main,B1" }, RecordingLoadAction.log);
         loader.Release();
+    }
+
+    [Fact]
+    public void CameraCommandsCutLockAndPan()
+    {
+        var cam = NewCamera();
+        var rig = NewRig(cam, null);
+        var other = NewRig(cam, null);
+        Engine.Build(() => new GameObject("Letterbox").AddComponent<Letterbox>());
+        var spot = new GameObject("Spot").transform;
+        spot.position = new Vector3(3, 4, 0);
+
+        StaticScriptCommands.CutToCam(rig, true, spot, 6);
+        Assert.Equal(new Vector3(3, 4, -50), cam.transform.position);
+        Assert.Equal(6f, cam.orthographicSize);
+        cam.orthographicSize = 8;
+        StaticScriptCommands.CutToCam(rig, true, spot, 0);
+        Assert.Equal(8f, cam.orthographicSize);
+
+        StaticScriptCommands.LetterboxMode(true, other);
+        Assert.Same(other, CameraRig.current);
+        Assert.True(Letterbox.main.isEnabled);
+        StaticScriptCommands.CutToCam(rig, false, null, 0);
+        Assert.Same(other, CameraRig.current);
+        StaticScriptCommands.LetterboxMode(false, rig);
+        Assert.Same(rig, CameraRig.current);
+        Assert.False(Letterbox.main.isEnabled);
+
+        var pan = new GameObject("EnvironmentCamera").AddComponent<CameraPanning>();
+        pan.MaxX = 5;
+        var done = false;
+        AsyncHelper.StartCoroutine(StaticScriptCommands.PanEnvironmentCameraTo(9), () => done = true);
+        Assert.True(Engine.RunUntil(() => done, 2));
+        Assert.Equal(5f, pan.transform.position.x);
+    }
+
+    [Fact]
+    public void PanningFollowsADragWithinItsBoundsUntilDisabled()
+    {
+        var cam = NewCamera();
+        cam.orthographicSize = 5;
+        Screen.SetResolution(1000, 1000, false, 60);
+        var pan = cam.gameObject.AddComponent<CameraPanning>();
+        pan.PanCamera = cam;
+        Engine.Step();
+
+        // 100 pixels are one world unit; a press has to move 10 before it counts as a drag.
+        Input.SetMousePosition(new Vector3(500, 500, 0));
+        Input.SetMouseButton(0, true);
+        Engine.Step();
+        Input.SetMousePosition(new Vector3(505, 500, 0));
+        Engine.Step();
+        Assert.False(pan.IsDragging);
+        Assert.Equal(0f, cam.transform.position.x);
+        Input.SetMousePosition(new Vector3(300, 500, 0));
+        Engine.Step();
+        Assert.True(pan.IsDragging);
+        Assert.Equal(2.05f, cam.transform.position.x, 3);
+        Input.SetMousePosition(new Vector3(-2000, 500, 0));
+        Engine.Step();
+        Assert.Equal(10f, cam.transform.position.x);
+
+        StaticScriptCommands.EnablePanning(false);
+        Input.SetMousePosition(new Vector3(1000, 500, 0));
+        Engine.Step(2);
+        Assert.False(pan.IsDragging);
+        Assert.Equal(10f, cam.transform.position.x);
+    }
+
+    // ---- Environment actions, hints, the water-column puzzle and taps ----
+
+    static GameObject Child(GameObject parent, string name, bool prefab = false)
+    {
+        var go = prefab ? Engine.NewPrefab(name) : new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    // The "EnvironmentActionButtonCanvas" prefab: a canvas with a button and its label.
+    static void RegisterButtonCanvas()
+    {
+        var prefab = Engine.NewPrefab("EnvironmentActionButtonCanvas");
+        var canvas = prefab.AddComponent<EnvironmentActionButtonCanvas>();
+        canvas.RectTransform = prefab.AddComponent<RectTransform>();
+        canvas.Canvas = prefab.AddComponent<Canvas>();
+        var button = Child(prefab, "Button", true);
+        canvas.ActionButton = button.AddComponent<Button>();
+        canvas.ActionButtonText = Child(button, "Text", true).AddComponent<Text>();
+        Engine.RegisterResource("EnvironmentActionButtonCanvas", prefab);
+    }
+
+    static EnvironmentAction NewAction(string text, UnityAction onClick)
+    {
+        var go = new GameObject("Action");
+        var action = go.AddComponent<EnvironmentAction>();
+        action.ActionText = text;
+        action.ButtonParent = Child(go, "ButtonParent").transform;
+        Child(go, "Line").AddComponent<EdgeCollider2D>().points = new[] { new Vector2(0, 0), new Vector2(1, 1), new Vector2(2, 0) };
+        action.LineWidthCurve = AnimationCurve.Linear(0, 1, 1, 1);
+        action.OnClick.AddListener(onClick);
+        return action;
+    }
+
+    static Vector3 Scale(EnvironmentAction action) => action.GetComponentInChildren<EnvironmentActionButtonCanvas>().ActionButton.transform.localScale;
+
+    [Fact]
+    public void EnvironmentActionShowsOnTheFirstTapAndRunsOnTheSecond()
+    {
+        new RalraniaGameInstance("612781639").DebugBegin();
+        RegisterButtonCanvas();
+        int clicks = 0, otherClicks = 0;
+        EnvironmentAction action = null, other = null;
+        EnvironmentInputBlocker blocker = null;
+        Engine.Build(() =>
+        {
+            var blockerObject = new GameObject("Blocker");
+            blockerObject.AddComponent<Image>();
+            blocker = blockerObject.AddComponent<EnvironmentInputBlocker>();
+            action = NewAction("Open the door", () => clicks++);
+            other = NewAction("Knock", () => otherClicks++);
+        });
+        Engine.Step();
+        var canvas = action.GetComponentInChildren<EnvironmentActionButtonCanvas>();
+        Assert.Equal("Open the door", canvas.ActionButtonText.text);
+        Assert.Equal(Vector3.zero, canvas.ActionButton.transform.localScale);
+        var line = action.transform.Find("Line").GetComponent<LineRenderer>();
+        int points = CatmullRom.PointsToVectorArray(new List<Vector3> { new Vector3(0, 0), new Vector3(1, 1), new Vector3(2, 0) }, 20).Count;
+
+        other.Show();
+        Engine.Run(0.5f);
+        action.Show();
+        Assert.True(action.IsShowing);
+        Assert.False(other.IsShowing);
+        // The line draws over LineShowTime (1 s).
+        Engine.Run(0.5f);
+        Assert.InRange(line.positionCount, points * 0.35f, points * 0.65f);
+        Engine.Run(0.6f);
+        Assert.Equal(points, line.positionCount);
+        Assert.True(line.enabled);
+        Assert.Equal(Vector3.one, Scale(action));
+        Assert.Equal(Vector3.zero, Scale(other));
+
+        // The second tap blocks input, punches for 1 s, runs OnClick and hides; input opens 1 s later.
+        action.Show();
+        action.Show();
+        Assert.True(blocker.BlockInput);
+        Engine.Run(0.9f);
+        Assert.Equal(0, clicks);
+        Engine.Run(0.2f);
+        Assert.Equal(1, clicks);
+        Assert.False(action.IsShowing);
+        Assert.True(blocker.BlockInput);
+        Engine.Run(1f);
+        Assert.False(blocker.BlockInput);
+        Assert.False(line.enabled);
+        Assert.Equal(Vector3.zero, Scale(action));
+
+        // The button runs it too.
+        action.Show();
+        ExecuteEvents.Execute(canvas.ActionButton.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        Engine.Run(1.1f);
+        Assert.Equal(2, clicks);
+        Assert.Equal(0, otherClicks);
+
+        StaticScriptCommands.BlockEnvironmentInput(true);
+        Assert.True(blocker.BlockInput);
+    }
+
+    [Fact]
+    public void TheLineComesFromTheChildColliderNotTheActionsOwn()
+    {
+        new RalraniaGameInstance("612781639").DebugBegin();
+        RegisterButtonCanvas();
+        EnvironmentAction action = null;
+        Engine.Build(() =>
+        {
+            action = NewAction("Look", () => { });
+            action.gameObject.AddComponent<EdgeCollider2D>();
+        });
+        Engine.Step();
+        Assert.Null(action.GetComponent<LineRenderer>());
+        Assert.NotNull(action.transform.Find("Line").GetComponent<LineRenderer>());
+        Assert.NotNull(action.GetComponent<EdgeCollider2D>());
+    }
+
+    static RalraniaEnvironmentHintMessage NewEnvironmentRig()
+    {
+        RalraniaEnvironmentHintMessage hint = null;
+        Engine.Build(() =>
+        {
+            var go = new GameObject("EnvironmentRig");
+            var rig = go.AddComponent<RalraniaEnvironmentRig>();
+            Set(rig, "_camera", Child(go, "EnvironmentCamera").AddComponent<Camera>());
+            var hintObject = Child(go, "Hint");
+            hint = hintObject.AddComponent<RalraniaEnvironmentHintMessage>();
+            hint.ArrowAnimation = Child(hintObject, "Arrow").AddComponent<Animator>();
+            hint.MessageBox = Child(hintObject, "Box").AddComponent<RectTransform>();
+            hint.MessageText = Child(hint.MessageBox.gameObject, "Text").AddComponent<Text>();
+        });
+        return hint;
+    }
+
+    [Fact]
+    public void HintCommandsShowAndKeepTheHintAcrossARigReload()
+    {
+        new RalraniaGameInstance("612781639").DebugBegin();
+        var hint = NewEnvironmentRig();
+        Assert.False(hint.gameObject.activeSelf);
+        Assert.False(RalraniaEnvironmentRig.Instance.IsCameraEnabled);
+
+        StaticScriptCommands.ShowEnvironmentHint("Look under the bed");
+        Engine.Run(0.3f);
+        Assert.True(hint.gameObject.activeSelf);
+        Assert.Equal("Look under the bed", hint.MessageText.text);
+        Assert.Equal(Vector3.one, hint.MessageBox.localScale);
+        Assert.Contains("ShowHint", hint.ArrowAnimation.firedTriggers);
+        Assert.Equal("Look under the bed", RalraniaGameInstance.current.savedEnvironmentHint);
+
+        Object.Destroy(RalraniaEnvironmentRig.Instance.gameObject);
+        Engine.Step();
+        hint = NewEnvironmentRig();
+        Engine.Run(0.3f);
+        Assert.True(hint.gameObject.activeSelf);
+        Assert.Equal("Look under the bed", hint.MessageText.text);
+
+        StaticScriptCommands.HideEnvironmentHint();
+        Engine.Run(0.3f);
+        Assert.False(hint.gameObject.activeSelf);
+        Assert.Equal("", RalraniaGameInstance.current.savedEnvironmentHint);
+        Object.Destroy(RalraniaEnvironmentRig.Instance.gameObject);
+        Engine.Step();
+        Assert.False(NewEnvironmentRig().gameObject.activeSelf);
+    }
+
+    static string Ref(Object o) => "{\"instanceID\":" + o.GetInstanceID() + "}";
+
+    [Fact]
+    public void WaterColumnRunsItsDraftOnTheCorrectAnswer()
+    {
+        new RalraniaGameInstance("612781639").DebugBegin();
+        var bank = ScriptableObject.CreateInstance<GameVariableBank>();
+        var pack = ScriptableObject.CreateInstance<DialoguePackage>();
+        var draft = ScriptableObject.CreateInstance<NightDraft>();
+        draft.name = "rising water";
+        JsonUtility.FromJsonOverwrite("{\"_variableBank\":" + Ref(bank) + ",\"_dialogPack\":" + Ref(pack) + ",\"_serializedScriptObjects\":[\"{\\\"__type\\\":\\\""
+            + typeof(NightDraftEndpoint).FullName + "\\\",\\\"__data\\\":{\\\"_id\\\":1,\\\"name\\\":\\\"filled\\\"}}\"]}", draft);
+        WaterColumnManager column = null;
+        var toggles = new List<Toggle>();
+        GameObject water = null, togglesParent = null;
+        Engine.Build(() =>
+        {
+            var go = new GameObject("Column");
+            var group = go.AddComponent<ToggleGroup>();
+            column = go.AddComponent<WaterColumnManager>();
+            togglesParent = Child(go, "Toggles");
+            for (int i = 0; i < 3; i++)
+            {
+                var toggle = Child(togglesParent, "Toggle" + i).AddComponent<Toggle>();
+                toggle.group = group;
+                toggle.onValueChanged.AddListener(on => column.ToggleCheck());
+                toggles.Add(toggle);
+            }
+            column.parentOBJ = togglesParent;
+            water = Child(go, "Water");
+            water.SetActive(false);
+            var player = Child(go, "Player").AddComponent<RalraniaNightDraftPlayerBehaviour>();
+            player.draft = draft;
+            column.SetColumnDraftPlayer(player);
+            var anim = go.AddComponent<Animator>();
+            anim.enabled = false;
+            column.SetAnimController(anim);
+            column.SetWaterObject(water);
+            column.SetCorrectAnswer(2);
+        });
+        Engine.Step();
+
+        toggles[0].isOn = true;
+        Engine.Run(2);
+        Assert.False(water.activeSelf);
+        Assert.DoesNotContain(_log, l => l.Contains("ended with endpoint"));
+
+        toggles[1].isOn = true;
+        Engine.Step();
+        Assert.All(toggles, t => Assert.False(t.interactable));
+        Engine.Run(1.6f);
+        Assert.Contains("Log: Draft player Player ended with endpoint filled", _log);
+        Assert.True(water.activeSelf);
+        Assert.False(togglesParent.activeSelf);
+        Assert.All(toggles, t => Assert.True(t.interactable && !t.isOn));
+        Assert.True(column.GetComponent<Animator>().enabled);
+    }
+
+    // A tap as the event system delivers it: to the nearest enabled collider under the point.
+    static void Tap(Vector2 point)
+    {
+        var hit = Physics2D.OverlapPoint(point);
+        var data = new PointerEventData(EventSystem.current) { pointerCurrentRaycast = new RaycastResult { gameObject = hit.gameObject, worldPosition = point } };
+        ExecuteEvents.Execute(hit.gameObject, data, ExecuteEvents.pointerClickHandler);
+    }
+
+    [Fact]
+    public void TapableAnswersOneTapUntilActivatedAndMissesGoToTheCatcher()
+    {
+        var glintPrefab = Engine.NewPrefab("GlintPrefab");
+        glintPrefab.AddComponent<Animator>();
+        glintPrefab.AddComponent<Glint>();
+        Engine.RegisterResource("GlintPrefab", glintPrefab);
+        var particles = Engine.NewPrefab("Sparks").AddComponent<ParticleSystem>();
+        particles.loop = false;
+        particles.duration = 0.2f;
+        particles.startLifetime = 0.3f;
+        int taps = 0;
+        Tapable tapable = null;
+        Engine.Build(() =>
+        {
+            var catcher = new GameObject("Catcher");
+            catcher.transform.position = new Vector3(0, 0, 10);
+            catcher.AddComponent<BoxCollider2D>().size = new Vector2(100, 100);
+            var catching = catcher.AddComponent<InvalidTapCatcher>();
+            catching.ParticlePrefab = particles;
+            catching.ParticleZDepth = -1;
+            tapable = new GameObject("Drawer").AddComponent<Tapable>();
+            tapable.OnEnded.AddListener(() => taps++);
+        });
+        Engine.Step();
+        Assert.NotNull(tapable.GetComponentInChildren<Glint>());
+
+        Tap(Vector2.zero);
+        Assert.Equal(1, taps);
+        Assert.Null(Object.FindObjectOfType<ParticleSystem>());
+        Engine.Step();
+        Assert.Null(tapable.GetComponentInChildren<Glint>());
+
+        Tap(Vector2.zero);
+        Assert.Equal(1, taps);
+        var spark = Object.FindObjectOfType<ParticleSystem>();
+        Assert.True(spark.isPlaying);
+        Assert.Equal(new Vector3(0, 0, -1), spark.transform.position);
+        Engine.Run(0.6f);
+        Assert.Null(Object.FindObjectOfType<ParticleSystem>());
+
+        tapable.ActivateTapable();
+        Assert.NotNull(tapable.GetComponentInChildren<Glint>());
+        Tap(Vector2.zero);
+        Assert.Equal(2, taps);
+    }
+
+    [Fact]
+    public void ADragSwallowsTheClickThatEndsIt()
+    {
+        new RalraniaGameInstance("612781639").DebugBegin();
+        RegisterButtonCanvas();
+        int taps = 0;
+        Tapable tapable = null;
+        InvalidTapCatcher catcher = null;
+        EnvironmentAction action = null;
+        Engine.Build(() =>
+        {
+            catcher = new GameObject("Catcher").AddComponent<InvalidTapCatcher>();
+            catcher.ParticlePrefab = Engine.NewPrefab("Sparks").AddComponent<ParticleSystem>();
+            tapable = new GameObject("Drawer").AddComponent<Tapable>();
+            tapable.ShowGlint = false;
+            tapable.OnEnded.AddListener(() => taps++);
+            action = NewAction("Open", () => { });
+        });
+        Engine.Step();
+        var data = new PointerEventData(EventSystem.current);
+
+        action.Show();
+        tapable.OnBeginDrag(data);
+        Assert.False(action.IsShowing);
+        tapable.OnPointerClick(data);
+        Assert.Equal(0, taps);
+        Assert.True(tapable.GetComponent<Collider2D>().enabled);
+        tapable.OnPointerClick(data);
+        Assert.Equal(1, taps);
+
+        action.Show();
+        catcher.OnDrag(data);
+        Assert.False(action.IsShowing);
+        catcher.OnPointerClick(data);
+        Assert.Null(Object.FindObjectOfType<ParticleSystem>());
+        catcher.OnPointerClick(data);
+        Assert.NotNull(Object.FindObjectOfType<ParticleSystem>());
+    }
+
+    [Fact]
+    public void ATapableStartsDisabledWhenItsVariableCheckPasses()
+    {
+        new RalraniaGameInstance("612781639").DebugBegin();
+        var opened = ScriptableObject.CreateInstance<BooleanGameVariable>();
+        var bank = ScriptableObject.CreateInstance<GameVariableBank>();
+        JsonUtility.FromJsonOverwrite("{\"_saveKey\":\"ch2\",\"_entries\":[{\"_id\":\"ch2opened\",\"variable\":" + Ref(opened) + "}]}", bank);
+        GameInstance.current.variables.SetState(bank, "ch2opened", true);
+        Tapable whenTrue = null, whenFalse = null;
+        Engine.Build(() =>
+        {
+            foreach (var forFalse in new[] { false, true })
+            {
+                var tapable = new GameObject("Drawer").AddComponent<Tapable>();
+                tapable.ShowGlint = false;
+                tapable.checkVarBank = bank;
+                tapable.checkVar = opened;
+                tapable.checkForFalseInstead = forFalse;
+                if (forFalse) whenFalse = tapable; else whenTrue = tapable;
+            }
+        });
+        Engine.Step();
+        Assert.False(whenTrue.GetComponent<Collider2D>().enabled);
+        Assert.True(whenFalse.GetComponent<Collider2D>().enabled);
     }
 }
