@@ -190,6 +190,7 @@ public class StoreTests : EngineTest
         ConnectionError.Show();
         Engine.Step(2);
         Assert.Equal(2, loaded.Count);
+        Assert.False(loaded[1].ErrorMessageBox.gameObject.activeSelf);
     }
 
     // Job 10: the yes/no popup runs exactly one of its callbacks, once.
