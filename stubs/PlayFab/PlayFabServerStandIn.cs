@@ -23,7 +23,6 @@ namespace PlayFab
         static readonly Dictionary<string, string> _userData = new Dictionary<string, string>();
         static readonly Dictionary<string, string> _accounts = new Dictionary<string, string>();
         static readonly Dictionary<string, PlayFabError> _failNext = new Dictionary<string, PlayFabError>();
-        static readonly List<KeyValuePair<int, Action>> _pending = new List<KeyValuePair<int, Action>>();
 
         static PlayFabServerStandIn()
         {
@@ -34,12 +33,11 @@ namespace PlayFab
         /// <summary>A fresh server: no accounts or session, all balances zero. Engine.Reset calls it too.</summary>
         public static void Reset()
         {
-            Requests.Clear(); Events.Clear(); _userData.Clear(); _accounts.Clear(); _failNext.Clear(); _pending.Clear();
+            Requests.Clear(); Events.Clear(); _userData.Clear(); _accounts.Clear(); _failNext.Clear();
             _balances.Clear();
             foreach (string currency in Currencies) _balances[currency] = 0;
             RechargeSeconds = DefaultRechargeSeconds;
             SessionTicket = null;
-            Engine.Updated -= Deliver;
         }
 
         public static void SetBalance(string currency, int amount) { _balances[currency] = amount; }
@@ -68,7 +66,7 @@ namespace PlayFab
         internal static void Call<T>(string api, object request, Action<T> ok, Action<PlayFabError> fail, Func<object> serve, bool needsSession = true)
         {
             Requests.Add(request);
-            Later(() => {
+            Engine.Later(() => {
                 object answer = TakeFailure(api) ?? (needsSession && SessionTicket == null
                     ? new PlayFabError("/Client/" + api, PlayFabErrorCode.NotAuthenticated, "Must be logged in to call this method")
                     : serve());
@@ -120,25 +118,6 @@ namespace PlayFab
             };
         }
 
-        // An answer is held until a frame after the one it was asked in, then handed over after that frame's Update.
-        static void Later(Action answer)
-        {
-            _pending.Add(new KeyValuePair<int, Action>(Time.frameCount, answer));
-            Engine.Updated -= Deliver;
-            Engine.Updated += Deliver;
-        }
-
-        static void Deliver()
-        {
-            var due = _pending.FindAll(p => p.Key < Time.frameCount);
-            _pending.RemoveAll(p => p.Key < Time.frameCount);
-            foreach (var p in due)
-            {
-                try { p.Value(); }
-                catch (Exception e) { Debug.LogException(e); }
-            }
-            if (_pending.Count == 0) Engine.Updated -= Deliver;
-        }
     }
 }
 

@@ -128,7 +128,7 @@ namespace UnityEngine.Purchasing
         {
             var products = builder.products.ConvertAll(d => new Product(d, StoreStandIn.MetadataFor(d.id)));
             var store = new StandInStore(listener, new ProductCollection(products));
-            StoreStandIn.Later(() => listener.OnInitialized(store, store));
+            Engine.Later(() => listener.OnInitialized(store, store));
         }
     }
 
@@ -144,7 +144,7 @@ namespace UnityEngine.Purchasing
         public void InitiatePurchase(Product product)
         {
             StoreStandIn.Purchases.Add(product.definition.id);
-            StoreStandIn.Later(() => {
+            Engine.Later(() => {
                 if (StoreStandIn.PayPurchases) _listener.ProcessPurchase(new PurchaseEventArgs(product));
                 else _listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
             });
@@ -153,7 +153,7 @@ namespace UnityEngine.Purchasing
         public T GetExtension<T>() where T : IStoreExtension { return this is T extension ? extension : default(T); }
 
         // Nothing was bought before, so there is nothing to restore.
-        public void RestoreTransactions(Action<bool> callback) { StoreStandIn.Later(() => callback?.Invoke(true)); }
+        public void RestoreTransactions(Action<bool> callback) { Engine.Later(() => callback?.Invoke(true)); }
     }
 
     /// <summary>Test-facing settings of the store stand-in.</summary>
@@ -168,7 +168,6 @@ namespace UnityEngine.Purchasing
         /// <summary>Product ids of every purchase the game started, in order.</summary>
         public static readonly List<string> Purchases = new List<string>();
 
-        private static readonly List<KeyValuePair<int, Action>> _pending = new List<KeyValuePair<int, Action>>();
 
         static StoreStandIn() { Engine.Resetting += Reset; }
 
@@ -176,8 +175,7 @@ namespace UnityEngine.Purchasing
         public static void Reset()
         {
             PayPurchases = false;
-            Prices.Clear(); Purchases.Clear(); _pending.Clear();
-            Engine.Updated -= Deliver;
+            Prices.Clear(); Purchases.Clear();
         }
 
         // The store of the platform the player runs on picks the id of a platform-dependent product.
@@ -197,24 +195,5 @@ namespace UnityEngine.Purchasing
             return new ProductMetadata("$" + price.ToString("0.00", CultureInfo.InvariantCulture), id, string.Empty, "USD", price);
         }
 
-        // An answer is held until a frame after the one it was asked in, then handed over after that frame's Update.
-        internal static void Later(Action answer)
-        {
-            _pending.Add(new KeyValuePair<int, Action>(Time.frameCount, answer));
-            Engine.Updated -= Deliver;
-            Engine.Updated += Deliver;
-        }
-
-        private static void Deliver()
-        {
-            var due = _pending.FindAll(p => p.Key < Time.frameCount);
-            _pending.RemoveAll(p => p.Key < Time.frameCount);
-            foreach (var p in due)
-            {
-                try { p.Value(); }
-                catch (Exception e) { Debug.LogException(e); }
-            }
-            if (_pending.Count == 0) Engine.Updated -= Deliver;
-        }
     }
 }
