@@ -23,25 +23,10 @@ public class BootTests : EngineTest
 {
     const string ChapterBegun = "No progression managers found in this scene!";
     readonly List<string> _log = new List<string>();
-    readonly string _s3Root = Environment.GetEnvironmentVariable("S3_ROOT_URL");
 
     public BootTests()
     {
-        Environment.SetEnvironmentVariable("S3_ROOT_URL", new Uri(Path.Combine(AppContext.BaseDirectory, "AssetBundles") + "/").AbsoluteUri);
         Application.logMessageReceived += (text, stack, type) => _log.Add(text);
-        ConnectionError.Reset();
-    }
-
-    // The game's statics outlive the engine reset: objects go with their OnDestroy (GameManager and
-    // MainEpisodeList drop their handlers there), and the bundle initializer stops listening for reloads.
-    public override void Dispose()
-    {
-        Environment.SetEnvironmentVariable("S3_ROOT_URL", _s3Root);
-        foreach (GameObject go in Resources.FindObjectsOfTypeAll<GameObject>())
-            if (go != null && go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
-        RalraniaGameReloader.OnHardReload -= AssetBundleInitializer.Initialize;
-        RalraniaGameReloader.OnSoftReload -= AssetBundleInitializer.Initialize;
-        base.Dispose();
     }
 
     static RalraniaGameController Controller => (RalraniaGameController)GameManager.main.gameController;

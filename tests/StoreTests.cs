@@ -29,27 +29,13 @@ public class StoreTests : EngineTest
 {
     const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
     readonly List<string> _log = new List<string>();
-    readonly string _s3Root = Environment.GetEnvironmentVariable("S3_ROOT_URL");
 
     public StoreTests()
     {
-        Environment.SetEnvironmentVariable("S3_ROOT_URL", new Uri(Path.Combine(AppContext.BaseDirectory, "AssetBundles") + "/").AbsoluteUri);
         Application.logMessageReceived += (text, stack, type) => _log.Add(text);
-        ConnectionError.Reset();
         FB.Reset();
         Adjust.Reset();
         IronSource.Calls.Clear();
-    }
-
-    // A booted game leaves handlers on statics: its objects go with their OnDestroy first.
-    public override void Dispose()
-    {
-        Environment.SetEnvironmentVariable("S3_ROOT_URL", _s3Root);
-        foreach (GameObject go in Resources.FindObjectsOfTypeAll<GameObject>())
-            if (go != null && go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
-        RalraniaGameReloader.OnHardReload -= AssetBundleInitializer.Initialize;
-        RalraniaGameReloader.OnSoftReload -= AssetBundleInitializer.Initialize;
-        base.Dispose();
     }
 
     static RalraniaGameController Controller => (RalraniaGameController)GameManager.main.gameController;

@@ -17,23 +17,10 @@ using Xunit;
 public class UiTests : EngineTest
 {
     readonly List<string> _log = new List<string>();
-    readonly string _s3Root = Environment.GetEnvironmentVariable("S3_ROOT_URL");
 
     public UiTests()
     {
-        Environment.SetEnvironmentVariable("S3_ROOT_URL", new Uri(Path.Combine(AppContext.BaseDirectory, "AssetBundles") + "/").AbsoluteUri);
         Application.logMessageReceived += (text, stack, type) => _log.Add(text);
-    }
-
-    // A booted game leaves handlers on statics: its objects go with their OnDestroy first.
-    public override void Dispose()
-    {
-        Environment.SetEnvironmentVariable("S3_ROOT_URL", _s3Root);
-        foreach (GameObject go in Resources.FindObjectsOfTypeAll<GameObject>())
-            if (go != null && go.transform.parent == null) UnityEngine.Object.DestroyImmediate(go);
-        RalraniaGameReloader.OnHardReload -= AssetBundleInitializer.Initialize;
-        RalraniaGameReloader.OnSoftReload -= AssetBundleInitializer.Initialize;
-        base.Dispose();
     }
 
     // Starts the game as the player does, with a save (to the main menu) or without (into the first chapter).
