@@ -193,10 +193,12 @@ public class UIStoreOverlay : UIOverlayMenu
 
     private void CheckNetworkReachability()
     {
-        // Called every frame, so losing the connection while open closes the store.
+        // Called every frame, so losing the connection while open closes the store and takes it
+        // off the overlay stack, as closing it does.
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             ConnectionError.Show();
+            OnMenuHideSelf();
             Destroy(gameObject);
         }
     }

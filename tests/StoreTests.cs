@@ -425,6 +425,31 @@ public class StoreTests : EngineTest
         Assert.True(store != null);
     }
 
+    // Job 9: losing the connection with the store open closes it and takes it off the menu's
+    // overlay stack, so once back online the counter's "+" opens a new store.
+    [Fact]
+    public void StoreClosedByALostConnectionOpensAgain()
+    {
+        ConnectionErrorScene();
+        Boot();
+        var menu = Build<RalraniaMainMenu>();
+        var plus = Field<Button>(menu.TicketCounter, "_storeButton");
+        Click(plus);
+        Engine.Run(0.5f);
+        var store = UnityEngine.Object.FindObjectOfType<UIStoreOverlay>();
+        Engine.InternetReachability = NetworkReachability.NotReachable;
+        Engine.Step(2);
+        Assert.True(store == null);
+
+        Engine.InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Click(plus);
+        Engine.Run(0.5f);
+        store = UnityEngine.Object.FindObjectOfType<UIStoreOverlay>();
+        Assert.True(store != null);
+        Assert.Equal(3, store.StoreItemParent.GetComponentsInChildren<UIStoreItem>().Length);
+        Assert.Equal(Vector3.one, store.Window.localScale);
+    }
+
     // Job 4: a paid ticket pack is credited through PlayFab with ad-free, reported to analytics,
     // and the counter and store follow.
     [Fact]
