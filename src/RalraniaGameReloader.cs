@@ -14,6 +14,8 @@ public static class RalraniaGameReloader
     public static void ReloadGame()
     {
         AsyncHelper.StopCoroutines();
+        // Signs out as a restart would, so the new controller's PlayFabManager signs in again.
+        PlayFab.PlayFabClientAPI.ForgetAllCredentials();
         SceneManager.LoadScene(0);
 
         if (OnHardReload != null)

@@ -344,6 +344,28 @@ public class StoreTests : EngineTest
         Assert.Null(Controller.playFabManager.economy);
     }
 
+    // Job 1: Clear Data reloads a signed-in game; the new controller signs in again, so the first
+    // chapter loads and the counter shows the balance.
+    [Fact]
+    public void AfterClearDataTheReloadedGameSignsInAgain()
+    {
+        var controller = Boot();
+        PlayFabServerStandIn.SetBalance("TK", 2);
+        var menu = Build<RalraniaMainMenu>();
+        Click(menu.SettingsButton);
+        Engine.Run(0.3f);
+        UnityEngine.Object.FindObjectOfType<UISettingsOverlay>().ClearSavedData();
+        Engine.Run(0.3f);
+        Click(UnityEngine.Object.FindObjectOfType<UIConfirmationOverlay>().YesButton);
+        Assert.True(Engine.RunUntil(() => _log.Contains("Loading asset bundle scene Chapter1 completed!"), 10), string.Join("\n", _log));
+        Assert.NotSame(controller, Controller);
+        Assert.Equal(2, PlayFabServerStandIn.Requests.OfType<LoginWithAndroidDeviceIDRequest>().Count());
+
+        var counter = Build<UITicketCounter>();
+        Engine.Run(0.5f);
+        Assert.Equal("2", Field<Text>(counter, "_ticketCountText").text);
+    }
+
     // Job 2: the ticket counter shows the balance PlayFab holds, plays the spend animation on a
     // drop, and shows the pass text to a pass holder.
     [Fact]

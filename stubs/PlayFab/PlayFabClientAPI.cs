@@ -31,6 +31,7 @@ namespace PlayFab
     public static class PlayFabClientAPI
     {
         public static bool IsClientLoggedIn() { return PlayFabServerStandIn.SessionTicket != null; }
+        public static void ForgetAllCredentials() { PlayFabServerStandIn.SessionTicket = null; }
 
         public static void LoginWithAndroidDeviceID(LoginWithAndroidDeviceIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {

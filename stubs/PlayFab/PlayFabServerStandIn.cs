@@ -66,8 +66,10 @@ namespace PlayFab
         internal static void Call<T>(string api, object request, Action<T> ok, Action<PlayFabError> fail, Func<object> serve, bool needsSession = true)
         {
             Requests.Add(request);
+            // As in the SDK, a call carries the session it was sent with: signing out later doesn't recall it.
+            bool signedIn = SessionTicket != null;
             Engine.Later(() => {
-                object answer = TakeFailure(api) ?? (needsSession && SessionTicket == null
+                object answer = TakeFailure(api) ?? (needsSession && !signedIn
                     ? new PlayFabError("/Client/" + api, PlayFabErrorCode.NotAuthenticated, "Must be logged in to call this method")
                     : serve());
                 if (answer is PlayFabError error) fail?.Invoke(error);
