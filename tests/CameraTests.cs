@@ -93,12 +93,15 @@ public class CameraTests : EngineTest
         Assert.Same(center, rig.GetNode<CameraNodeParallax>().centerPoint);
         Assert.Equal(new Vector3(1, 0, 0), rig.GetNode<CameraNodeOffset>().offset);
 
+        // The camera is held at the origin by another rig; this one stands away from it.
+        NewRig(cam, null).CutToAt(Vector3.zero, Quaternion.identity);
+        rig.transform.position = new Vector3(-4, 4, 0);
         rig.TransitionTo();
         Assert.Same(rig, CameraRig.current);
         Assert.Same(rig.transform, cam.transform.parent);
 
         // Spline (0,0,0.5), offset (1,0,0.5), parallax x2 from the centre (2,0,1); the velocity node
-        // eases the camera there from where it was.
+        // eases the camera there from where the other rig held it.
         Engine.Step();
         float x = cam.transform.position.x;
         Assert.InRange(x, 0.001f, 0.5f);
@@ -122,6 +125,46 @@ public class CameraTests : EngineTest
         Assert.Equal(4f, cam.orthographicSize);
         Engine.Step(3);
         Assert.Equal(new Vector3(1, 2, -50), cam.transform.position);
+    }
+
+    [Fact]
+    public void AHardCutLandsOnTheNodesPoseWithNoMomentum()
+    {
+        var cam = NewCamera(false);
+        var rig = NewRig(cam, null, new CameraNodeOffset { offset = new Vector3(1, 1, -3) }, new CameraNodeVelocity());
+        rig.transform.position = new Vector3(4, 4, 0);
+
+        // The camera lands in the frame of the cut, and the next frame eases on from there.
+        rig.CutTo();
+        Assert.Equal(new Vector3(5, 5, -3), cam.transform.position);
+        Engine.Step();
+        Near(new Vector3(5, 5, -3), cam.transform.position, 0.05f);
+
+        // After a second of drifting, a hard CutToCam with no position lands at once and drops the speed.
+        Engine.Run(1);
+        Vector3 landed = cam.transform.position + new Vector3(1, 1, -3);
+        StaticScriptCommands.CutToCam(rig, true, null, 0);
+        Near(landed, cam.transform.position);
+        Engine.Step();
+        Near(landed, cam.transform.position, 0.05f);
+    }
+
+    [Fact]
+    public void SetOrthoSetsTheSizeAndLetterboxZoomZoomsInWhileTheLetterboxIsOn()
+    {
+        var cam = NewCamera();
+        Engine.Build(() => new GameObject("Letterbox").AddComponent<Letterbox>());
+        NewRig(cam, null, new CameraNodeSetOrtho { orthoSize = 6 }).CutTo();
+        Assert.Equal(6f, cam.orthographicSize);
+
+        // The zoom eases in over half a second and holds; with the letterbox off it eases back out.
+        var rig = NewRig(cam, null, new CameraNodeLetterboxZoom { amount = 2, speed = 4 });
+        StaticScriptCommands.LetterboxMode(true, rig);
+        Engine.Run(1);
+        Assert.Equal(4f, cam.orthographicSize);
+        StaticScriptCommands.LetterboxMode(false, rig);
+        Engine.Run(1);
+        Assert.Equal(6f, cam.orthographicSize);
     }
 
     [Fact]

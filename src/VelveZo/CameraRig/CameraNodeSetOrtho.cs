@@ -12,7 +12,7 @@ namespace VelveZo.CameraRig{
 		}
 		
 		protected override void UpdatePosition(Transform inputPosition, float delta){
-			inputPosition.position = inputPosition.position;
+			cameraRig.orthSize = orthoSize;
 		}
 	}
 }

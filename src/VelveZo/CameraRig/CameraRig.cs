@@ -266,7 +266,19 @@ namespace VelveZo.CameraRig{
 			camRotation = rot;
 		}
 		
+		/// <summary>
+		/// Lands at once on the pose the enabled nodes give, the velocity node passing it through,
+		/// then resets every node there with no velocity left.
+		/// </summary>
 		public void UpdatePositionImmediate(){
+			if(_proxyTransform == null) return;
+			_proxyTransform.position = camPosition;
+			_proxyTransform.rotation = camRotation;
+			for(int i=0; i<_nodes.Count; i++){
+				if(_nodes[i].enabled && !(_nodes[i] is CameraNodeVelocity) && (Application.isPlaying || _nodes[i].simulateInEditor)) _nodes[i].UpdatePositionTransform(_proxyTransform, 0f);
+			}
+			velocity = Vector3.zero;
+			ResetTo(_proxyTransform.position, _proxyTransform.rotation);
 		}
 	}
 }
