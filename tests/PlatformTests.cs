@@ -93,6 +93,13 @@ public class PlatformTests : EngineTest
     [InlineData("XboxOne", "2533274800000001", "Local Player")]
     public void LocalUserHasIdentityFriendsAndAvatar(string platform, string id, string realName)
     {
+        var friends = new[] { (id: 1001UL, name: "Ana"), (id: 1002UL, name: "Ben") };
+        foreach (var f in friends)
+        {
+            Steamworks.StandIn.Friends.Add(f);
+            Sony.NP.StandIn.FriendList.Add(new Sony.NP.Friends.Friend { npAccountId = f.id, onlineID = f.name });
+            Users.StandIn.Friends.Add(new VelveZo.Core.GameInstancing.XboxOne.Friends.Friend { XboxUserId = f.id.ToString(), Gamertag = f.name });
+        }
         IGameSessionManager manager = null;
         GameLocalUser user;
         if (platform == "Galaxy")
@@ -113,7 +120,7 @@ public class PlatformTests : EngineTest
         user.LoadUserImageAsync(ok => answers.Add("image " + ok));
         Pump(manager, () => answers.Count == 2);
         Assert.Equal(new[] { "friends True", "image True" }, answers.OrderBy(a => a));
-        Assert.Empty(user.friends);
+        Assert.Equal(friends.Select(f => f.id + " " + f.name), user.friends.Select(f => f.id + " " + f.userName));
         Assert.Equal(64, user.image.width);
         Assert.Empty(_exceptions);
     }

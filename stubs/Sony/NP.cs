@@ -12,7 +12,7 @@ namespace Sony.NP
 	{
 		public static bool SignedIn;
 		public static User.UserProfile Profile;
-		public static List<string> FriendOnlineIDs;
+		public static List<Friends.Friend> FriendList;
 		/// <summary>The avatar as PNG bytes; a profile answer writes it to persistentDataPath/ps4/avatar.png and points avatarURL there. Null: no avatar.</summary>
 		public static byte[] AvatarPng;
 
@@ -29,7 +29,7 @@ namespace Sony.NP
 			{
 				npAccountId = 0x1234ABCD5678UL, onlineID = "LocalPlayer", firstName = "Local", lastName = "Player", age = 30, avatarURL = string.Empty,
 			};
-			FriendOnlineIDs = new List<string>();
+			FriendList = new List<Friends.Friend>();
 			AvatarPng = Png(64, 64, 160, 200);
 		}
 
@@ -187,6 +187,7 @@ namespace Sony.NP
 	{
 		public class Friend
 		{
+			public ulong npAccountId;
 			public string onlineID;
 		}
 
@@ -204,7 +205,7 @@ namespace Sony.NP
 		{
 			Main.Post(() =>
 			{
-				_cached = StandIn.FriendOnlineIDs.ConvertAll(id => new Friend { onlineID = id }).ToArray();
+				_cached = StandIn.FriendList.ConvertAll(f => new Friend { npAccountId = f.npAccountId, onlineID = f.onlineID }).ToArray();
 				OnGotFriendsList?.Invoke(new Messages.PluginMessage());
 			});
 			return ErrorCode.NP_OK;

@@ -11,7 +11,8 @@ namespace Steamworks
 		public static ulong SteamID;
 		public static string PersonaName;
 		public static bool LoggedOn;
-		public static List<string> FriendNames;
+		/// <summary>The immediate friends: Steam id and persona name.</summary>
+		public static List<(ulong id, string name)> Friends;
 		/// <summary>Medium avatar: AvatarSize x AvatarSize RGBA32 pixels; null means the user has no avatar.</summary>
 		public static int AvatarSize;
 		public static byte[] AvatarRGBA;
@@ -27,7 +28,7 @@ namespace Steamworks
 			SteamID = 76561197960287930UL;
 			PersonaName = "LocalPlayer";
 			LoggedOn = true;
-			FriendNames = new List<string>();
+			Friends = new List<(ulong id, string name)>();
 			AvatarSize = 64;
 			AvatarRGBA = Solid(64, 64, 160, 200, 255);
 		}
@@ -52,7 +53,12 @@ namespace Steamworks
 
 		public static string GetPersonaName() { return StandIn.PersonaName; }
 
-		public static int GetFriendCount(EFriendFlags iFriendFlags) { return StandIn.FriendNames.Count; }
+		public static int GetFriendCount(EFriendFlags iFriendFlags) { return StandIn.Friends.Count; }
+
+		public static CSteamID GetFriendByIndex(int iFriend, EFriendFlags iFriendFlags) { return new CSteamID { m_SteamID = StandIn.Friends[iFriend].id }; }
+
+		/// <summary>Empty for a user who is not a friend.</summary>
+		public static string GetFriendPersonaName(CSteamID steamIDFriend) { return StandIn.Friends.Find(f => f.id == steamIDFriend.m_SteamID).name ?? string.Empty; }
 
 		/// <summary>An image handle for SteamUtils, or 0 when the user has no avatar (friends have none here).</summary>
 		public static int GetMediumFriendAvatar(CSteamID steamIDFriend)

@@ -1,4 +1,4 @@
-// Stand-in for the Xbox One Friends plug-in (FriendsManager, FriendsList): the signed-in user's friends, answered on a later frame.
+// Stand-in for the Xbox One Friends plug-in (FriendsManager, FriendsList, Friend): the signed-in user's friends, answered on a later frame.
 // It sits in VelveZo.Core.GameInstancing.XboxOne.Friends, not in the plug-in's top-level `Friends`: both platform folders build into
 // one assembly, and a top-level namespace `Friends` would hide the type Sony.NP.Friends that PlayStation4GameUser imports by
 // `using Sony.NP;`. XboxOneGameUser (namespace VelveZo.Core.GameInstancing.XboxOne) still reaches this one as `Friends.X`.
@@ -7,16 +7,21 @@ using System.Collections.Generic;
 
 namespace VelveZo.Core.GameInstancing.XboxOne.Friends
 {
+	public class Friend
+	{
+		public string XboxUserId { get; set; }
+		public string Gamertag { get; set; }
+	}
+
 	public class FriendsList
 	{
-		readonly string[] _gamertags;
+		readonly Friend[] _friends;
 
-		internal FriendsList(IEnumerable<string> gamertags) { _gamertags = new List<string>(gamertags).ToArray(); }
+		internal FriendsList(IEnumerable<Friend> friends) { _friends = new List<Friend>(friends).ToArray(); }
 
-		public int Length { get { return _gamertags.Length; } }
+		public int Length { get { return _friends.Length; } }
 
-		/// <summary>The friend's gamertag.</summary>
-		public string this[int index] { get { return _gamertags[index]; } }
+		public Friend this[int index] { get { return _friends[index]; } }
 	}
 
 	public static class FriendsManager
@@ -35,7 +40,7 @@ namespace VelveZo.Core.GameInstancing.XboxOne.Friends
 		{
 			UnityEngine.Engine.Later(() =>
 			{
-				FriendsList list = Users.UsersManager.FindUserById(userId) != null ? new FriendsList(Users.StandIn.FriendGamertags) : null;
+				FriendsList list = Users.UsersManager.FindUserById(userId) != null ? new FriendsList(Users.StandIn.Friends) : null;
 				OnFriendsListRefreshComplete?.Invoke(userId, group, list);
 			});
 		}

@@ -7,12 +7,12 @@ namespace Users
 {
 	/// <summary>
 	/// Test-facing state of the stand-in (not an Xbox API): the signed-in users (the first is the app's current user), the friends'
-	/// gamertags, the gamer picture. Engine.Reset restores it.
+	/// ids and gamertags, the gamer picture. Engine.Reset restores it.
 	/// </summary>
 	public static class StandIn
 	{
 		public static List<User> SignedIn;
-		public static List<string> FriendGamertags;
+		public static List<VelveZo.Core.GameInstancing.XboxOne.Friends.Friend> Friends;
 		/// <summary>The small gamer picture: BGRA32, Picture.GetDimension(Small) pixels square.</summary>
 		public static byte[] GamerPicture;
 
@@ -28,7 +28,7 @@ namespace Users
 			{
 				new User { Id = 1, Index = 0, UID = "2533274800000001", OnlineID = "LocalPlayer", GameDisplayName = "Local Player", IsSignedInLiveUser = true, AgeGroup = AgeGroup.Adult },
 			};
-			FriendGamertags = new List<string>();
+			Friends = new List<VelveZo.Core.GameInstancing.XboxOne.Friends.Friend>();
 			GamerPicture = Solid(64, 200, 160, 64, 255);
 		}
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Social, UnityEngine.SocialPlatforms and SystemInfo: a local platform whose user signs in at once, and this machine's device facts.
+// Stand-in for Unity's Social, UnityEngine.SocialPlatforms (with Impl.UserProfile) and SystemInfo: a local platform whose user signs in at once, and this machine's device facts.
 using System;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
@@ -54,6 +54,23 @@ namespace UnityEngine.SocialPlatforms
         public bool underage => false;
         public void Authenticate(Action<bool> callback) { authenticated = true; callback?.Invoke(true); }
         public void LoadFriends(Action<bool> callback) { callback?.Invoke(true); }
+    }
+}
+
+namespace UnityEngine.SocialPlatforms.Impl
+{
+    public class UserProfile : IUserProfile
+    {
+        public UserProfile(string name, string id, bool friend, UserState state, Texture2D image)
+        {
+            userName = name; this.id = id; isFriend = friend; this.state = state; this.image = image;
+        }
+
+        public string userName { get; }
+        public string id { get; }
+        public bool isFriend { get; }
+        public UserState state { get; }
+        public Texture2D image { get; }
     }
 }
 

@@ -4,6 +4,7 @@ using System.Linq;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
+using UnityEngine.SocialPlatforms.Impl;
 
 namespace VelveZo.Core.GameInstancing.Galaxy
 {
@@ -100,6 +101,8 @@ namespace VelveZo.Core.GameInstancing.Galaxy
 
             for (int i = 0; i < SteamFriends.GetFriendCount(EFriendFlags.k_EFriendFlagImmediate); i++)
             {
+                CSteamID friend = SteamFriends.GetFriendByIndex(i, EFriendFlags.k_EFriendFlagImmediate);
+                _cachedFriends.Add(new UserProfile(SteamFriends.GetFriendPersonaName(friend), friend.m_SteamID.ToString(), true, UserState.Offline, null));
             }
 
             Debug.Log("Loaded STEAMWORKS friends: " + _cachedFriends.Count);

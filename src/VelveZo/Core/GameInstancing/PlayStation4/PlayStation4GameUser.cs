@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using InControl;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
+using UnityEngine.SocialPlatforms.Impl;
 using Sony.NP;
 
 namespace VelveZo.Core.GameInstancing.PlayStation4
@@ -224,6 +225,7 @@ namespace VelveZo.Core.GameInstancing.PlayStation4
 
 			for(int i = 0; i < friends.Length; i++)
 			{
+				resultList.Add(new UserProfile(friends[i].onlineID, friends[i].npAccountId.ToString(), true, UserState.Offline, null));
 			}
 			
 			// The cache is replaced even when it ends up empty, so friends becomes a zero-length

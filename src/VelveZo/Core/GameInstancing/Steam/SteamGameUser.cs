@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using InControl;
 using UnityEngine.SocialPlatforms;
+using UnityEngine.SocialPlatforms.Impl;
 using Steamworks;
 
 namespace VelveZo.Core.GameInstancing.Steam
@@ -86,14 +87,14 @@ namespace VelveZo.Core.GameInstancing.Steam
 		
 		public override void LoadFriends (System.Action<bool> callback)
 		{
-			// The list is cleared and the callback always reports success, even with nothing
-			// added.
+			// The list is cleared and refilled; the callback always reports success.
 			_cachedFriends.Clear();
 			
 			int friendCount = SteamFriends.GetFriendCount(EFriendFlags.k_EFriendFlagImmediate);
 			for(int i = 0; i < friendCount; i++)
 			{
-				 
+				CSteamID friend = SteamFriends.GetFriendByIndex(i, EFriendFlags.k_EFriendFlagImmediate);
+				_cachedFriends.Add(new UserProfile(SteamFriends.GetFriendPersonaName(friend), friend.m_SteamID.ToString(), true, UserState.Offline, null));
 			}
 			Debug.Log("Loaded STEAMWORKS friends: " + _cachedFriends.Count);
 			callback.Invoke(true);

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
+using UnityEngine.SocialPlatforms.Impl;
 using VelveZo.Core.GameInstancing;
 
 namespace VelveZo.Core.GameInstancing.XboxOne
@@ -144,6 +145,7 @@ namespace VelveZo.Core.GameInstancing.XboxOne
 			{
 				if(list[i] != null)
 				{
+					profileList.Add(new UserProfile(list[i].Gamertag, list[i].XboxUserId, true, UserState.Offline, null));
 				}
 			}
 			// The cache is replaced even when empty, so friends never becomes null.

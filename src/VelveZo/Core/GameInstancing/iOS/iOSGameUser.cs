@@ -3,6 +3,7 @@ namespace VelveZo.Core.GameInstancing.iOS
 	using System.Collections.Generic;
 	using UnityEngine;
 	using UnityEngine.SocialPlatforms;
+	using UnityEngine.SocialPlatforms.Impl;
 	using InControl;
 	using Steamworks;
 
@@ -87,6 +88,8 @@ namespace VelveZo.Core.GameInstancing.iOS
 			
 			for (int i = 0; i < SteamFriends.GetFriendCount(EFriendFlags.k_EFriendFlagImmediate); i++)
 			{
+				CSteamID friend = SteamFriends.GetFriendByIndex(i, EFriendFlags.k_EFriendFlagImmediate);
+				_cachedFriends.Add(new UserProfile(SteamFriends.GetFriendPersonaName(friend), friend.m_SteamID.ToString(), true, UserState.Offline, null));
 			}
 
 			Debug.Log("Loaded STEAMWORKS friends: " + _cachedFriends.Count);
