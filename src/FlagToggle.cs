@@ -9,7 +9,7 @@ public class FlagToggle : MonoBehaviour {
     [GlobalVariableBool]
     public string flag = string.Empty;
 
-	void OnEnable () {
+	public void OnEnable () {
         GetComponent<Toggle>().isOn = GlobalVariableManager.main.GetFlag(flag);
     }
 	

@@ -90,7 +90,7 @@ public class GlowingObject : MonoBehaviour {
 	void LateUpdate() {
 		if (constantUpdate && _intensity != _internalIntensity) {
 			_internalIntensity = _intensity;
-			intensity = _intensity;
+			SetIntesity(_intensity, true);
 		}
 
 	}

@@ -16,6 +16,7 @@ public class PopulateFlagUI : MonoBehaviour {
             return;
         }
         first.flag = flagList[0];
+        first.OnEnable();
         first.GetComponent<UnityEngine.UI.Text>().text = flagList[0];
         for(int i = 1; i < flagList.Count; i++) {
             FlagToggle newToggle = Instantiate(first);
@@ -26,6 +27,7 @@ public class PopulateFlagUI : MonoBehaviour {
             string flagName = flagList[i];
             newToggle.GetComponent<UnityEngine.UI.Text>().text = flagName;
             newToggle.flag = flagName;
+            newToggle.OnEnable();
         }
     }
 }

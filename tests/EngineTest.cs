@@ -14,6 +14,7 @@ public abstract class EngineTest : IDisposable
 {
     protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "ralrania-tests", Guid.NewGuid().ToString("N"));
     readonly string _s3Root = Environment.GetEnvironmentVariable("S3_ROOT_URL");
+    readonly bool _debugBuild = Engine.DebugBuild;
 
     protected EngineTest()
     {
@@ -31,6 +32,7 @@ public abstract class EngineTest : IDisposable
         RalraniaGameReloader.OnHardReload -= AssetBundleInitializer.Initialize;
         RalraniaGameReloader.OnSoftReload -= AssetBundleInitializer.Initialize;
         Environment.SetEnvironmentVariable("S3_ROOT_URL", _s3Root);
+        Engine.DebugBuild = _debugBuild;
         if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
     }
 }

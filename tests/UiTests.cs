@@ -596,6 +596,16 @@ public class UiTests : EngineTest
         Assert.InRange(shade.GetFloat("_Intensity"), 0.9f, 1.1f);
         Engine.Run(0.6f);
         Assert.Equal(0f, light.intensity);
+
+        // With constant update, a value set while the shade was hidden reaches it once shown again.
+        glow.constantUpdate = true;
+        glow.intensity = 3f;
+        var shadeObject = glow.GetComponentInChildren<SpriteRenderer>().gameObject;
+        shadeObject.SetActive(false);
+        glow.intensity = 0.25f;
+        shadeObject.SetActive(true);
+        Engine.Step();
+        Assert.Equal(0.25f, shade.GetFloat("_Intensity"));
     }
 
     [Fact]
@@ -623,17 +633,24 @@ public class UiTests : EngineTest
     [Fact]
     public void DebugToolsShowLogLinesVersionsAndSettings()
     {
-        DebugConsole console = null;
-        Engine.Build(() =>
+        DebugConsole Console()
         {
-            console = Make<DebugConsole>("Console");
-            console.MaxLineCount = 2;
-            console.ConsoleParent = new GameObject("Lines", typeof(RectTransform));
-            console.ConsoleParent.transform.SetParent(console.transform, false);
-            var line = Make<DebugConsoleLine>("Line", console.ConsoleParent.transform);
-            line.CanvasGroup = line.gameObject.AddComponent<CanvasGroup>();
-            line.MessageText = line.gameObject.AddComponent<Text>();
-        });
+            DebugConsole built = null;
+            Engine.Build(() =>
+            {
+                built = Make<DebugConsole>("Console");
+                built.MaxLineCount = 2;
+                built.FadeDelay = 1f;
+                built.ConsoleParent = new GameObject("Lines", typeof(RectTransform));
+                built.ConsoleParent.transform.SetParent(built.transform, false);
+                var line = Make<DebugConsoleLine>("Line", built.ConsoleParent.transform);
+                line.CanvasGroup = line.gameObject.AddComponent<CanvasGroup>();
+                line.MessageText = line.gameObject.AddComponent<Text>();
+            });
+            return built;
+        }
+        Engine.DebugBuild = true;
+        var console = Console();
         var lines = console.GetComponentsInChildren<DebugConsoleLine>(true);
         Assert.Equal(2, lines.Length);
         Assert.False(console.ConsoleParent.activeSelf);
@@ -642,11 +659,17 @@ public class UiTests : EngineTest
         Debug.LogWarning("two");
         Assert.Equal("<color=#FFBB00>two</color>", lines[0].MessageText.text);
         Assert.Equal("<color=white>one</color>", lines[1].MessageText.text);
-        console.Toggle();
-        Assert.True(console.ConsoleParent.activeSelf);
+        Press(KeyCode.C);
+        Assert.True(console != null && console.ConsoleParent.activeSelf);
+        // Lines fade out FadeDelay after they appear.
+        Engine.Run(2f);
+        Assert.False(lines[0].gameObject.activeSelf);
+
         // Not a debug build: the console removes itself.
+        Engine.DebugBuild = false;
+        var release = Console();
         Engine.Step();
-        Assert.True(console == null);
+        Assert.True(release == null);
 
         var version = Make<Text>("Version");
         version.gameObject.SetActive(false);
@@ -675,8 +698,6 @@ public class UiTests : EngineTest
             Make<PopulateFlagUI>("Debug Flags").first = first;
         });
         Engine.Step();
-        panel.gameObject.SetActive(false);
-        panel.gameObject.SetActive(true);
         var toggles = panel.GetComponentsInChildren<FlagToggle>();
         Assert.Equal(flags, toggles.Select(t => t.GetComponent<Text>().text));
         Assert.All(toggles, t => Assert.Equal(GlobalVariableManager.main.GetFlag(t.flag), t.GetComponent<Toggle>().isOn));

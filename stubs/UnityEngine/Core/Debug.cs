@@ -14,7 +14,7 @@ namespace UnityEngine
         static bool _inCallback;
         static readonly bool _traces = !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_STACKTRACES"));
 
-        public static bool isDebugBuild => false;
+        public static bool isDebugBuild => Engine.DebugBuild;
         public static bool developerConsoleVisible { get; set; }
 
         static string Str(object message) => message == null ? "Null" : message.ToString();

@@ -21,12 +21,13 @@ namespace UnityEngine
         public static List<string> BuildScenes { get; set; } = new List<string>();
         public static void RegisterScene(string name, Action<Scene> build) => SceneManager.Builders[name] = build;
 
-        // Settings read by Application and Resources; null means the default (env var, then built-in default).
+        // Settings read by Application, Debug and Resources; null means the default (env var, then built-in default).
         public static string PersistentDataPath { get; set; }
         public static string ResourcesPath { get; set; }
         public static NetworkReachability InternetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static RuntimePlatform Platform { get; set; } =
             Enum.TryParse(Environment.GetEnvironmentVariable("UNITY_PLATFORM"), true, out RuntimePlatform p) ? p : RuntimePlatform.LinuxPlayer;
+        public static bool DebugBuild { get; set; } = !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_DEBUG_BUILD"));
 
         // Makes Resources.Load(path) return this asset.
         public static void RegisterResource(string path, Object asset) => Resources.Cache[path] = asset;
