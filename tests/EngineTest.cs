@@ -14,12 +14,12 @@ public abstract class EngineTest : IDisposable
 {
     protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "ralrania-tests", Guid.NewGuid().ToString("N"));
     readonly string _s3Root = Environment.GetEnvironmentVariable("S3_ROOT_URL");
-    readonly bool _debugBuild = Engine.DebugBuild;
 
     protected EngineTest()
     {
         Engine.Reset();
         Engine.PersistentDataPath = dataPath;
+        Engine.DebugBuild = false;
         Environment.SetEnvironmentVariable("S3_ROOT_URL", new Uri(Path.Combine(AppContext.BaseDirectory, "AssetBundles") + "/").AbsoluteUri);
         ConnectionError.Reset();
     }
@@ -32,7 +32,6 @@ public abstract class EngineTest : IDisposable
         RalraniaGameReloader.OnHardReload -= AssetBundleInitializer.Initialize;
         RalraniaGameReloader.OnSoftReload -= AssetBundleInitializer.Initialize;
         Environment.SetEnvironmentVariable("S3_ROOT_URL", _s3Root);
-        Engine.DebugBuild = _debugBuild;
         if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
     }
 }
