@@ -60,6 +60,11 @@ public class BootTests : EngineTest
         Assert.Same(Controller, RalraniaGameController.tempMain);
         Assert.Null(GameManager.main.gameInstance);
         Assert.True(Logged("No save data. Creating new files."));
+
+        // A GameManager waking in a scene loaded over the first leaves the running game alone.
+        var controller = GameManager.main.gameController;
+        new GameObject("GameManager").AddComponent<GameManager>();
+        Assert.Same(controller, GameManager.main.gameController);
     }
 
     [Fact]

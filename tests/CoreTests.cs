@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading;
 using UnityEngine;
 using VelveZo.Core;
+using VelveZo.Core.Graphs;
 using VelveZo.Save;
 using VelveZo.Variables;
 using Xunit;
@@ -53,6 +54,8 @@ public class CoreTests : EngineTest
         count.SetDefault(5);
         bank.Add(new GameVariableEntry { variable = met });
         bank.Add(new GameVariableEntry { variable = count });
+        // An entry whose variable is unassigned is passed over.
+        bank.Add(new GameVariableEntry());
         string metId = bank.GetEntryAt(0).id, countId = bank.GetEntryAt(1).id;
 
         var variables = new GameVariableStateManager();
@@ -70,7 +73,56 @@ public class CoreTests : EngineTest
         var reloaded = new GameVariableStateManager(blobs);
         Assert.True(reloaded.GetState(bank, metId));
         Assert.Equal(8, reloaded.GetNumber(bank, countId));
-        Assert.Equal(7, reloaded.GetNumber(bank, bank.GetEntryAt(2).id));
+        Assert.Equal(7, reloaded.GetNumber(bank, bank.GetEntryAt(3).id));
+    }
+
+    [Fact]
+    public void DataHelperReadsLongNumbersAndJsonNulls()
+    {
+        var data = new DataHelper("{\"played\":5000000000,\"gone\":null}");
+        Assert.Equal(5000000000f, data.GetFloat("played", -1f));
+        Assert.Equal(2f, data.GetFloat("gone", 2f));
+        Assert.Equal(3, data.GetValue<int>("gone", 3));
+        Assert.False(data.HasKeyOfType<string>("gone"));
+        Assert.False(data.HasList("gone"));
+        Assert.False(data.HasSubData("gone"));
+        Assert.Empty(data.GetList("gone"));
+        Assert.Empty(data.GetSubData("gone"));
+        Assert.Empty(data.GetSubDataHelper("gone").data);
+    }
+
+    public class Saved : SoftSerializableObject
+    {
+        public int count;
+        public float speed;
+        public string title;
+        public Saved next;
+    }
+
+    [Fact]
+    public void SoftSerializedFieldsComeBackFromTheirJson()
+    {
+        string json = new Saved { count = 3, speed = 1.5f, title = "Ana" }.Serialize(null);
+        // The test's type lives outside the game's assembly, so its stored name is qualified here.
+        var loaded = SoftSerializableObject.Deserialize<Saved>(json.Replace("\"" + typeof(Saved) + "\"", "\"" + typeof(Saved).AssemblyQualifiedName + "\""), null);
+        Assert.Equal((3, 1.5f, "Ana"), (loaded.count, loaded.speed, loaded.title));
+        Assert.Null(loaded.next);
+    }
+
+    [Fact]
+    public void AGraphThatDidNotLoadKeepsItsStoredNodesWhenSaved()
+    {
+        var graph = ScriptableObject.CreateInstance<SerializableGraph>();
+        var first = ScriptableObject.CreateInstance<GraphNode>();
+        var twin = ScriptableObject.CreateInstance<GraphNode>();
+        string nodes = "\"_sGrphObjs\":[{\"instanceID\":" + first.GetInstanceID() + "},{\"instanceID\":" + twin.GetInstanceID() + "}]";
+        JsonUtility.FromJsonOverwrite("{" + nodes + "}", graph);
+        Assert.Contains(nodes, JsonUtility.ToJson(graph));
+
+        // Both nodes carry the same id, so the graph cannot fill its table.
+        foreach (var node in new[] { first, twin })
+            JsonUtility.FromJsonOverwrite("{\"_grph\":{\"instanceID\":" + graph.GetInstanceID() + "},\"_id\":4}", node);
+        Assert.Contains(nodes, JsonUtility.ToJson(graph));
     }
 
     [Fact]

@@ -84,6 +84,17 @@ public class PlatformTests : EngineTest
         Assert.Empty(_exceptions);
     }
 
+    [Fact]
+    public void ASessionBegunWithoutAPrimaryUserAddsAndFindsUsers()
+    {
+        // As the Android manager begins it.
+        var session = new AndroidGameSession(new GameInstance(), null);
+        var user = new AndroidGameUser(Steamworks.SteamUser.GetSteamID());
+        session.AddUser(user);
+        Assert.True(session.IsUserLoggedIn(user));
+        Assert.False(session.isPrimaryUserLoggedIn);
+    }
+
     [Theory]
     [InlineData("Steam", "76561197960287930", "LocalPlayer")]
     [InlineData("Galaxy", "76561197960287930", "LocalPlayer")]

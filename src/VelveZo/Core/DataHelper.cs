@@ -51,20 +51,21 @@ namespace VelveZo.Core {
 		}
 
 		/// <summary>
-		/// Accepts int, float and double values. Any other type returns def.
+		/// Accepts int, long, float and double values. Any other type returns def.
 		/// </summary>
 		public float GetFloat(string key, float def){
-			if(!_dict.ContainsKey(key)) return def;
+			if(!_dict.ContainsKey(key) || _dict[key] == null) return def;
 			if(_dict[key].GetType() == typeof(int)) return (int)(_dict[key]);
+			if(_dict[key].GetType() == typeof(long)) return (long)(_dict[key]);
 			if(_dict[key].GetType() == typeof(float)) return (float)(_dict[key]);
 			if(_dict[key].GetType() == typeof(double)) return (float)(double)(_dict[key]);
 			return def;
 		}
 
 		public T GetValue<T>(string key, T def=default(T)){
-			// A stored null is returned as null rather than def. A value of another type gives
-			// def.
-			if(!_dict.ContainsKey(key) || (_dict[key] != null && !typeof(T).IsAssignableFrom(_dict[key].GetType()))) return def;
+			// A stored null is returned as null rather than def, except for a value type T, which
+			// gets def. A value of another type gives def.
+			if(!_dict.ContainsKey(key) || (_dict[key] == null ? typeof(T).IsValueType : !typeof(T).IsAssignableFrom(_dict[key].GetType()))) return def;
 			return (T)_dict[key];
 		}
 
@@ -75,7 +76,7 @@ namespace VelveZo.Core {
 
 		public bool HasKeyOfType<T>(string key){
 			if(!_dict.ContainsKey(key)) return false;
-			return typeof(T).IsAssignableFrom(_dict[key].GetType());
+			return _dict[key] != null && typeof(T).IsAssignableFrom(_dict[key].GetType());
 		}
 
 		public bool HasKey(string key){
@@ -95,18 +96,18 @@ namespace VelveZo.Core {
 		public DataHelper GetSubDataHelper(string key){
 			// Wraps the same nested dictionary, so writes made through the sub-helper reach this
 			// one.
-			if(!_dict.ContainsKey(key) || !typeof(Dictionary<string, object>).IsAssignableFrom(_dict[key].GetType())) return new DataHelper();
+			if(!_dict.ContainsKey(key) || _dict[key] == null || !typeof(Dictionary<string, object>).IsAssignableFrom(_dict[key].GetType())) return new DataHelper();
 			return new DataHelper((Dictionary<string, object>)_dict[key]);
 		}
 
 		public Dictionary<string, object> GetSubData(string key){
-			if(!_dict.ContainsKey(key) || !typeof(Dictionary<string, object>).IsAssignableFrom(_dict[key].GetType())) return new Dictionary<string, object>();
+			if(!_dict.ContainsKey(key) || _dict[key] == null || !typeof(Dictionary<string, object>).IsAssignableFrom(_dict[key].GetType())) return new Dictionary<string, object>();
 			return (Dictionary<string, object>)_dict[key];
 		}
 
 		public bool HasSubData(string key){
 			if(!_dict.ContainsKey(key)) return false;
-			return typeof(Dictionary<string, object>).IsAssignableFrom(_dict[key].GetType());
+			return _dict[key] != null && typeof(Dictionary<string, object>).IsAssignableFrom(_dict[key].GetType());
 		}
 
 		public void SetSubData(string key, DataHelper data){
@@ -120,7 +121,7 @@ namespace VelveZo.Core {
 		}
 
 		public List<object> GetList(string key){
-			if(!_dict.ContainsKey(key) || !typeof(IList).IsAssignableFrom(_dict[key].GetType())) return new List<object>();
+			if(!_dict.ContainsKey(key) || _dict[key] == null || !typeof(IList).IsAssignableFrom(_dict[key].GetType())) return new List<object>();
 			return (List<object>)_dict[key];
 		}
 
@@ -141,7 +142,7 @@ namespace VelveZo.Core {
 
 		public bool HasList(string key){
 			if(!_dict.ContainsKey(key)) return false;
-			return typeof(IList).IsAssignableFrom(_dict[key].GetType());
+			return _dict[key] != null && typeof(IList).IsAssignableFrom(_dict[key].GetType());
 		}
 
 		public void SetList(string key, List<object> val){

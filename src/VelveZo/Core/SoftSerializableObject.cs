@@ -82,12 +82,17 @@ namespace VelveZo.Core
 				}
 				else if (typeof(SoftSerializableObject).IsAssignableFrom(fi.FieldType))
 				{
-					// It's a serializable object
-					data.SetValue<string>(fi.Name, ((SoftSerializableObject)fi.GetValue(sso)).Serialize(oRef));
+					// It's a serializable object; an unassigned one is stored as null
+					data.SetValue<string>(fi.Name, value == null ? null : ((SoftSerializableObject)fi.GetValue(sso)).Serialize(oRef));
 				}
 				else if (typeof(bool).IsAssignableFrom(fi.FieldType))
 				{
 					data.SetValue<bool>(fi.Name, (bool)fi.GetValue(sso));
+				}
+				else if (fi.FieldType.IsPrimitive || fi.FieldType == typeof(string))
+				{
+					// JsonUtility writes no value for these, so they are stored as they are
+					data.SetValue(fi.Name, fi.GetValue(sso));
 				}
 				else
 				{
@@ -140,11 +145,11 @@ namespace VelveZo.Core
 
 		    foreach(FieldInfo fi in sso.GetType().GetFields())
 		    {
-		        // DBNull marks a field absent from the JSON; such fields keep their constructor
-		        // defaults.
+		        // DBNull marks a field absent from the JSON; such fields, and those stored as null,
+		        // keep their constructor defaults.
 		        object value = data.GetValue<object>(fi.Name, DBNull.Value);
 
-		        if (value != DBNull.Value)
+		        if (value != DBNull.Value && value != null)
 		        {
 		            if (typeof(UnityEngine.Object).IsAssignableFrom(fi.FieldType))
 		            {
@@ -171,9 +176,14 @@ namespace VelveZo.Core
 		            {
 		                fi.SetValue(sso, (bool) value);
 		            }
+		            else if (fi.FieldType.IsPrimitive || fi.FieldType == typeof(string))
+		            {
+		                // Stored as they are; the parser may give a whole number as another type
+		                fi.SetValue(sso, Convert.ChangeType(value, fi.FieldType));
+		            }
 		            else
 		            {
-		                fi.SetValue(sso, JsonUtility.FromJson<object>((string) value));
+		                fi.SetValue(sso, JsonUtility.FromJson((string) value, fi.FieldType));
 		            }
 		        }
 		        else

@@ -19,6 +19,7 @@ namespace VelveZo.Variables {
 			for(int i = 0; i < _bank.variableCount; i++) {
 				GameVariableEntry entry = _bank.GetEntryAt(i);
 				GameVariable variable = entry.variable;
+				if(variable == null) { continue; }
 				GameVariableState state = variable.CreateState(entry.id);
 				_variableStates.Add(entry.id, state);
 			}
@@ -32,6 +33,7 @@ namespace VelveZo.Variables {
 			for(int i = 0; i < _bank.variableCount; i++) {
 				GameVariableEntry entry = _bank.GetEntryAt(i);
 				GameVariable variable = entry.variable;
+				if(variable == null) { continue; }
 				// A missing saved id returns an empty-data state, which keeps the default.
 				GameVariableSavedState savedState = saveBlob.RetrieveState(entry.id);
 				GameVariableState state = variable.CreateState(savedState);

@@ -35,8 +35,8 @@ namespace VelveZo.Core.GameInstancing
             AssetBundleManifestSingleton.instance.OnBundleManifestError += ShowConnectionError;
             AssetBundleManager.OnDownloadError += ShowConnectionError;
 
-            // A new GameManager takes over when none exists or the flag is still false. Nothing
-            // shown ever sets the flag to true, so every Awake takes this path.
+            // A new GameManager takes over when none exists (a reload destroys the old one with
+            // its scene) or the running one has not begun its game.
             if (_main == null || !_fullyInitialized)
             {
                 _main = this;
@@ -46,6 +46,7 @@ namespace VelveZo.Core.GameInstancing
                 Assert.raiseExceptions = true;
 
                 BeginGame();
+                _fullyInitialized = true;
             }
         }
         private void                    Update()

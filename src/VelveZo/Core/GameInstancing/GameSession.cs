@@ -23,9 +23,9 @@ namespace VelveZo.Core.GameInstancing
             _primaryUser = u;
             _gameInstance = gameInst;
             _saveData = save;
-            // The primary user is added even when null. IsUserLoggedIn reads localId on every
-            // entry, so a null entry in the list makes lookups throw.
-            _allCurrentUsers.Add(u);
+            // A null primary user is not listed, since IsUserLoggedIn reads localId on every entry.
+            if (u != null)
+                _allCurrentUsers.Add(u);
             // Constructing a session makes its instance the global GameInstance.current.
             _gameInstance.Begin();
         }

@@ -211,8 +211,10 @@ namespace VelveZo.Core.Graphs
 
 		public void OnBeforeSerialize()
 		{
-			// Sort through dictionary and create serialized lists
-			_sGrphObjs = new List<GraphNode>(_nodeLibrary.Values);
+			// Sort through dictionary and create serialized lists; a graph whose table did not
+			// fill with every stored node keeps its stored list.
+			if(_nodeLibrary.Count == _sGrphObjs.Count)
+				_sGrphObjs = new List<GraphNode>(_nodeLibrary.Values);
 		}
 
 		public bool allChildrenDeserialized
