@@ -100,6 +100,7 @@ public class PlatformTests : EngineTest
             Sony.NP.StandIn.FriendList.Add(new Sony.NP.Friends.Friend { npAccountId = f.id, onlineID = f.name });
             Users.StandIn.Friends.Add(new VelveZo.Core.GameInstancing.XboxOne.Friends.Friend { XboxUserId = f.id.ToString(), Gamertag = f.name });
         }
+        Steamworks.StandIn.AvatarRGBA[0] = 1; // the top row's first pixel
         IGameSessionManager manager = null;
         GameLocalUser user;
         if (platform == "Galaxy")
@@ -122,6 +123,8 @@ public class PlatformTests : EngineTest
         Assert.Equal(new[] { "friends True", "image True" }, answers.OrderBy(a => a));
         Assert.Equal(friends.Select(f => f.id + " " + f.name), user.friends.Select(f => f.id + " " + f.userName));
         Assert.Equal(64, user.image.width);
+        if (platform != "PlayStation4" && platform != "XboxOne") // Steam's rows top-down, the texture's bottom-up
+            Assert.Equal(1, user.image.rawData[63 * 64 * 4]);
         Assert.Empty(_exceptions);
     }
 
@@ -194,6 +197,20 @@ public class PlatformTests : EngineTest
         Pump(manager, () => answers.Count > 0);
 
         Assert.Equal(new[] { false }, answers);
+        Assert.Empty(_exceptions);
+    }
+
+    [Fact]
+    public void XboxOneSignInAndOutBeforeASessionReachTheSessionsUser()
+    {
+        IGameSessionManager manager = Initialised("XboxOne");
+        Users.StandIn.SignOut(Users.StandIn.SignedIn[0]);
+        Users.StandIn.SignIn(new Users.User { Id = 2, Index = 1, UID = "2533274800000002", OnlineID = "Second" });
+        Engine.Step(2);
+
+        manager.BeginSession(new GameInstance());
+
+        Assert.Equal("Second", PrimaryUser(manager).userName);
         Assert.Empty(_exceptions);
     }
 }

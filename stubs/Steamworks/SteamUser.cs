@@ -13,7 +13,7 @@ namespace Steamworks
 		public static bool LoggedOn;
 		/// <summary>The immediate friends: Steam id and persona name.</summary>
 		public static List<(ulong id, string name)> Friends;
-		/// <summary>Medium avatar: AvatarSize x AvatarSize RGBA32 pixels; null means the user has no avatar.</summary>
+		/// <summary>Medium avatar: AvatarSize x AvatarSize RGBA32 pixels, rows top-down as Steam gives them; null means the user has no avatar.</summary>
 		public static int AvatarSize;
 		public static byte[] AvatarRGBA;
 

@@ -32,6 +32,10 @@ namespace Users
 			GamerPicture = Solid(64, 200, 160, 64, 255);
 		}
 
+		/// <summary>A user signs in or out at the console: the plug-in raises its events on a later frame.</summary>
+		public static void SignIn(User user) { SignedIn.Add(user); Engine.Later(() => UsersManager.Raise(user.Id, true)); }
+		public static void SignOut(User user) { SignedIn.Remove(user); Engine.Later(() => UsersManager.Raise(user.Id, false)); }
+
 		static byte[] Solid(int size, byte b, byte g, byte r, byte a)
 		{
 			byte[] px = new byte[size * size * 4];
@@ -84,6 +88,12 @@ namespace Users
 		}
 
 		public static void Create(int creationFlags) { }
+
+		internal static void Raise(int userId, bool signedIn)
+		{
+			if (signedIn) OnUserSignIn?.Invoke(userId); else OnUserSignOut?.Invoke(userId);
+			OnUsersChanged?.Invoke(userId, signedIn);
+		}
 
 		public static User GetAppCurrentUser() { return StandIn.SignedIn.Count > 0 ? StandIn.SignedIn[0] : null; }
 

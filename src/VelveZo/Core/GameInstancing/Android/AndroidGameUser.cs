@@ -124,10 +124,14 @@ namespace VelveZo.Core.GameInstancing.Android
                 byte[] imageArr = new byte[width * height * 4];
 
                 success = SteamUtils.GetImageRGBA(imageInt, imageArr, (int)(width * height * 4));
+                // Steam gives the rows top-down and a texture holds them bottom-up, so their order is reversed.
+                byte[] flipped = new byte[imageArr.Length];
+                for (int row = 0; row < height; row++)
+                    System.Array.Copy(imageArr, row * width * 4, flipped, (height - 1 - row) * width * 4, width * 4);
 
                 // No mipmaps, with linear color space.
                 _cachedImage = new Texture2D((int)width, (int)height, TextureFormat.RGBA32, false, true);
-                _cachedImage.LoadRawTextureData(imageArr);
+                _cachedImage.LoadRawTextureData(flipped);
                 _cachedImage.Apply();
             }
 

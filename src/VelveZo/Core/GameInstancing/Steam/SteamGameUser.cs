@@ -112,8 +112,12 @@ namespace VelveZo.Core.GameInstancing.Steam
 				// Four bytes per RGBA pixel, e.g. a 64x64 avatar needs 16384 bytes.
 				byte[] data  = new byte[width * height * 4];
 				hasImg = SteamUtils.GetImageRGBA(img, data, (int)(width * height * 4));
+				// Steam gives the rows top-down and a texture holds them bottom-up, so their order is reversed.
+				byte[] flipped = new byte[data.Length];
+				for (int row = 0; row < height; row++)
+					System.Array.Copy(data, row * width * 4, flipped, (height - 1 - row) * width * 4, width * 4);
 				_cachedImage = new Texture2D((int)width, (int)height, TextureFormat.RGBA32, false, true);
-				_cachedImage.LoadRawTextureData(data);
+				_cachedImage.LoadRawTextureData(flipped);
 				_cachedImage.Apply();
 			}
 			// Reports false when the size lookup fails or a dimension is zero, leaving any earlier

@@ -108,9 +108,13 @@ namespace VelveZo.Core.GameInstancing.iOS
 				// Four bytes per RGBA pixel: a 64x64 avatar needs 16384 bytes.
 				byte[] imageBuffer = new byte[width * height * 4];
 				success = SteamUtils.GetImageRGBA(imageId, imageBuffer, (int)(width * height * 4));
+				// Steam gives the rows top-down and a texture holds them bottom-up, so their order is reversed.
+				byte[] flipped = new byte[imageBuffer.Length];
+				for (int row = 0; row < height; row++)
+					System.Array.Copy(imageBuffer, row * width * 4, flipped, (height - 1 - row) * width * 4, width * 4);
 				
 				_cachedImage = new Texture2D((int)width, (int)height, TextureFormat.RGBA32, false, true);
-				_cachedImage.LoadRawTextureData(imageBuffer);
+				_cachedImage.LoadRawTextureData(flipped);
 				_cachedImage.Apply();
 			}
 
