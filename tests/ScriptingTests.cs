@@ -468,11 +468,14 @@ public class ScriptingTests : EngineTest
         CollisionForwarder hits = null;
         CollisionTrigger zone = null;
         CollisionReceiver hitsIn = null;
+        Interactable door = null;
+        MessageReceiver splitterIn = null;
         Engine.Build(() =>
         {
             var forwarderIn = ScriptableObject.CreateInstance<MessageReceiver>();
             var playerIn = ScriptableObject.CreateInstance<MessageReceiver>();
             hitsIn = ScriptableObject.CreateInstance<CollisionReceiver>();
+            splitterIn = ScriptableObject.CreateInstance<MessageReceiver>();
             var go = new GameObject("wiring");
             forwarder = go.AddComponent<MessageForwarder>();
             JsonUtility.FromJsonOverwrite("{\"In\":" + Ref(forwarderIn) + "}", forwarder);
@@ -482,6 +485,14 @@ public class ScriptingTests : EngineTest
             JsonUtility.FromJsonOverwrite("{\"OnStart\":{\"targets\":[" + Ref(forwarderIn) + "]}}", go.AddComponent<StartTrigger>());
             zone = new GameObject("zone").AddComponent<CollisionTrigger>();
             JsonUtility.FromJsonOverwrite("{\"OnEnter\":{\"targets\":[" + Ref(forwarderIn) + "]},\"OnExit\":{\"targets\":[" + Ref(playerIn) + "]}}", zone);
+            JsonUtility.FromJsonOverwrite("{\"In\":" + Ref(splitterIn) + ",\"repeatFinal\":true,\"sequence\":[{\"targets\":[" + Ref(forwarderIn) + "]},{\"targets\":[" + Ref(playerIn) + "]}]}",
+                go.AddComponent<SequenceSplitter>());
+            var prompt = Engine.NewPrefab("prompt");
+            prompt.AddComponent<Animator>();
+            prompt.AddComponent<UnityEngine.UI.Text>();
+            door = new GameObject("door").AddComponent<Interactable>();
+            door.buttonPromptPrefab = prompt.AddComponent<ButtonPrompt>();
+            JsonUtility.FromJsonOverwrite("{\"OnPressed\":{\"targets\":[" + Ref(forwarderIn) + "]}}", door);
         });
         int messages = 0;
         forwarder.onTriggered = () => messages++;
@@ -501,6 +512,34 @@ public class ScriptingTests : EngineTest
         Physics.SendTrigger(area, friend, false);
         Assert.Equal(1, Count("left"));
         Assert.Equal(3, messages);
+        // Switching the trigger off with the hero inside is his exit; back on, his next entry counts.
+        Physics.SendTrigger(area, hero, true);
+        zone.enabled = false;
+        Assert.Equal(2, Count("left"));
+        zone.enabled = true;
+        Physics.SendTrigger(area, hero, true);
+        Assert.Equal(6, messages);
+
+        // The splitter's input fires its events in turn, then repeats the last.
+        var step = new MessageEvent();
+        step.Connect(splitterIn);
+        step.Trigger();
+        Assert.Equal(7, messages);
+        step.Trigger();
+        step.Trigger();
+        Assert.Equal(4, Count("left"));
+
+        // A door whose use is switched off is not pressed when examined close up; switched on, it is.
+        door.EnableUse(false);
+        door.SetClose();
+        Engine.Step();
+        door.OnExamined();
+        Assert.Equal(9, messages);
+        door.EnableUse(true);
+        door.SetClose();
+        Engine.Step();
+        door.OnExamined();
+        Assert.Equal(10, messages);
 
         var collision = new CollisionEvent();
         collision.Connect(hitsIn);

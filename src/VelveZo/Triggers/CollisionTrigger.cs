@@ -44,7 +44,7 @@ namespace VelveZo.Triggers
 
 		private void OnTriggerExit(Collider other)
 		{
-			// A null collider gets through so OnDisable can reach the exit path.
+			// A destroyed (null) collider gets through so OnDisable can still clear it.
 			if (other == null || other.CompareTag ("Player"))
 			{
 				if (_currentCollides.Count > 0 && _currentCollides.Contains (other))
@@ -58,8 +58,9 @@ namespace VelveZo.Triggers
 
 		private void OnDisable()
 		{
-			// Since a null collider is never in the list, this triggers no exit.
-			OnTriggerExit (null);
+			// Every tracked collider leaves, so OnExit fires once and a later entry fires OnEnter.
+			for (int i = _currentCollides.Count - 1; i >= 0; i--)
+				OnTriggerExit (_currentCollides [i]);
 		}
 	}
 }

@@ -134,8 +134,8 @@ namespace VelveZo.Triggers
 
 		public void OnExamined()
 		{
-			// Checks the component's enabled flag, not _isEnabled set by EnableUse.
-			if (_isReadyForInteraction && _globallyActive && enabled)
+			// Checks both the component's enabled flag and _isEnabled set by EnableUse.
+			if (_isReadyForInteraction && _globallyActive && enabled && _isEnabled)
 			{
 				if (conditions.TrueForAll(c => c.isTrue))
 				{

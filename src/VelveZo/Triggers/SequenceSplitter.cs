@@ -4,10 +4,13 @@ using UnityEngine;
 namespace VelveZo.Triggers
 {
 	/// <summary>
-	/// Fires its events one after another on each Process call, then optionally repeats the last.
+	/// Fires its events one after another each time its In input fires, then optionally repeats the
+	/// last.
 	/// </summary>
 	public class SequenceSplitter : EventSender 
 	{	
+		[SerializeField][HideInInspector] private MessageReceiver In;
+
 		public List<MessageEvent> sequence;
 		public bool repeatFinal;
 
@@ -24,6 +27,29 @@ namespace VelveZo.Triggers
 				}
 
 				return evts;
+			}
+		}
+
+		public override List<VelveZoBaseEventReceiver> receivers
+		{
+			get
+			{
+				return new List<VelveZoBaseEventReceiver> {In};
+			}
+		}
+
+		public override void BindInputs()
+		{
+			In.Bind (Process);
+		}
+
+		public override void CreateInputs()
+		{
+			if (In == null)
+			{
+				In = ScriptableObject.CreateInstance<MessageReceiver> ();
+				In.name = "In";
+				In.SetOwnerMetadata (this, new Vector3 (-26, 0, 0));
 			}
 		}
 
