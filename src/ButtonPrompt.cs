@@ -26,6 +26,11 @@ public class ButtonPrompt : MonoBehaviour {
 		AfterCameraUpdate();
 	}
 
+	void OnDestroy()
+	{
+		CameraRig.onAfterCameraUpdate -= AfterCameraUpdate;
+	}
+
 	void AfterCameraUpdate()
 	{
 		if (_targetObject != null)

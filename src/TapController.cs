@@ -51,6 +51,12 @@ public class TapController : MonoBehaviour {
 				}
 			}
 
+			// A release anywhere but on the selected Tapable cancels it.
+			if(touch.phase == TouchPhase.Ended && selected != null){
+				selected.SendMessage("canceled");
+				selected = null;
+			}
+
 		} else if (usingTouch) {
 			// Runs once touch input has stopped, turning camera panning back on.
 			cameraInput.enabled = true;
@@ -97,6 +103,12 @@ public class TapController : MonoBehaviour {
 					coll.transform.SendMessage ("ended");
 					selected = null;
 				}
+			}
+
+			// A release anywhere else cancels it, so the next press can select again.
+			if(selected != null){
+				selected.SendMessage ("canceled");
+				selected = null;
 			}
 		}
 	}

@@ -45,11 +45,11 @@ public class UIAchievementModeOverlay : UIOverlayMenu {
 
 		// Setup the close button
 		CloseButton.onClick.AddListener(delegate {
-			CloseMenu(_cancelCallback);
+			CloseMenu();
 		});
 
 		ScrimButton.onClick.AddListener(delegate {
-			CloseMenu(_cancelCallback);
+			CloseMenu();
 		});
 
 		// Only bound when a game manager exists; the cast assumes its controller is a
@@ -62,8 +62,7 @@ public class UIAchievementModeOverlay : UIOverlayMenu {
 			});
 		}
 
-		// Runs after every CloseMenu, so cancel also runs after the callback that was passed,
-		// including after Yes.
+		// Runs on every close; Yes clears the cancel callback first.
 		OnMenuHideSelf += delegate {
 			if (_cancelCallback != null) {
 				_cancelCallback();
@@ -80,10 +79,11 @@ public class UIAchievementModeOverlay : UIOverlayMenu {
 		_cancelCallback = onCancelSelectedCallback;
 
 		YesButton.onClick.AddListener(delegate {
+			_cancelCallback = null;
 			CloseMenu(_playCallback);
 		});
 		NoButton.onClick.AddListener(delegate {
-			CloseMenu(_cancelCallback);
+			CloseMenu();
 		});
 	}
 

@@ -29,6 +29,9 @@ public class UIGroup : MonoBehaviour
     /// <param name="on">Should the group turn on</param>
     public void Enable(bool on)
     {
+        // Cancels the fade and the pending deactivation or selection of the previous call.
+        StopAllCoroutines();
+
         if (on)
         {
             // Enable a hidden/grayed out object

@@ -230,6 +230,9 @@ public class BootTests : EngineTest
 
         Assert.True(Engine.RunUntil(() => Logged("No save data. Creating new files."), 10));
         Assert.NotSame(before, Controller);
+        // The first scene's episode list is made anew, and only the live one listens for reloads.
+        var onHardReload = (Delegate)typeof(RalraniaGameReloader).GetField("OnHardReload", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+        Assert.Equal(new[] { MainEpisodeList.Instance }, onHardReload.GetInvocationList().Select(d => d.Target).OfType<MainEpisodeList>());
     }
 
     [Fact]

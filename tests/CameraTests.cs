@@ -657,6 +657,38 @@ public class CameraTests : EngineTest
         Assert.NotNull(tapable.GetComponentInChildren<Glint>());
         Tap(Vector2.zero);
         Assert.Equal(2, taps);
+
+        // The tap controller: a press released on the next tapable cancels, so a new press selects again,
+        // with the mouse as with a finger.
+        var cam = NewCamera();
+        cam.tag = "MainCamera";
+        Tapable lid = null, box = null;
+        TapController controller = null;
+        Engine.Build(() =>
+        {
+            lid = new GameObject("Lid").AddComponent<Tapable>();
+            box = new GameObject("Box").AddComponent<Tapable>();
+            lid.ShowGlint = box.ShowGlint = false;
+            lid.transform.position = new Vector3(2, 0, 0);
+            box.transform.position = new Vector3(3, 0, 0);
+            controller = new GameObject("Taps").AddComponent<TapController>();
+            controller.cameraInput = controller.gameObject.AddComponent<CameraPanning>();
+            controller.cameraInput.IsPanningEnabled = false;
+        });
+        var selected = typeof(TapController).GetField("selected", All);
+        void Mouse(float x, bool held) { Input.SetMousePosition(cam.WorldToScreenPoint(new Vector3(x, 0, 0))); Input.SetMouseButton(0, held); Engine.Step(); }
+        void Finger(float x, TouchPhase phase) { Input.SetTouches(new Touch { position = cam.WorldToScreenPoint(new Vector3(x, 0, 0)), phase = phase }); Engine.Step(); }
+        Mouse(2, true);
+        Mouse(3, true);
+        Mouse(3, false);
+        Mouse(3, true);
+        Assert.Same(box, selected.GetValue(controller));
+        Mouse(3, false);
+        Assert.Null(selected.GetValue(controller));
+        Finger(2, TouchPhase.Began);
+        Finger(3, TouchPhase.Moved);
+        Finger(3, TouchPhase.Ended);
+        Assert.Null(selected.GetValue(controller));
     }
 
     [Fact]

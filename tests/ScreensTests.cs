@@ -551,6 +551,23 @@ public class ScreensTests : EngineTest
         Assert.Contains("Log: Chapter load initiated: EP0 CH0  resuming: False", _log);
     }
 
+    // The warning before achievement mode runs exactly one of its answers, once.
+    [Theory]
+    [InlineData("Yes", "play")]
+    [InlineData("No", "cancel")]
+    [InlineData("Close", "cancel")]
+    public void AchievementModeWarningRunsOneAnswer(string press, string expected)
+    {
+        Episodes(3);
+        Boot(Save(3, new string[0], 1));
+        var answers = new List<string>();
+        var warning = Find<RalraniaMainMenu>().ShowAchievementModeOverlay(() => answers.Add("play"), () => answers.Add("cancel"));
+        Engine.Run(0.5f);
+        Press(press == "Yes" ? warning.YesButton : press == "No" ? warning.NoButton : warning.CloseButton);
+        Engine.Run(0.5f);
+        Assert.Equal(new[] { expected }, answers);
+    }
+
     // The banner offers the chapter in progress, with the achievements already won in it marked.
     [Fact]
     public void BannerOffersChapterInProgressWithItsAchievements()

@@ -245,13 +245,20 @@ public class UiTests : EngineTest
         Assert.Equal(1, cancels);
         Assert.True(buttons[2].GetComponent<ButtonAudio>().onCancel.isPlaying);
 
-        // Lost selection comes back to the last item on a d-pad press, and fading out deactivates.
+        // Lost selection comes back to the last item on a d-pad press; fading out deactivates, unless the
+        // group is shown again before the fade ends.
         EventSystem.current.SetSelectedGameObject(null);
         var pad = new UnityInputDevice("Pad");
         InputManager.AttachDevice(pad);
         pad.GetControl(InputControlType.DPadY).SetValue(1f);
         Engine.Step();
         Assert.Same(buttons[2].gameObject, EventSystem.current.currentSelectedGameObject);
+        group.Enable(false);
+        Engine.Run(0.1f);
+        group.Enable(true);
+        Engine.Run(0.3f);
+        Assert.True(group.gameObject.activeSelf);
+        Assert.Equal(1f, group.GetComponent<CanvasGroup>().alpha);
         group.Enable(false);
         Engine.Run(0.3f);
         Assert.False(group.gameObject.activeSelf);
@@ -402,6 +409,24 @@ public class UiTests : EngineTest
         Assert.Equal("Open", label.GetComponentInChildren<Text>().text);
         label.OnNearby();
         Assert.Equal(1, label.GetComponent<Animator>().GetInteger("ProximityRank"));
+
+        // Under a camera rig it follows after each camera update, until it is destroyed.
+        VelveZo.CameraRig.CameraRig rig = null;
+        Engine.Build(() =>
+        {
+            rig = new GameObject("Rig").AddComponent<VelveZo.CameraRig.CameraRig>();
+            rig.cameraRef = new GameObject("Camera").AddComponent<Camera>();
+        });
+        rig.CutToAt(Vector3.zero, Quaternion.identity);
+        door.position = new Vector3(5, 2, 0);
+        Engine.Step();
+        Assert.Equal(door.position, label.transform.position);
+        var labelTransform = label.transform;
+        UnityEngine.Object.Destroy(label.gameObject);
+        Engine.Step();
+        door.position = new Vector3(6, 2, 0);
+        Engine.Step();
+        Assert.Equal(new Vector3(5, 2, 0), labelTransform.position);
 
         SystemInfo.SetDeviceModel("iPad8,1");
         var tabletOnly = Make<ActivateBasedOnDevice>("Tablet Only");
@@ -670,6 +695,17 @@ public class UiTests : EngineTest
         var release = Console();
         Engine.Step();
         Assert.True(release == null);
+
+        // Asked for where the scene has none, the console is made with its parent and lines.
+        UnityEngine.Object.Destroy(console.gameObject);
+        Engine.Step();
+        Engine.DebugBuild = true;
+        var made = DebugConsole.instance;
+        Debug.Log("three");
+        made.Toggle();
+        Assert.True(made.ConsoleParent.activeSelf);
+        Assert.Equal("<color=white>three</color>", made.GetComponentInChildren<DebugConsoleLine>().MessageText.text);
+        Engine.DebugBuild = false;
 
         var version = Make<Text>("Version");
         version.gameObject.SetActive(false);
