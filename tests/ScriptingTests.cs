@@ -250,6 +250,62 @@ public class ScriptingTests : EngineTest
         Engine.Run(1f);
         Assert.Equal(2, completed);
         Assert.Equal(0, Count("after"));
+
+        // Stopping an idle script completes no run.
+        script.Stop(false);
+        Assert.Equal(2, completed);
+    }
+
+    [Fact]
+    public void ASecondRunWhileBusyLeavesTheFirstRunAlone()
+    {
+        var script = WaitThenLog();
+        int completed = 0;
+        script.onComplete += () => completed++;
+
+        script.Run();
+        Engine.Run(0.5f);
+        script.Run();
+        Engine.Run(1.5f);
+        Assert.Equal(1, Count("start"));
+        Assert.Equal(1, Count("after"));
+        Assert.Equal(1, completed);
+    }
+
+    // Command arguments with no setting in the editor: an enum without default, an array, a string defaulting to null.
+    public static void CommandArgs(AvatarTarget part, int[] counts, string note = null) { }
+
+    [Fact]
+    public void CommandParametersAreMadeFromTheirArgumentsAndSurviveASaveAndReload()
+    {
+        var args = typeof(ScriptingTests).GetMethod(nameof(CommandArgs)).GetParameters().Select(a => Parameter.CreateParameterFromParameterInfo(a)).ToArray();
+        Assert.Equal("Root", new VelveZo.Core.DataHelper(args[0].ToData().ToJSON()).GetValue<string>("sVal"));
+        Assert.Equal(typeof(List<int>), args[1].rawValueType);
+        Assert.Null(args[2].value);
+
+        // An engine enum: saved and reloaded; saved by its name only, or with a name that no longer parses.
+        var script = Graph<JalriRix>(N<EntryNodeContent>(1, "Next>2.Last"), C(2, "", Cmd("MatchAnimation")),
+            C(3, "", Cmd("MatchAnimation", "{\"nm\":\"bodyPart\",\"typ\":\"UnityEngine.AvatarTarget\",\"sVal\":\"LeftHand\",\"iVal\":4}")),
+            C(4, "", Cmd("MatchAnimation", "{\"nm\":\"bodyPart\",\"typ\":\"" + typeof(AvatarTarget).AssemblyQualifiedName + "\",\"sVal\":\"Hips\",\"iVal\":5}")));
+        var command = ((ScriptCommandNodeContent)script.GetNode(2)).command;
+        Prm(script, 2, "bodyPart").value = AvatarTarget.Body;
+        JsonUtility.FromJsonOverwrite(JsonUtility.ToJson(command), command);
+        Assert.Equal(AvatarTarget.Body, ((EnumParameter)Prm(script, 2, "bodyPart")).enumValue);
+        Assert.Equal(AvatarTarget.LeftHand, ((EnumParameter)Prm(script, 3, "bodyPart")).enumValue);
+        Assert.Equal(AvatarTarget.RightHand, ((EnumParameter)Prm(script, 4, "bodyPart")).enumValue);
+
+        // A list of engine vectors.
+        var list = new ListParameter("spots");
+        list.Initialize(typeof(Vector3));
+        var reloaded = new ListParameter("spots");
+        reloaded.LoadFromData(new VelveZo.Core.DataHelper(list.ToData().ToJSON()));
+        Assert.Equal(40, reloaded.height);
+
+        // A global variable of a type this version does not know is saved as it was loaded.
+        Globals(P("visits", 1));
+        string later = "{\"nm\":\"later\",\"typ\":\"VelveZo.JalriRix.LaterParameter\",\"val\":3}";
+        GlobalVariableManager.main.LoadStateFromJSON(MiniJSON.Json.Serialize(new List<string> { later }));
+        Assert.Contains(later, (List<object>)MiniJSON.Json.Deserialize(GlobalVariableManager.main.SaveStateToJSON()));
     }
 
     [Fact]

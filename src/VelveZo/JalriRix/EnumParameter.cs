@@ -41,14 +41,14 @@ namespace VelveZo.JalriRix {
 			DataHelper dict = base.ToData();
 
 			if ( value == null ) {
-				value = 0;
+				value = Enum.ToObject(_enumType, 0);
 			}
 
 			// Both the member name and its number are saved; loading tries the name first and
 			// falls back to the number.
 			dict.SetValue<string>("sVal", Enum.GetName(value.GetType(), value));
 			dict.SetValue<int>("iVal", (int)value);
-			dict.SetValue<string>(KEY_PARAMETER_TYPE, _enumType.ToString());
+			dict.SetValue<string>(KEY_PARAMETER_TYPE, _enumType.AssemblyQualifiedName);
 			return dict;
 		}
 		/// <summary>
@@ -66,8 +66,8 @@ namespace VelveZo.JalriRix {
 		protected override void LoadValueFromDict(DataHelper data) {
 			string s = data.GetValue<string>("sVal", string.Empty);
 			// Type.GetType on a name without assembly resolves only types in the calling assembly
-			// or mscorlib; otherwise it gives null and Enum.Parse throws.
-			_enumType = Type.GetType(data.GetValue<string>(KEY_PARAMETER_TYPE, string.Empty));
+			// or mscorlib; an older save's name of another assembly's enum keeps the type it has.
+			_enumType = Type.GetType(data.GetValue<string>(KEY_PARAMETER_TYPE, string.Empty)) ?? _enumType;
 
 			try {
 				// Parsing by name lets renumbered members still load; any failure uses the saved
@@ -76,7 +76,7 @@ namespace VelveZo.JalriRix {
 			}
 			catch ( Exception e ) {
 				Type errorType = e.GetType();
-				value = data.GetValue<int>("iVal", 0);
+				value = Enum.ToObject(_enumType, data.GetValue<int>("iVal", 0));
 			}
 
 		}

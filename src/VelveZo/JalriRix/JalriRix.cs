@@ -175,7 +175,11 @@ namespace VelveZo.JalriRix
                 return;
             }
 
-            _currentThreads.Clear();
+            // A run still busy goes on alone, or alongside this one when multiple calls are allowed.
+            if (isBusy && !allowMultipleCalls)
+                return;
+            if (!isBusy)
+                _currentThreads.Clear();
             _scriptState = ScriptState.Running;
             if (onStarted != null)
                 onStarted();
@@ -189,6 +193,8 @@ namespace VelveZo.JalriRix
         /// </summary>
         public void Stop(bool soft = true)
         {
+            if (_scriptState == ScriptState.Idle)
+                return;
             _scriptState = ScriptState.Cancelling;
             if (debug)
                 Debug.Log("stopping script " + name);

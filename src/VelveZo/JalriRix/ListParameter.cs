@@ -92,7 +92,7 @@ namespace VelveZo.JalriRix {
 				outputList.Add(_paramList[ i ].ToData());
 			}
 
-			dict.SetValue<string>("gTyp", _valType.ToString());
+			dict.SetValue<string>("gTyp", _valType.AssemblyQualifiedName);
 
 			dict.SetValue<object>(KEY_PARAMETER_VALUE, outputList);
 			return dict;

@@ -51,8 +51,9 @@ namespace VelveZo.JalriRix
             }
             set
             {
-                // Values of any other type are ignored. A null value throws at GetType.
-                if (rawValueType.IsAssignableFrom(value.GetType()))
+                // Values of any other type are ignored. A null value is kept only where the type
+                // can hold it.
+                if (value == null ? !rawValueType.IsValueType : rawValueType.IsAssignableFrom(value.GetType()))
                     _value = value;
             }
         }
@@ -104,9 +105,9 @@ namespace VelveZo.JalriRix
             if (typeof(IList).IsAssignableFrom(rawType))
             {
                 ListParameter p = new ListParameter(pName);
-                // Uses the first generic argument, so List<float> gives float. A non-generic IList
-                // such as an array has none, and this index throws.
-                p.Initialize(rawType.GetGenericArguments()[0]);
+                // Uses the first generic argument, so List<float> gives float; an array gives its
+                // element type.
+                p.Initialize(rawType.IsArray ? rawType.GetElementType() : rawType.GetGenericArguments()[0]);
                 return p;
             }
             if (typeof(Enum).IsAssignableFrom(rawType))
@@ -135,7 +136,7 @@ namespace VelveZo.JalriRix
             }
             if (typeof(ListParameter).IsAssignableFrom(param.GetType()))
             {
-                ((ListParameter)param).Initialize(rawType.GetGenericArguments()[0]);
+                ((ListParameter)param).Initialize(rawType.IsArray ? rawType.GetElementType() : rawType.GetGenericArguments()[0]);
             }
             if (typeof(EnumParameter).IsAssignableFrom(param.GetType()))
             {

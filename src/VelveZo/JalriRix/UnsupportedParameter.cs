@@ -39,7 +39,8 @@ namespace VelveZo.JalriRix {
 		/// </summary>
 		/// <returns>The DataHelper with the parameters serialized</returns>
 		public override DataHelper ToData() {
-			DataHelper dataHelper = base.ToData();
+			// The kept data is saved as it was loaded, so a version that knows its type can read it.
+			DataHelper dataHelper = _rawJson == null ? base.ToData() : new DataHelper(_rawJson);
 			return dataHelper;
 		}
 
