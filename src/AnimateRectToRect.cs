@@ -28,8 +28,8 @@ public class AnimateRectToRect : MonoBehaviour {
 	}
 
 	void Update() {
-		// Easing only runs while the two rects differ; a null target stops all following.
-		if (targetTransform != null && targetTransform.rect != _rect.rect) {
+		// Easing only runs while the two rects or their positions differ; a null target stops all following.
+		if (targetTransform != null && (targetTransform.rect != _rect.rect || targetTransform.anchoredPosition != _rect.anchoredPosition)) {
 			if (position) {
 				// The step factor is 20 times the frame time, so at 60 fps each frame covers about
 				// a third of the remaining gap.

@@ -26,7 +26,8 @@ public class GlowingObject : MonoBehaviour {
     
     public float intensity {
 		get {
-			return _intensity;
+			// Until an intensity is set, reads as the internal starting value, not the -100 marker.
+			return _intensity == -100f ? _internalIntensity : _intensity;
 		}
 		set {
 			SetIntesity(value, false);
@@ -88,7 +89,7 @@ public class GlowingObject : MonoBehaviour {
     }
 
 	void LateUpdate() {
-		if (constantUpdate && _intensity != _internalIntensity) {
+		if (constantUpdate && intensity != _internalIntensity) {
 			_internalIntensity = _intensity;
 			SetIntesity(_intensity, true);
 		}
@@ -97,7 +98,7 @@ public class GlowingObject : MonoBehaviour {
 
 	public void UpdateSprite(Graphic graphic) {
 		graphic.color = _color;
-		graphic.materialForRendering.SetFloat("_Intensity", _intensity);
+		graphic.materialForRendering.SetFloat("_Intensity", intensity);
 	}
 
 	void SetColor(Color col) {

@@ -36,6 +36,8 @@ public class RalraniaAchievementMessage : MonoBehaviour
         else
         {
             // new message box
+            // A shrink still running from Hide is killed so it can't deactivate the new box.
+            MessageBox.DOKill();
             MessageBox.gameObject.SetActive(true);
             // Starts from zero scale so the scale-up tween is visible.
             MessageBox.transform.localScale = Vector3.zero;

@@ -39,6 +39,8 @@ public class RalraniaEnvironmentHintMessage : MonoBehaviour
         }
         else
         {
+            // A shrink still running from Hide is killed so it can't deactivate the new hint.
+            MessageBox.DOKill();
             MessageBox.transform.localScale = Vector3.zero;
             MessageBox.DOScale(Vector3.one, 0.2f).SetEase(Ease.OutQuad);
             ArrowAnimation.SetTrigger("ShowHint");
@@ -55,6 +57,7 @@ public class RalraniaEnvironmentHintMessage : MonoBehaviour
             {
                 gameObject.SetActive(false);
             });
+            _isShowing = false;
         }
     }
 }

@@ -65,6 +65,17 @@ public class RalraniaMainMenu : MonoBehaviour
 
     void BuildEpisodeList(RalraniaEpisodeList episodeList)
     {
+        // A menu set up again drops the selectors and banners of its earlier build.
+        foreach(var old in _episodeSelectors)
+        {
+            Destroy(old.gameObject);
+        }
+        _episodeSelectors.Clear();
+        foreach(var old in _comingSoonBanners)
+        {
+            Destroy(old.gameObject);
+        }
+        _comingSoonBanners.Clear();
         // Counts chapters across every episode; the locked area uses this total.
         int chapterCount = 0;
         foreach(var episode in episodeList)
@@ -79,8 +90,9 @@ public class RalraniaMainMenu : MonoBehaviour
         {
             var prefab = Instantiate(ComingSoonBannerPrototype);
             // Copies go under the prototype's own parent, and the prototype is then hidden, so the
-            // scene object acts only as a template.
+            // scene object acts only as a template; a copy made after that is shown itself.
             prefab.transform.SetParent(ComingSoonBannerPrototype.transform.parent, false);
+            prefab.gameObject.SetActive(true);
             prefab.Init(banner);
             _comingSoonBanners.Add(prefab);
         }

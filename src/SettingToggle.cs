@@ -41,7 +41,7 @@ public class SettingToggle : MonoBehaviour
         /// <returns>Returns the json of all toggles</returns>
         public string SaveStateToJSON()
         {
-            return JsonUtility.ToJson(_settings);
+            return MiniJSON.Json.Serialize(_settings);
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ public class SettingToggle : MonoBehaviour
         /// <param name="json">Json to load from</param>
         public void LoadStateFromJSON(string json)
         {
-            Dictionary<string, object> obj = JsonUtility.FromJson<Dictionary<string, object>>(json);
+            Dictionary<string, object> obj = MiniJSON.Json.Deserialize(json) as Dictionary<string, object>;
 
             // Goes through and adds all the settings to current
             if (obj != null)

@@ -537,6 +537,19 @@ public class CameraTests : EngineTest
         Assert.True(hint.gameObject.activeSelf);
         Assert.Equal("Look under the bed", hint.MessageText.text);
 
+        // Hidden and shown again, the hint grows from nothing; shown during the hide, it stays up.
+        StaticScriptCommands.HideEnvironmentHint();
+        Engine.Run(0.3f);
+        StaticScriptCommands.ShowEnvironmentHint("Try the door");
+        Assert.Equal(Vector3.zero, hint.MessageBox.localScale);
+        Engine.Run(0.3f);
+        StaticScriptCommands.HideEnvironmentHint();
+        Engine.Run(0.1f);
+        StaticScriptCommands.ShowEnvironmentHint("Look under the bed");
+        Engine.Run(0.3f);
+        Assert.True(hint.gameObject.activeSelf);
+        Assert.Equal(Vector3.one, hint.MessageBox.localScale);
+
         StaticScriptCommands.HideEnvironmentHint();
         Engine.Run(0.3f);
         Assert.False(hint.gameObject.activeSelf);

@@ -243,7 +243,8 @@ public class ScreensTests : EngineTest
     public void MainMenuListsChapterCardsPlaceholdersAndBanner()
     {
         Episodes(3, 2);
-        Boot(Save(3, new[] { "b1" }, 1, 2));
+        _episodes.ComingSoonBanners.Add(JsonUtility.FromJson<RalraniaComingSoonBanner>("{\"_banner\":{\"_assetBundleName\":\"chapterart\",\"_assetName\":\"Chapter2Header\"},\"_title\":\"Coming soon\"}"));
+        var game = Boot(Save(3, new[] { "b1" }, 1, 2));
         var menu = Find<RalraniaMainMenu>();
         Assert.True(menu.MainParent.gameObject.activeSelf);
 
@@ -258,6 +259,12 @@ public class ScreensTests : EngineTest
         Assert.Equal(new[] { "Chapter 6", "Chapter 7" }, Children<UILockedChapter>(menu.LockedChapterArea.LockedChapterParent).Select(c => c.ChapterText.text));
         Assert.Equal("Chapter 3", menu.NextChapterSelector.ReferenceText.text);
         Assert.Equal("T3", menu.NextChapterSelector.TitleText.text);
+
+        // Set up again, the built menu still lists each episode and coming-soon banner once.
+        menu.Setup((ProgressionManager)Get(game, "_canonProgress"), (RalraniaAchievementManager)Get(game, "_achievementManager"), 0, 2, -1, -1);
+        Engine.Step(5);
+        Assert.Equal(new[] { "Episode 1", "Episode 2" }, Children<UIEpisodeSelector>(menu.EpisodeParent).Select(e => e.TitleText.text));
+        Assert.Equal(new[] { "Coming soon" }, Children<UIComingSoonBanner>(menu.transform).Select(b => b.Title.text));
 
         Input.SetKey(KeyCode.Escape, true);
         Engine.Step();
@@ -514,6 +521,17 @@ public class ScreensTests : EngineTest
         StaticScriptCommands.UnlockRalraniaAchievement("b1");
         Assert.Equal(1, game.achievementsManager.GetUnlockedAchievementCount());
         Assert.Equal("Do b1", Find<RalraniaAchievementMessage>().MessageText.text);
+
+        // Shown again while the hide still shrinks the box, the new message stays up.
+        var message = Find<RalraniaAchievementMessage>();
+        message.Show("Do a1");
+        Engine.Run(0.3f);
+        message.Hide();
+        Engine.Run(0.1f);
+        message.Show("Do b1");
+        Engine.Run(0.5f);
+        Assert.True(message.MessageBox.gameObject.activeSelf);
+        Assert.Equal(Vector3.one, message.MessageBox.localScale);
 
         StaticScriptCommands.EndChapterNoFade();
         Engine.Run(8f);

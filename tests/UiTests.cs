@@ -315,6 +315,19 @@ public class UiTests : EngineTest
         Assert.Equal(new Vector2(320, 100), grid.cellSize);
         Assert.Equal(150f, element.preferredWidth);
         Assert.Equal(-1f, element.minWidth);
+
+        // A target that moves without changing size is still followed.
+        RectTransform target = null, follower = null;
+        Engine.Build(() =>
+        {
+            target = Make<RectTransform>("Target");
+            follower = Make<AnimateRectToRect>("Follower").GetComponent<RectTransform>();
+            follower.GetComponent<AnimateRectToRect>().targetTransform = target;
+        });
+        Engine.Step(2);
+        target.anchoredPosition = new Vector2(40, -30);
+        Engine.Run(1f);
+        Assert.True(Vector2.Distance(new Vector2(40, -30), follower.anchoredPosition) < 0.01f);
     }
 
     [Fact]
@@ -606,6 +619,21 @@ public class UiTests : EngineTest
         shadeObject.SetActive(true);
         Engine.Step();
         Assert.Equal(0.25f, shade.GetFloat("_Intensity"));
+
+        // Before any intensity is set, constant update applies nothing and a fade starts from full glow.
+        GlowingObject candle = null;
+        Light flame = null;
+        Engine.Build(() =>
+        {
+            candle = Make<GlowingObject>("Candle");
+            flame = Make<Light>("Flame", candle.transform);
+            candle.constantUpdate = true;
+        });
+        Engine.Step();
+        Assert.Equal(1f, flame.intensity);
+        candle.FadeIntensity(0f, 1f);
+        Engine.Run(0.5f);
+        Assert.InRange(flame.intensity, 0.4f, 0.6f);
     }
 
     [Fact]
@@ -720,6 +748,17 @@ public class UiTests : EngineTest
         Assert.False(setting.GetComponent<Toggle>().isOn);
         setting.GetComponent<Toggle>().isOn = true;
         Assert.Equal(1, PlayerPrefs.GetInt("subtitles"));
+
+        // The settings store keeps its toggles through a save and a load.
+        var store = SettingToggle.SettingSaver.main;
+        store.ResetState();
+        store.SetSetting("subtitles", false);
+        store.SetSetting("vibration", true);
+        string saved = store.SaveStateToJSON();
+        store.ResetState();
+        store.LoadStateFromJSON(saved);
+        Assert.False(store.GetSetting("subtitles", true));
+        Assert.True(store.GetSetting("vibration", false));
     }
 
     [Fact]
