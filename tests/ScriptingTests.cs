@@ -346,6 +346,29 @@ public class ScriptingTests : EngineTest
     }
 
     [Fact]
+    public void ADraftPrintsItsLinesAndOneWithoutABankOrPackageStillRuns()
+    {
+        var (bank, _, _) = Bank("ch7");
+        var draft = Draft("cabin", Pack("L1|ana|Still"), bank, E<NightDraftSetValue>(701, "\"setAmount\":2," + Var("count", "ch7count")), E<NightDraftLine>(702, "\"lineID\":\"L1\""));
+        Assert.Contains("[L1] : \"Still\"", draft.BuildExportString());
+
+        JsonUtility.FromJsonOverwrite("{\"_variableBank\":{\"instanceID\":0}}", draft);
+        var remember = new NightDraftRemember(draft, "met");
+        remember.OnEnter();
+        Assert.Null(remember.variableReference.cachedVariable);
+        var shot = Stage();
+        new RalraniaNightDraftPlayer(draft, null, e => { }).Run();
+        Engine.Run(0.5f);
+        Assert.Equal(new[] { "ana:Still" }, shot.lines);
+        Assert.DoesNotContain(log, l => l.StartsWith("Error running NightDraft node"));
+
+        JsonUtility.FromJsonOverwrite("{\"_dialogPack\":{\"instanceID\":0}}", draft);
+        var line = new NightDraftLine(draft, "L9");
+        line.RecacheOrCreateLine();
+        Assert.Same(line.line, draft.dialogPack[line.line.lineID]);
+    }
+
+    [Fact]
     public void DirectorCommandsRunBeforeTheirNodeAndAResumeReplaysTheEssentialOnes()
     {
         var (bank, _, _) = Bank("ch2");
@@ -459,6 +482,45 @@ public class ScriptingTests : EngineTest
 
     [Serializable]
     class SavedBlobs { public List<ProgressMapSaveBlob> blobs; }
+
+    [Fact]
+    public void ProgressNodesKeepOnePortPerEventAndAStalePathStillAdvances()
+    {
+        var (bank, _, _) = Bank("ch9");
+        var map = Graph<ProgressionMap>(
+            N<ProgressNode>(1, "next>2.In", Ev("next")),
+            N<ProgressNode>(2, ""),
+            N<ProgressNode>(3, "", "\"_addEvs\":[\"out\",\"a\",\"b\",\"c\"]"));
+        var node = map.GetProgressNode(3);
+        node.draft = Draft("door", Pack(), bank, E<NightDraftEndpoint>(901, "\"name\":\"out\""));
+        node.Refresh();
+        Assert.Equal(new[] { "out", "a", "b", "c" }, node.eventNames);
+        node.additionalEvents.Remove("a");
+        node.additionalEvents.Remove("b");
+        node.Refresh();
+        Assert.Null(node.GetPort("b"));
+        Assert.NotNull(node.GetPort("c"));
+
+        // A path saved before the map changed: 1 no longer leads to 3.
+        var game = new RestoredGame(new List<ProgressMapSaveBlob> { new ProgressMapSaveBlob(map.name) { pathTaken = new List<int> { 1, 3 } } });
+        game.Begin();
+        Assert.True(game.progressionManager.IsProgressNodeActive(map.GetProgressNode(1)));
+        game.progressionManager.GetTracker(map).TriggerEnd("next");
+        Assert.True(game.progressionManager.IsProgressNodeActive(map.GetProgressNode(2)));
+    }
+
+    [Fact]
+    public void APathIsFoundThroughAParentAlreadyTriedInAnotherBranch()
+    {
+        // 1 -> 4 -> 5 and 2 -> 3 -> 5, 2 -> 4; nothing leads to 2, and 5 tries 3 first, 4 tries 2 first.
+        var map = Graph<ProgressionMap>(
+            N<ProgressNode>(1, "", Ev("c")),
+            N<ProgressNode>(2, "", Ev("a", "c")),
+            N<ProgressNode>(3, "In>2.a", Ev("t")),
+            N<ProgressNode>(4, "In>2.c In>1.c", Ev("t")),
+            N<ProgressNode>(5, "In>3.t In>4.t"));
+        Assert.Equal(new[] { 1, 4, 5 }, map.GetPathFromStartToNode(map.GetProgressNode(5)));
+    }
 
     [Fact]
     public void SendersReachTheirReceiversAndConditionsReadGlobalVariables()
@@ -604,6 +666,30 @@ public class ScriptingTests : EngineTest
         new RalraniaNightDraftPlayer(null, director, e => { }).RunFromState(director.localContext, new List<int> { 407 });
         Engine.Run(1f);
         Assert.Same(secret, mixer.currentSnapshot);
+    }
+
+    [Fact]
+    public void AResumeReplaysTheDirectorPastANestedListThatEndsItsParentsList()
+    {
+        var (bank, _, _) = Bank("ch8");
+        var draft = Draft("cellar", Pack("L1|ana|Down", "L2|ana|Dark", "L3|ana|Up", "O1|ben|Go"), bank,
+            E<NightDraftChoice>(801, "", E<NightDraftChoiceOption>(802, "\"choiceTextID\":\"O1\"",
+                E<NightDraftIf>(803, "", E<NightDraftIfElse>(804, "", E<NightDraftLine>(805, "\"lineID\":\"L1\""))))),
+            E<NightDraftLine>(806, "\"lineID\":\"L2\""),
+            E<NightDraftLine>(807, "\"lineID\":\"L3\""));
+        var mixer = new UnityEngine.Audio.AudioMixer();
+        mixer.AddSnapshot("calm").TransitionTo(0);
+        var tense = mixer.AddSnapshot("tense");
+        var director = ScriptableObject.CreateInstance<NightDraftDirector>();
+        JsonUtility.FromJsonOverwrite("{\"draftLink\":" + Ref(draft) + ",\"localContext\":" + Context(("t", tense)) + ",\"_entries\":[{\"nodeID\":806,\"scriptCommands\":[{\"_cmdNm\":\"SetDynamicMusic\",\"_wait\":true,\"_serPrms\":["
+            + Str(P("snapCrossFadeTime", 0)) + "," + Str(Slot("snapshot", "t")) + "]}]}]}", director);
+        var shot = Stage();
+        RalraniaGameInstance.current.RecordChoice("cellar", 801, 802);
+
+        new RalraniaNightDraftPlayer(null, director, e => { }).RunFromState(director.localContext, new List<int> { 807 });
+        Engine.Run(1f);
+        Assert.Same(tense, mixer.currentSnapshot);
+        Assert.Equal(new[] { "ana:Up" }, shot.lines);
     }
 
     [Fact]

@@ -43,6 +43,8 @@ namespace VelveZo.NightDraft
         public DialoguePackage dialogPack {
             get {
                 if (_dialogPack == null) {
+                    // A draft with no package gets an empty one, so new lines have a place to go.
+                    _dialogPack = CreateInstance<DialoguePackage>();
                 }
 
                 return _dialogPack;

@@ -270,6 +270,11 @@ namespace VelveZo.NightDraft {
                     if (currentStack.Peek().Next == null) {
                         currentStack.Pop();
 
+                        // Climbs out of every parent that is also last in its own list.
+                        while (currentStack.Count > 0 && currentStack.Peek().Next == null) {
+                            currentStack.Pop();
+                        }
+
                         if (currentStack.Count > 0) {
                             currentStack.Push( currentStack.Pop().Next );
                         }

@@ -14,8 +14,8 @@ namespace VelveZo.NightDraft
     {
         [SerializeField] string lineID = string.Empty;
         /// <summary>
-        /// ToString reads these serialized copies instead of the live line, so printing needs no
-        /// package lookup.
+        /// ToString prints these serialized copies; the text is refreshed from the live line when
+        /// the package has it.
         /// </summary>
         [SerializeField] string _cachedCharacterName = string.Empty;
         [SerializeField] string _cachedLineText = string.Empty;
@@ -62,6 +62,7 @@ namespace VelveZo.NightDraft
 
         public override string ToString()
         {
+            if (line != null) { _cachedLineText = line.text; }
             return "["+lineID+"] " + _cachedCharacterName.ToUpper() +": \""+ _cachedLineText +"\"\r\n";
         }
 

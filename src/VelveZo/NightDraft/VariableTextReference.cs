@@ -64,7 +64,7 @@ namespace VelveZo.NightDraft
                 }
             }
 
-            GameVariableEntry entry = _cachedBank.GetEntryByName(variableName);
+            GameVariableEntry entry = _cachedBank != null ? _cachedBank.GetEntryByName(variableName) : null;
 
             // Empty text never resolves, even if the bank holds an entry under that name.
             if (entry != null && !string.IsNullOrEmpty(variableName))
@@ -88,7 +88,7 @@ namespace VelveZo.NightDraft
                 _cachedBank = depBank;
             }
 
-            GameVariableEntry entry = _cachedBank.GetEntry(variableID);
+            GameVariableEntry entry = _cachedBank != null ? _cachedBank.GetEntry(variableID) : null;
 
             if (entry != null)
             {

@@ -166,7 +166,7 @@ namespace VelveZo.Progression
             if( _drft != null ){
                 foreach(NightDraftEndpoint end in _drft.endpoints )
                 {
-                    if( cEvs.Exists(e => e.eventName == end.name) ){
+                    if( cEvs.Exists(e => e.eventName == end.name) && !_evs.Exists(e => e.eventName == end.name) ){
                         _evs.Add( cEvs.Find(e => e.eventName == end.name) );
                     }else if( !_evs.Exists(e => e.eventName == end.name) ){
                         _evs.Add( new ProgressEvent( end.name ) );
@@ -175,7 +175,7 @@ namespace VelveZo.Progression
             }
             
             foreach(string ev in _addEvs ){
-                if( cEvs.Exists(e => e.eventName == ev) ){
+                if( cEvs.Exists(e => e.eventName == ev) && !_evs.Exists(e => e.eventName == ev) ){
                     _evs.Add( cEvs.Find(e => e.eventName == ev) );
                 }else if( !_evs.Exists(e => e.eventName == ev) ){
                     _evs.Add( new ProgressEvent( ev ) );
@@ -206,7 +206,7 @@ namespace VelveZo.Progression
             }
             
             // Removes output ports whose event no longer exists.
-            for( int i = 0; i < portCount; i++ )
+            for( int i = portCount - 1; i >= 0; i-- )
             {
                 if( GetPort( i ).GetType() == typeof( NextStatePort ) && !_evs.Exists(e => e.eventName == GetPort( i ).name) ){
                     RemovePort( GetPort( i ).name );

@@ -150,6 +150,10 @@ namespace VelveZo.Progression
                 VelveZo.Core.Graphs.GraphNodePort nextPort = curPort.mainConnection;
                 if(nextPort != null)
                 {
+                    // Ids after a broken step are dropped first, so the new id follows the current
+                    // node.
+                    while(!isValid)
+                        _nodeIDs.RemoveAt(_nodeIDs.Count-1);
                     _nodeIDs.Add(nextPort.selfNode.id);
                     return true;
                 }

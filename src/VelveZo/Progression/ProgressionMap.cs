@@ -97,6 +97,8 @@ namespace VelveZo.Progression
             if(visited == null)
             {
                 visited = new List<ProgressNode>();
+                // The target counts as visited, so a loop back to it is not walked again.
+                visited.Add(node);
             }
 
             if(node == entryProgressNode)
@@ -110,7 +112,7 @@ namespace VelveZo.Progression
                 // explored again in another.
                 if(visited.Contains(par))
                 {
-                    return null;
+                    continue;
                 }
                 visited.Add(par);
                 // Prepending each parent keeps the path ordered from entry to node.
