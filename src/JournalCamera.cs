@@ -98,6 +98,7 @@ public class JournalCamera : MonoSingleton<JournalCamera>
         Transform pos = shotPositions[_currentTransformIndex];
 
         _currentShot = shot;
+        _currentShots.Add(shot);
         _currentShot.transform.position = pos.position;
         _currentShot.transform.rotation = pos.rotation;
 

@@ -266,9 +266,8 @@ public class RalraniaCharacterShot : RalraniaShot {
         if (!_characterBusts.ContainsKey(charID + "___" + costumeID)){
             var charBusts = CharacterDatabase.main.GetCharacter<RalraniaCharacter>(charID);
             if (charBusts != null) {
-                // Instantiate runs before the null check, so a missing bust source fails here
-                // rather than reaching the check.
-                var bust = Instantiate(charBusts.GetBust(costumeID));
+                // A missing bust source is not instantiated, so it reaches the check below.
+                var bust = charBusts.GetBust(costumeID) != null ? Instantiate(charBusts.GetBust(costumeID)) : null;
                 if (bust != null)
                 {
                     bust.gameObject.SetActive(false);
@@ -289,7 +288,7 @@ public class RalraniaCharacterShot : RalraniaShot {
         var costumeID = GetCostumeIDForCharacter(charID);
         if (!_characterBusts.ContainsKey(charID + "___" + costumeID)){
             var charBusts = CharacterDatabase.main.GetCharacter<RalraniaCharacter>(charID);
-            var bust = Instantiate(charBusts.GetBust(costumeID));
+            var bust = charBusts != null && charBusts.GetBust(costumeID) != null ? Instantiate(charBusts.GetBust(costumeID)) : null;
             _characterBusts.Add(charID + "___" + costumeID, bust);
         }
         var prefab = _characterBusts[charID + "___" + costumeID];
@@ -297,7 +296,7 @@ public class RalraniaCharacterShot : RalraniaShot {
             _currentCharacterSlot.Prep(prefab.gameObject);
         } else{
             _currentCharacterSlot = null;
-			Debug.LogWarning("No RalraniaCharacter found for "+CharacterDatabase.main.GetCharacter<RalraniaCharacter>(charID).localizedCharacterName);
+			Debug.LogWarning("No RalraniaCharacter found for "+charID);
         }
 		// Both the instance and static speaker IDs are set, even when no bust could be placed.
 		_currentShotCharacterID_Static = _currentCharacterID = charID;

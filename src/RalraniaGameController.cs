@@ -75,14 +75,15 @@ public class RalraniaGameController : GameController {
     public List<int> chaptersWhereAPromptWasSeen { get; set; }
 
     /// <summary>
-    /// Only replaces the manager when it is logged out. The replacement has no OnError handler,
-    /// unlike the one created in the constructor.
+    /// Only replaces the manager when it is logged out. The replacement keeps the OnError handler
+    /// and the event logger sends through it.
     /// </summary>
     public void ReconnectPlayFab()
     {
         if (!_playFabManager.IsLoggedIn())
         {
-            _playFabManager = new PlayFabManager(PLAYFAB_TITLE_ID);
+            _playFabManager = new PlayFabManager(PLAYFAB_TITLE_ID) { OnError = _playFabManager.OnError };
+            _appEventLogger = new AppEventLogger(_facebookManager, _playFabManager, _adjustManager);
         }
     }
 

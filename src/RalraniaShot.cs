@@ -53,17 +53,20 @@ public class RalraniaShot : MonoBehaviour {
         }
     }
 
+    private static int _enabledShots = 0;
+
     /// <summary>
-    /// Global tap input stays disabled while any shot is enabled; disabling any one shot turns it
-    /// back on.
+    /// Global tap input stays disabled while any shot is enabled; disabling the last enabled shot
+    /// turns it back on.
     /// </summary>
     void OnEnable()
     {
+        _enabledShots++;
         Tapable.globalDisable = true;
     }
     void OnDisable()
     {
-        Tapable.globalDisable = false;
+        Tapable.globalDisable = --_enabledShots > 0;
     }
 
     public virtual void OnSwitchedTo(){

@@ -103,13 +103,13 @@ public class RalraniaShotManager
 
     /// <summary>
     /// Gives the outgoing shot time to finish before it goes; the null check covers a shot
-    /// destroyed during the wait.
+    /// destroyed during the wait, and a shot made current again during the wait stays.
     /// </summary>
     private IEnumerator RemoveShotDelayed(RalraniaShot shot, float additionalWait = 0f)
     {
         yield return new WaitForSeconds(shot.deleteDelay + additionalWait);
 
-        if (shot != null)
+        if (shot != null && shot != _currentShot)
         {
             if (_loadedShots.ContainsValue(shot))
             {

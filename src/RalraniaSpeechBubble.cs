@@ -269,8 +269,8 @@ public class RalraniaSpeechBubble : MonoBehaviour
             if (addedText.Contains("<"))
             {
                 // Skips past a rich-text tag so the color tag is never placed inside it.
-                int tagStart = text.IndexOf(">", (int)oldTextProgress);
-                if (tagStart > 0)
+                int tagStart = text.IndexOf("<", (int)oldTextProgress);
+                if (tagStart >= 0)
                 {
                     int tagEnd = text.IndexOf(">", tagStart+1);
                     if (tagEnd > 0)

@@ -71,13 +71,14 @@ public class RalraniaSpeechBubbleSlot : MonoBehaviour
     }
 
     /// <summary>
-    /// _currentBubble is not cleared, but Unity's null check treats the destroyed bubble as null,
-    /// so Set makes a new one.
+    /// _currentBubble is cleared at once, since the bubble is only destroyed at the end of the
+    /// frame, so a Set in the same frame makes a new one.
     /// </summary>
     public void Remove()
     {
         if (_currentBubble != null)
             Destroy(_currentBubble.gameObject);
+        _currentBubble = null;
     }
 
     void OnDrawGizmos()

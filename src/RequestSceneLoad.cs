@@ -15,7 +15,8 @@ public class RequestSceneLoad : NSBehaviour
     private AssetBundleObject _header;
 
     /// <summary>
-    /// Both RequestThumbnail and RequestHeader hand their texture over through this event.
+    /// Both RequestThumbnail and RequestHeader hand their texture to their callback and to this
+    /// event.
     /// </summary>
     public Action<Texture2D> OnThumbnailLoaded = (Texture2D _) => { };
 
@@ -49,6 +50,7 @@ public class RequestSceneLoad : NSBehaviour
         // A result that is not a Texture2D is logged as an error and the event does not fire.
         if (text)
         {
+            thumbnailLoadedCallback.FireAction(text);
             OnThumbnailLoaded(text);
         }
         else

@@ -95,7 +95,7 @@ public class UIComingSoonBanner : MonoBehaviour
         {
             var gameController = GameManager.main.gameController as RalraniaGameController;
             gameController.playFabManager.GetCountryCode((countryCode) => {
-                if(allowedRegions.Contains(countryCode.ToUpper())) {
+                if(countryCode != null && allowedRegions.Contains(countryCode.ToUpper())) {
                     this.gameObject.SetActive(true);
                 }
             });

@@ -263,6 +263,21 @@ public class BootTests : EngineTest
         Assert.True(SceneManager.GetSceneByName("ConnectionError").isLoaded);
     }
 
+    // A chapter card's scene request hands its thumbnail and header from the bundle to the caller.
+    [Fact]
+    public void ASceneRequestHandsItsThumbnailAndHeaderToTheCaller()
+    {
+        Play(() => Logged(ChapterBegun));
+        var request = new GameObject("Chapter Card").AddComponent<RequestSceneLoad>();
+        JsonUtility.FromJsonOverwrite("{\"_thumbnail\":{\"_assetBundleName\":\"chapterart\",\"_assetName\":\"Chapter1Thumbnail\"},"
+            + "\"_header\":{\"_assetBundleName\":\"chapterart\",\"_assetName\":\"Chapter1Header\"}}", request);
+        Texture2D thumbnail = null, header = null;
+        request.RequestThumbnail(t => thumbnail = t);
+        request.RequestHeader(t => header = t);
+        Assert.True(Engine.RunUntil(() => thumbnail != null && header != null, 5));
+        Assert.Equal((256, 1024), (thumbnail.width, header.width));
+    }
+
     [Fact]
     public void WithoutABucketSettingTheS3AddressIsNotReachedAndTheErrorShows()
     {

@@ -405,6 +405,36 @@ public class ScreensTests : EngineTest
         Assert.Equal("Bo(Clone)", left.current.name);
         Assert.Equal(1f, Shader.globals["_RalraniaBustFlip"]);
         Assert.Equal("", ((RalraniaSpeechBubbleSlot)Get(bust, "leftBubbleSlot")).currentBubble.nameTextObject.text);
+
+        // Back to a shot before its delay has removed it: it stays shown, and taps stay off while a shot is shown.
+        bust.deleteDelay = 0.5f;
+        game.ShowShot(title, RalraniaShotTransitionType.Slide);
+        Engine.Run(0.2f);
+        game.ShowShot("527758623", RalraniaShotTransitionType.Slide);
+        Engine.Run(0.5f);
+        Assert.True(bust.gameObject.activeSelf);
+        Assert.True(Tapable.globalDisable);
+    }
+
+    // A line by a character with no bust, or with no bust profile at all, plays and completes.
+    [Fact]
+    public void LinesByCharactersWithoutABustStillPlay()
+    {
+        var game = Chapter();
+        AsyncHelper.StartCoroutine(StaticScriptCommands.ShowCharacterBustShot(RalraniaShotTransitionType.Cut));
+        Engine.Step();
+        CharacterDatabase.main.GetCharacter<RalraniaCharacter>("2").bust = null;
+        CharacterDatabase.main.GetEntry("612781639").characterProfile = null;
+        game.shotManager.PreloadCharacterBust("2");
+        Assert.Contains("Error: Could not find bust '2' with costume ID '", _log);
+        int done = 0;
+        foreach (var speaker in new[] { "2", "612781639" })
+        {
+            game.PlayLine(Line(speaker, "Hi"), () => done++);
+            Engine.Run(1f);
+            Tap();
+        }
+        Assert.Equal(2, done);
     }
 
     // Job 6: a line's text goes through the replacements and is revealed at the text speed; a tap finishes it, the
@@ -432,6 +462,21 @@ public class ScreensTests : EngineTest
         Engine.Step(3);
         Tap();
         Assert.Equal(1, done);
+
+        // Rich text is revealed letter by letter around its tags, never inside one.
+        const string rich = "<i>Psst</i>, look <b>up</b>";
+        game.PlayLine(Line("612781639", rich), () => done++);
+        var hiddenFrom = new SortedSet<int>();
+        for (int i = 0; i < 1000 && !bubble.textObject.text.EndsWith("<color=#0000></color>"); i++, Engine.Step())
+            hiddenFrom.Add(bubble.textObject.text.IndexOf("<color=#0000>"));
+        Assert.Equal(new[] { 0, 3, 4, 5, 6, 7, 11, 12, 13, 14, 15, 16, 17, 18, 21, 22, 23 }, hiddenFrom);
+
+        // A slot's bubble removed and set again in one frame is a new bubble that stays.
+        var slot = (RalraniaSpeechBubbleSlot)Get(game.shotManager.currentShot, "rightBubbleSlot");
+        slot.Remove();
+        var replaced = slot.Set();
+        Engine.Step();
+        Assert.True(replaced != null && replaced != bubble);
     }
 
     // Job 7: a choice shows one bubble per option; pressing one selects it on the choice.
@@ -487,6 +532,13 @@ public class ScreensTests : EngineTest
         Engine.Run(2f);
         Assert.Same(Find<JournalShotList>().shots[1], game.shotManager.currentShot);
         Assert.Equal(new Vector3(100, 0, -10), camera.transform.position);
+
+        // The camera lets go of the shots it was given, all but the last.
+        var pages = Enumerable.Range(0, 3).Select(i => Make<RalraniaJournalShot>()).ToList();
+        pages.ForEach(camera.Advance);
+        camera.RemoveOldShots();
+        Engine.Step();
+        Assert.Equal(new[] { true, true, false }, pages.Select(p => p == null));
     }
 
     // Job 9: the title card shows "Chapter N" and the title for its clip's length.

@@ -344,6 +344,27 @@ public class StoreTests : EngineTest
         Assert.Null(Controller.playFabManager.economy);
     }
 
+    // Job 1: a resume after a failed sign-in signs in anew; the new sign-in's errors show on the connection error
+    // screen, and events go to PlayFab once it succeeds.
+    [Fact]
+    public void AResumeSignsInAgainWithErrorsShownAndEventsSent()
+    {
+        var loaded = ConnectionErrorScene();
+        PlayFabServerStandIn.FailNextLogin("The service is down");
+        Player.Start();
+        Assert.True(Engine.RunUntil(() => loaded.Count > 0, 10));
+        PlayFabServerStandIn.FailNextLogin("The service is still down");
+        Engine.SendFocus(true);
+        Engine.Step(3);
+        Assert.Equal("PlayFab Error\nPlayFab Error", loaded[0].ErrorMessageText.text);
+
+        Engine.SendFocus(true);
+        Engine.Step(3);
+        Controller.appEventLogger.LogEvent("open_store", new Dictionary<string, object>());
+        Engine.Step(3);
+        Assert.Contains(PlayFabServerStandIn.Events, e => e.EventName == "open_store");
+    }
+
     // Job 1: Clear Data reloads a signed-in game; the new controller signs in again, so the first
     // chapter loads and the counter shows the balance.
     [Fact]
@@ -604,6 +625,24 @@ public class StoreTests : EngineTest
         Assert.Equal((2f, 300f), (us.BannerAspectRatioFitter.aspectRatio, us.Layout.preferredHeight));
         Assert.True(us.Banner.gameObject.activeSelf);
         Assert.False(us.URLButton.enabled);
+    }
+
+    // Job 11: with no country or continent code stored, PlayFab is asked once and answers null: a limited banner stays hidden.
+    [Fact]
+    public void WithNoCodeStoredPlayFabIsAskedOnceAndALimitedBannerStaysHidden()
+    {
+        var game = Boot();
+        var banner = Build<UIComingSoonBanner>();
+        banner.Init(JsonUtility.FromJson<RalraniaComingSoonBanner>("{\"_banner\":{\"_assetBundleName\":\"chapterart\",\"_assetName\":\"Chapter2Header\"},"
+            + "\"_title\":\"Coming soon\",\"_height\":300,\"_allowedCountryCodes\":[\"us\"]}"));
+        var continents = new List<string>();
+        game.playFabManager.GetContinentCode(continents.Add);
+        Engine.Run(1);
+
+        Assert.Equal(2, PlayFabServerStandIn.Requests.OfType<GetUserDataRequest>().Count());
+        Assert.Equal(new string[] { null }, continents);
+        Assert.False(banner.gameObject.activeSelf);
+        Assert.DoesNotContain(_log, l => l.Contains("NullReferenceException"));
     }
 
     // SeasonOne and S1 are one season: clearing every season pass clears it once and answers once.

@@ -51,7 +51,7 @@ namespace Ralrania.PlayFabInterface
                 PlayFabClientAPI.GetUserData(getDataRequest, delegate (GetUserDataResult userDataResult) {
                     if (!userDataResult.Data.ContainsKey("ContinentCode"))
                     {
-                        GetContinentCode(callback);
+                        callback.FireAction(null);
                     }
                     else
                     {
@@ -74,7 +74,7 @@ namespace Ralrania.PlayFabInterface
                 PlayFabClientAPI.GetUserData(getDataRequest, delegate (GetUserDataResult userDataResult) {
                     if (!userDataResult.Data.ContainsKey("CountryCode"))
                     {
-                        GetCountryCode(callback);
+                        callback.FireAction(null);
                     }
                     else
                     {
