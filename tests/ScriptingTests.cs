@@ -306,6 +306,7 @@ public class ScriptingTests : EngineTest
         string later = "{\"nm\":\"later\",\"typ\":\"VelveZo.JalriRix.LaterParameter\",\"val\":3}";
         GlobalVariableManager.main.LoadStateFromJSON(MiniJSON.Json.Serialize(new List<string> { later }));
         Assert.Contains(later, (List<object>)MiniJSON.Json.Deserialize(GlobalVariableManager.main.SaveStateToJSON()));
+        Globals();
     }
 
     [Fact]
