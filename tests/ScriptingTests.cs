@@ -273,12 +273,12 @@ public class ScriptingTests : EngineTest
     }
 
     // Command arguments with no setting in the editor: an enum without default, an array, a string defaulting to null.
-    public static void CommandArgs(AvatarTarget part, int[] counts, string note = null) { }
+    static void CommandArgs(AvatarTarget part, int[] counts, string note = null) { }
 
     [Fact]
     public void CommandParametersAreMadeFromTheirArgumentsAndSurviveASaveAndReload()
     {
-        var args = typeof(ScriptingTests).GetMethod(nameof(CommandArgs)).GetParameters().Select(a => Parameter.CreateParameterFromParameterInfo(a)).ToArray();
+        var args = typeof(ScriptingTests).GetMethod(nameof(CommandArgs), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetParameters().Select(a => Parameter.CreateParameterFromParameterInfo(a)).ToArray();
         Assert.Equal("Root", new VelveZo.Core.DataHelper(args[0].ToData().ToJSON()).GetValue<string>("sVal"));
         Assert.Equal(typeof(List<int>), args[1].rawValueType);
         Assert.Null(args[2].value);
