@@ -267,7 +267,8 @@ public class RalraniaCharacterShot : RalraniaShot {
             var charBusts = CharacterDatabase.main.GetCharacter<RalraniaCharacter>(charID);
             if (charBusts != null) {
                 // A missing bust source is not instantiated, so it reaches the check below.
-                var bust = charBusts.GetBust(costumeID) != null ? Instantiate(charBusts.GetBust(costumeID)) : null;
+                var source = charBusts.GetBust(costumeID);
+                var bust = source != null ? Instantiate(source) : null;
                 if (bust != null)
                 {
                     bust.gameObject.SetActive(false);
@@ -288,7 +289,8 @@ public class RalraniaCharacterShot : RalraniaShot {
         var costumeID = GetCostumeIDForCharacter(charID);
         if (!_characterBusts.ContainsKey(charID + "___" + costumeID)){
             var charBusts = CharacterDatabase.main.GetCharacter<RalraniaCharacter>(charID);
-            var bust = charBusts != null && charBusts.GetBust(costumeID) != null ? Instantiate(charBusts.GetBust(costumeID)) : null;
+            var source = charBusts != null ? charBusts.GetBust(costumeID) : null;
+            var bust = source != null ? Instantiate(source) : null;
             _characterBusts.Add(charID + "___" + costumeID, bust);
         }
         var prefab = _characterBusts[charID + "___" + costumeID];
