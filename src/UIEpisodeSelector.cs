@@ -49,7 +49,7 @@ public class UIEpisodeSelector : MonoBehaviour
         return diagonal;
     }
 
-    public void Init (RalraniaEpisode episode, RalraniaAchievementManager acheivements, Action<RalraniaChapterPlayData> onChapterTappedCallback)
+    public void Init (RalraniaEpisode episode, RalraniaAchievementManager achievements, Action<RalraniaChapterPlayData> onChapterTappedCallback)
     {
         TitleText.text = episode.Title;
         name = episode.Title;
@@ -63,7 +63,7 @@ public class UIEpisodeSelector : MonoBehaviour
             chapterData.chapterObject = chapter;
             chapterData.chapterIndex = j;
             chapterData.isResuming = false;
-            chapterData.LoadAchievementState (acheivements);
+            chapterData.LoadAchievementState (achievements);
             var chapterSelector = Instantiate (ChapterSelectorPrefab);
             chapterSelector.Init (chapterData, onChapterTappedCallback);
             chapterSelector.transform.SetParent (ChapterParent, false);
