@@ -141,13 +141,13 @@ public class UISynopsisOverlay : UIOverlayMenu
 
         for (int i = 0; i < playData.chapterObject.Achievements.Count; ++i)
         {
-            RalraniaAchievement instruction = playData.chapterObject.Achievements[i];
+            RalraniaAchievement achievement = playData.chapterObject.Achievements[i];
 
-            UIAchievementItem newInstruction = Instantiate(AchievementItemObject);
+            UIAchievementItem achievementItem = Instantiate(AchievementItemObject);
             // The achievement index i is how unlock state is looked up, so the order must match
             // chapterObject.Achievements.
-            newInstruction.Init(instruction.Description, playData.IsAchievementUnlocked(i));
-            newInstruction.transform.SetParent(AchievementParent, false);
+            achievementItem.Init(achievement.Description, playData.IsAchievementUnlocked(i));
+            achievementItem.transform.SetParent(AchievementParent, false);
         }
 
         AchievementItemObject.gameObject.SetActive(false);
