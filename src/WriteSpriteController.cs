@@ -74,13 +74,13 @@ public class WriteSpriteController : MonoBehaviour {
 		}
 
 		if(hasText){
-			var t2 = GetComponent<UnityEngine.UI.Text>().material;
-			t2.SetFloat("_Progress", t);
+			var textMaterial = GetComponent<UnityEngine.UI.Text>().material;
+			textMaterial.SetFloat("_Progress", t);
 		}
 
 		if(hasImage){
-			var t3 = GetComponent<UnityEngine.UI.Image>().material;
-			t3.SetFloat("_Progress", t);
+			var imageMaterial = GetComponent<UnityEngine.UI.Image>().material;
+			imageMaterial.SetFloat("_Progress", t);
 		}
 	}
 
@@ -91,13 +91,13 @@ public class WriteSpriteController : MonoBehaviour {
 		}
 
 		if(hasText){
-			var t2 = GetComponent<UnityEngine.UI.Text>().material;
-			StartCoroutine(HangmanFill(t2, animTime, waitTime, exitFade));
+			var textMaterial = GetComponent<UnityEngine.UI.Text>().material;
+			StartCoroutine(HangmanFill(textMaterial, animTime, waitTime, exitFade));
 		}
 
 		if(hasImage){
-			var t3 = GetComponent<UnityEngine.UI.Image>().material;
-			StartCoroutine(HangmanFill(t3, animTime, waitTime, exitFade));
+			var imageMaterial = GetComponent<UnityEngine.UI.Image>().material;
+			StartCoroutine(HangmanFill(imageMaterial, animTime, waitTime, exitFade));
 		}		
 	}
 
