@@ -19,7 +19,7 @@ public class InvalidTapCatcher : MonoBehaviour, IPointerClickHandler, IDragHandl
         {
             Vector3 position = eventData.pointerCurrentRaycast.worldPosition;
             position.z = ParticleZDepth;
-            ParticleSystem p = (ParticleSystem)Instantiate(ParticlePrefab);
+            ParticleSystem p = Instantiate(ParticlePrefab);
             p.transform.position = position;
             p.Play();
             StartCoroutine(DestroyParticlesWhenFinished(p));
