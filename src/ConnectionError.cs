@@ -23,7 +23,7 @@ public class ConnectionError : MonoBehaviour {
 	[Space]
 	public UIColorScheme ErrorMessageVisibleColorScheme;
 
-	private bool _RetryButtonEnabled;
+	private bool _retryButtonEnabled;
 	private Text _retryButtonText;
 
 	public static void Show() {
@@ -59,7 +59,7 @@ public class ConnectionError : MonoBehaviour {
 
 		ErrorMessageBox.gameObject.SetActive(false);
 
-		_RetryButtonEnabled = true;
+		_retryButtonEnabled = true;
 
 		// Add tap to see error message
 		var errorMessageButton = ErrorMessageBox.gameObject.AddComponent<Button>();
@@ -104,18 +104,18 @@ public class ConnectionError : MonoBehaviour {
 		if (Application.internetReachability == NetworkReachability.NotReachable) {
 			// The flag makes the label and interactable changes happen once per state change, not
 			// every frame.
-			if (_RetryButtonEnabled) {
+			if (_retryButtonEnabled) {
 				_retryButtonText.text = "Waiting For Connection...";
 				RetryButton.interactable = false;
-				_RetryButtonEnabled = false;
+				_retryButtonEnabled = false;
 			}
 		}
 		else {
-			if (!_RetryButtonEnabled) {
+			if (!_retryButtonEnabled) {
 				// Network connection restored, enable the retry button
 				_retryButtonText.text = "Continue";
 				RetryButton.interactable = true;
-				_RetryButtonEnabled = true;
+				_retryButtonEnabled = true;
 
 				// Stop the spin animation.
 				DOTween.Kill(RetryButton, false);
