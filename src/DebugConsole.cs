@@ -18,18 +18,18 @@ public class DebugConsole : MonoBehaviour
                 s_Instance = FindObjectOfType(typeof(DebugConsole)) as DebugConsole;
                 if (s_Instance == null)
                 {
-                    GameObject navRoot = new GameObject();
+                    GameObject consoleRoot = new GameObject();
                     // Built inactive, so Awake finds the parent and the line the console prefab holds.
-                    navRoot.SetActive(false);
-                    DebugConsole console = navRoot.AddComponent(typeof(DebugConsole)) as DebugConsole;
+                    consoleRoot.SetActive(false);
+                    DebugConsole console = consoleRoot.AddComponent(typeof(DebugConsole)) as DebugConsole;
                     console.ConsoleParent = new GameObject("ConsoleParent");
-                    console.ConsoleParent.transform.SetParent(navRoot.transform, false);
+                    console.ConsoleParent.transform.SetParent(consoleRoot.transform, false);
                     DebugConsoleLine line = new GameObject("DebugConsoleLine").AddComponent<DebugConsoleLine>();
                     line.transform.SetParent(console.ConsoleParent.transform, false);
                     line.CanvasGroup = line.gameObject.AddComponent<CanvasGroup>();
                     line.MessageText = line.gameObject.AddComponent<Text>();
-                    navRoot.name = "DebugConsoleController";
-                    navRoot.SetActive(true);
+                    consoleRoot.name = "DebugConsoleController";
+                    consoleRoot.SetActive(true);
                     s_Instance = FindObjectOfType(typeof(DebugConsole)) as DebugConsole;
                 }
             }
