@@ -30,7 +30,7 @@ public class GlowingObject : MonoBehaviour {
 			return _intensity == -100f ? _internalIntensity : _intensity;
 		}
 		set {
-			SetIntesity(value, false);
+			SetIntensity(value, false);
 		}
 	}
     public Color color {
@@ -91,7 +91,7 @@ public class GlowingObject : MonoBehaviour {
 	void LateUpdate() {
 		if (constantUpdate && intensity != _internalIntensity) {
 			_internalIntensity = _intensity;
-			SetIntesity(_intensity, true);
+			SetIntensity(_intensity, true);
 		}
 
 	}
@@ -123,7 +123,7 @@ public class GlowingObject : MonoBehaviour {
 	/// force reapplies even an unchanged value. Lights get intens × lightMultiplier, so 2 × 0.5
 	/// gives 1.
 	/// </summary>
-	public void SetIntesity(float intens, bool force) {
+	public void SetIntensity(float intens, bool force) {
 		if (_intensity == intens && !force) {
 			return;
 		}
