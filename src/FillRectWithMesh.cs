@@ -41,32 +41,32 @@ public class FillRectWithMesh : MonoBehaviour {
 		var parentRect = transform.parent.gameObject.GetComponent<RectTransform>();
 		// Per-axis fit. Example: a 300x400 parent with a 2x4 mesh gives 150 and 100, and
 		// preserveAspect keeps the smaller value, 100, for both.
-		var scale = parentRect.rect.width / _meshBounds.size.x;
-		var scalez = parentRect.rect.height / _meshBounds.size.y;
+		var scaleX = parentRect.rect.width / _meshBounds.size.x;
+		var scaleY = parentRect.rect.height / _meshBounds.size.y;
 		// Depth is not fitted to the rect; it only takes scaleModifier.
-		var scalex = 1f;
+		var scaleZ = 1f;
 		if (preserveAspect) {
-			if (scale > scalez) {
-				scale = scalez;
+			if (scaleX > scaleY) {
+				scaleX = scaleY;
 			} else {
-				scalez = scale;
+				scaleY = scaleX;
 			}
 		}
 		
-		scale *= scaleModifier;
-		scalez *= scaleModifier;
-		scalex *= scaleModifier;
-		transform.localScale = new Vector3(flip ? -scale : scale, scalez, scalex);
+		scaleX *= scaleModifier;
+		scaleY *= scaleModifier;
+		scaleZ *= scaleModifier;
+		transform.localScale = new Vector3(flip ? -scaleX : scaleX, scaleY, scaleZ);
 		var center = new Vector3(_meshBounds.center.x * transform.localScale.x, _meshBounds.center.y * transform.localScale.y, _meshBounds.center.z * transform.localScale.z);
 		if (preserveAspect)
 		{
-			var foo = _meshBounds.size.x * scale;
-			var boo = _meshBounds.size.y * scalez;
+			var scaledWidth = _meshBounds.size.x * scaleX;
+			var scaledHeight = _meshBounds.size.y * scaleY;
 			var offset = Vector3.zero;
 			// Spreads leftover space by the parent pivot. Example: width 300 with the mesh at 200
 			// leaves 100, so pivot 0 gives 50, pivot 0.5 gives 0 (centred) and pivot 1 gives -50.
-			offset.x = Mathf.Lerp((parentRect.rect.width - foo) / 2f, -(parentRect.rect.width - foo) / 2f, _xAnchor);
-			offset.y = Mathf.Lerp((parentRect.rect.height - boo) / 2f, -(parentRect.rect.height - boo) / 2f, _yAnchor);
+			offset.x = Mathf.Lerp((parentRect.rect.width - scaledWidth) / 2f, -(parentRect.rect.width - scaledWidth) / 2f, _xAnchor);
+			offset.y = Mathf.Lerp((parentRect.rect.height - scaledHeight) / 2f, -(parentRect.rect.height - scaledHeight) / 2f, _yAnchor);
 			center += offset;
 		}
 		transform.localPosition = new Vector3(
