@@ -187,10 +187,10 @@ public class GlobalVariableManager : SingletonAsset, ISerializationCallbackRecei
     }
 
     public void LoadStateFromJSON(string json) {
-        var l = (List<object>)Json.Deserialize(json);
+        var savedVariables = (List<object>)Json.Deserialize(json);
         // A null result loads nothing.
-        if (l != null) {
-            foreach (var serial in l) {
+        if (savedVariables != null) {
+            foreach (var serial in savedVariables) {
                 var dataHelper = new DataHelper((string)serial);
                 var variable = GetVariable(Parameter.GetNameFromData(dataHelper));
 
