@@ -807,28 +807,28 @@ public class RalraniaGameInstance : GameInstance
 
         // Takes the last idle source in the pool, not the first; if every source is busy a new one
         // is added, so the pool only grows.
-        AudioSource candiateSource = null;
+        AudioSource candidateSource = null;
         for (int i = 0; i < _globalAudioSourcePool.Count; ++i)
         {
             if (!_globalAudioSourcePool[i].isPlaying)
             {
-                candiateSource = _globalAudioSourcePool[i];
+                candidateSource = _globalAudioSourcePool[i];
             }
         }
 
-        if (candiateSource == null)
+        if (candidateSource == null)
         {
-            candiateSource = CreateGlobalAudioSource();
-            _globalAudioSourcePool.Add(candiateSource);
+            candidateSource = CreateGlobalAudioSource();
+            _globalAudioSourcePool.Add(candidateSource);
         }
 
         // The source's object is reactivated before playing.
-        candiateSource.gameObject.SetActive(true);
-        candiateSource.clip = clip;
-        candiateSource.volume = volumeScale;
-        candiateSource.name = clip.name; // makes "showing which audio is playing" debugging in the inspector easier
-        candiateSource.loop = false;
-        candiateSource.Play();
+        candidateSource.gameObject.SetActive(true);
+        candidateSource.clip = clip;
+        candidateSource.volume = volumeScale;
+        candidateSource.name = clip.name; // makes "showing which audio is playing" debugging in the inspector easier
+        candidateSource.loop = false;
+        candidateSource.Play();
     }
 
     private AudioSource CreateGlobalAudioSource()
