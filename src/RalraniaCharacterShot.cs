@@ -264,10 +264,10 @@ public class RalraniaCharacterShot : RalraniaShot {
     /// </summary>
     public void LoadCharacter(string charID, string costumeID = ""){
         if (!_characterBusts.ContainsKey(charID + "___" + costumeID)){
-            var charBusts = CharacterDatabase.main.GetCharacter<RalraniaCharacter>(charID);
-            if (charBusts != null) {
+            var character = CharacterDatabase.main.GetCharacter<RalraniaCharacter>(charID);
+            if (character != null) {
                 // A missing bust source is not instantiated, so it reaches the check below.
-                var source = charBusts.GetBust(costumeID);
+                var source = character.GetBust(costumeID);
                 var bust = source != null ? Instantiate(source) : null;
                 if (bust != null)
                 {
@@ -288,8 +288,8 @@ public class RalraniaCharacterShot : RalraniaShot {
         _currentCharacterSlot = GetSlot(framing, distance);
         var costumeID = GetCostumeIDForCharacter(charID);
         if (!_characterBusts.ContainsKey(charID + "___" + costumeID)){
-            var charBusts = CharacterDatabase.main.GetCharacter<RalraniaCharacter>(charID);
-            var source = charBusts != null ? charBusts.GetBust(costumeID) : null;
+            var character = CharacterDatabase.main.GetCharacter<RalraniaCharacter>(charID);
+            var source = character != null ? character.GetBust(costumeID) : null;
             var bust = source != null ? Instantiate(source) : null;
             _characterBusts.Add(charID + "___" + costumeID, bust);
         }
