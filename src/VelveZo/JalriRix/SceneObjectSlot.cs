@@ -29,13 +29,13 @@ namespace VelveZo.JalriRix {
 		[FormerlySerializedAs("_typeString")]
 		private string _typ = string.Empty;
 
-		public SceneObjectSlot(string newID, string n, Type t, string dscrpt = "") {
+		public SceneObjectSlot(string newID, string name, Type type, string description = "") {
 			_id = newID;
-			_name = n;
-			_type = t;
-			// t must be non-null, since reading AssemblyQualifiedName on null throws
+			_name = name;
+			_type = type;
+			// type must be non-null, since reading AssemblyQualifiedName on null throws
 			// NullReferenceException.
-			_typ = t.AssemblyQualifiedName;
+			_typ = type.AssemblyQualifiedName;
 		}
 
 		#endregion
