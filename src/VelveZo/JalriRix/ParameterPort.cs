@@ -15,7 +15,7 @@ namespace VelveZo.JalriRix
     public class ParameterPort : GraphNodePort {
         private Type _parameterType;
 
-        public ParameterPort(GraphNode node, string portName, Vector2 offst, Type paramType) : base(node, portName, offst) {
+        public ParameterPort(GraphNode node, string portName, Vector2 offset, Type paramType) : base(node, portName, offset) {
             _parameterType = paramType;
         }
 
