@@ -54,9 +54,9 @@ namespace VelveZo.JalriRix {
 		/// <summary>
 		/// Initializes the Enumeration parameter with an explicit Enum Type
 		/// </summary>
-		/// <param name="eTyp">An Enum Type representing the type of enum that this parameter will accept</param>
-		public void Initialize(Type eTyp) {
-			_enumType = eTyp;
+		/// <param name="enumType">An Enum Type representing the type of enum that this parameter will accept</param>
+		public void Initialize(Type enumType) {
+			_enumType = enumType;
 		}
 
 		/// <summary>
@@ -74,8 +74,7 @@ namespace VelveZo.JalriRix {
 				// integer instead.
 				value = Enum.Parse(_enumType, s);
 			}
-			catch ( Exception e ) {
-				Type errorType = e.GetType();
+			catch ( Exception ) {
 				value = Enum.ToObject(_enumType, data.GetValue<int>("iVal", 0));
 			}
 
