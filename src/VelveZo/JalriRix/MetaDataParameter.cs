@@ -30,8 +30,7 @@ namespace VelveZo.JalriRix {
 		/// </summary>
 		/// <returns>The DataHelper with the parameters serialized</returns>
 		public override DataHelper ToData() {
-			DataHelper dataHelper = base.ToData();
-			return dataHelper;
+			return base.ToData();
 		}
 
 		/// <summary>

@@ -158,10 +158,9 @@ namespace VelveZo.JalriRix
         public static Parameter CreateParameterFromParameterInfo(ParameterInfo param,ParameterClassTypeAttribute paramAtt=null)
         {
             Parameter p = null;
-            if (paramAtt != null && (paramAtt).paramName == param.Name)
+            if (paramAtt != null && paramAtt.paramName == param.Name)
             {
-                ParameterClassTypeAttribute att = paramAtt;
-                p = CreateParameterOfType(param.Name, att.parameterClassType);
+                p = CreateParameterOfType(param.Name, paramAtt.parameterClassType);
                 InitializeSpecialParameter(p, param.ParameterType);
             }
             else

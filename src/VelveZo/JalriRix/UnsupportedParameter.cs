@@ -40,8 +40,7 @@ namespace VelveZo.JalriRix {
 		/// <returns>The DataHelper with the parameters serialized</returns>
 		public override DataHelper ToData() {
 			// The kept data is saved as it was loaded, so a version that knows its type can read it.
-			DataHelper dataHelper = _rawJson == null ? base.ToData() : new DataHelper(_rawJson);
-			return dataHelper;
+			return _rawJson == null ? base.ToData() : new DataHelper(_rawJson);
 		}
 
 		/// <summary>
