@@ -15,7 +15,7 @@ namespace VelveZo.JalriRix
     public class ParameterPort : GraphNodePort {
         private Type _parameterType;
 
-        public ParameterPort(GraphNode node, string portName, Vector2 offset, Type paramType) : base(node, portName, offset) {
+        public ParameterPort(GraphNode node, string portName, Vector2 offst, Type paramType) : base(node, portName, offst) {
             _parameterType = paramType;
         }
 

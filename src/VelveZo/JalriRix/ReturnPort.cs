@@ -18,7 +18,7 @@ namespace VelveZo.JalriRix
         private object _storedReturnValue;
         private bool _store = false;
 
-        public ReturnPort(GraphNode node, string portName, Vector2 offset, Type retType) : base(node, portName, offset) {
+        public ReturnPort(GraphNode node, string portName, Vector2 offst, Type retType) : base(node, portName, offst) {
             _returnType = retType;
             // DBNull marks nothing stored, so a stored null still counts as a value.
             _storedReturnValue = System.DBNull.Value;
