@@ -11,28 +11,28 @@ public class SpawnParticles : MonoBehaviour
         {
             ParticleSystem p = Spawn();
 
-            StartCoroutine(DestoryParticlesWhenDone(p));
+            StartCoroutine(DestroyParticlesWhenDone(p));
         }
     }
 
     public ParticleSystem Spawn()
     {
-        ParticleSystem prefab = null;
+        ParticleSystem particles = null;
 
         if (ParticlesPrefab != null)
         {
-            prefab = Instantiate(ParticlesPrefab);
-            prefab.transform.SetParent(transform, false);
-            prefab.Play();
+            particles = Instantiate(ParticlesPrefab);
+            particles.transform.SetParent(transform, false);
+            particles.Play();
         }
 
-        return prefab;
+        return particles;
     }
 
     /// <summary>
     /// IsAlive(true) includes child systems, so the object goes only after all particles are gone.
     /// </summary>
-    IEnumerator DestoryParticlesWhenDone(ParticleSystem p)
+    IEnumerator DestroyParticlesWhenDone(ParticleSystem p)
     {
         if (p == null) yield break;
 
