@@ -154,16 +154,15 @@ public class Tapable : EventSender, IPointerClickHandler, IBeginDragHandler, IDr
                 gameObject.gameObject.GetComponent<Collider2D>().bounds.center +
                 Vector3.back;
 
-            GameObject prefab =
+            GameObject glintObject =
                 Instantiate(
                     glintPrefab,
                     finalPosition,
                     gameObject.transform.rotation,
-                    gameObject.transform)
-                    as GameObject;
+                    gameObject.transform);
 
             _glint =
-                prefab.GetComponent<Glint>();
+                glintObject.GetComponent<Glint>();
 
             _glint.transform.localScale = glintPrefab.transform.localScale;
 
