@@ -43,15 +43,15 @@ public class RequestSceneLoad : NSBehaviour
             }, null);
     }
 
-    private void TextureAssetLoaded(UnityEngine.Object obj, Action<Texture2D> thumbnailLoadedCallback)
+    private void TextureAssetLoaded(UnityEngine.Object obj, Action<Texture2D> loadedCallback)
     {
 
-        Texture2D text = obj as Texture2D;
+        Texture2D texture = obj as Texture2D;
         // A result that is not a Texture2D is logged as an error and the event does not fire.
-        if (text)
+        if (texture)
         {
-            thumbnailLoadedCallback.FireAction(text);
-            OnThumbnailLoaded(text);
+            loadedCallback.FireAction(texture);
+            OnThumbnailLoaded(texture);
         }
         else
         {
