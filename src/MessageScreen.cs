@@ -18,12 +18,12 @@ public class MessageScreen : MonoBehaviour {
 
 	private float _startTime;
 
-	private EventSystem _old;
+	private EventSystem _previousEventSystem;
 
 	// Use this for initialization
 	void Awake () {
 		// The previous EventSystem is stored so Destroy can restore it.
-		_old = EventSystem.current;
+		_previousEventSystem = EventSystem.current;
 		EventSystem.current = GetComponent<EventSystem>();
 		GetComponent<UIGroup>().Enable(true);
 		_startTime = Time.realtimeSinceStartup;
@@ -65,7 +65,7 @@ public class MessageScreen : MonoBehaviour {
 	public void Destroy()
 	{
 		// Input comes back first, then the group fades, and the object is removed a second later.
-		EventSystem.current = _old;
+		EventSystem.current = _previousEventSystem;
 		GetComponent<UIGroup>().Enable(false);
 		UnityEngine.Object.Destroy(gameObject, 1.0f);
 	}
