@@ -19,9 +19,9 @@ public class PreloadBust : MonoBehaviour
 
         yield return null;
 
-        foreach(BustToLoad busttoload in bustsToLoad)
+        foreach(BustToLoad bustToLoad in bustsToLoad)
         {
-            RalraniaGameInstance.current.shotManager.PreloadCharacterBust(busttoload.character, busttoload.costume);
+            RalraniaGameInstance.current.shotManager.PreloadCharacterBust(bustToLoad.character, bustToLoad.costume);
         }
     }
 
