@@ -574,11 +574,11 @@ public static class StaticScriptCommands
         RalraniaGameInstance.current.achievementsManager.SetAchievement(id);
 
         // The popup is spawned from Resources and shows the id as given.
-        var achievePrefab = GameObject.Instantiate(Resources.Load("Achievement UI Canvas")) as GameObject;
-        if (achievePrefab)
+        var achievementCanvas = GameObject.Instantiate(Resources.Load("Achievement UI Canvas")) as GameObject;
+        if (achievementCanvas)
         {
-            var achievementText = achievePrefab.GetComponentInChildren<RalraniaAchievementMessage>();
-            achievementText.SetText(id);
+            var achievementMessage = achievementCanvas.GetComponentInChildren<RalraniaAchievementMessage>();
+            achievementMessage.SetText(id);
         }
 
     }
