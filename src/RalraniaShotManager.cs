@@ -92,10 +92,10 @@ public class RalraniaShotManager
 
         if (!_loadedShots.ContainsKey(shotID))
         {
-            RalraniaShot prefab = GameObject.Instantiate(shotPrefab, new Vector3(1000f, 1000f), Quaternion.identity);
-            prefab.gameObject.SetActive(false);
+            RalraniaShot shotInstance = GameObject.Instantiate(shotPrefab, new Vector3(1000f, 1000f), Quaternion.identity);
+            shotInstance.gameObject.SetActive(false);
 
-            _loadedShots.Add(shotID, prefab);
+            _loadedShots.Add(shotID, shotInstance);
         }
 
         yield break;
@@ -132,10 +132,10 @@ public class RalraniaShotManager
 
         if (!_loadedShots.ContainsKey("889009584"))
         {
-            RalraniaShot prefab = GameObject.Instantiate(shotPrefab, new Vector3(1000f, 1000f), Quaternion.identity);
-            prefab.gameObject.SetActive(false);
+            RalraniaShot shotInstance = GameObject.Instantiate(shotPrefab, new Vector3(1000f, 1000f), Quaternion.identity);
+            shotInstance.gameObject.SetActive(false);
 
-            _loadedShots.Add("889009584", prefab);
+            _loadedShots.Add("889009584", shotInstance);
         }
 
         return _loadedShots["889009584"];
