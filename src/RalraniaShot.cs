@@ -150,7 +150,7 @@ public class RalraniaShot : MonoBehaviour {
             // instance.
             if (GameObjectHelper.IsPrefab(choiceBubbles.gameObject)){
                 Debug.Log("Instantiating choice bubbles");
-                RalraniaChoiceBubbles instantiated = Instantiate(choiceBubbles) as RalraniaChoiceBubbles;
+                RalraniaChoiceBubbles instantiated = Instantiate(choiceBubbles);
                 Transform parent = transform;
                 if (choiceParent != null){
                     parent = choiceParent;
@@ -160,8 +160,8 @@ public class RalraniaShot : MonoBehaviour {
             }
         } else{
             // Loads "DefaultChoicePrefab" from Resources when no bubbles are assigned.
-            var prefab = Instantiate(Resources.Load("DefaultChoicePrefab") as GameObject) as GameObject;
-            var choiceInstance = prefab.GetComponent<RalraniaChoiceBubbles>();
+            var choiceObject = Instantiate(Resources.Load("DefaultChoicePrefab") as GameObject);
+            var choiceInstance = choiceObject.GetComponent<RalraniaChoiceBubbles>();
             Transform parent = transform;
             if (choiceParent != null){
                 parent = choiceParent;
