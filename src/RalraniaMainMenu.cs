@@ -154,9 +154,9 @@ public class RalraniaMainMenu : MonoBehaviour
         overlay.Init(playData, playData.isLocked, () => onPlay(playData));
         _overlayStack.ShowOverlayMenu(overlay);
 
-        var bgc = (RalraniaGameController)GameManager.main.gameController;
+        var gameController = (RalraniaGameController)GameManager.main.gameController;
 
-        bgc.appEventLogger.LogEvent(
+        gameController.appEventLogger.LogEvent(
             "chapter_clicked",
             new Dictionary<string, object>
             {
@@ -177,9 +177,9 @@ public class RalraniaMainMenu : MonoBehaviour
             var store = Instantiate(StoreOverlayPrefab);
             _overlayStack.PushOverlayMenu(store);
             
-            var giCurrent = GameManager.main.gameController as RalraniaGameController;
+            var gameController = GameManager.main.gameController as RalraniaGameController;
 
-            giCurrent.appEventLogger.LogEvent(
+            gameController.appEventLogger.LogEvent(
                 "open_store",
                 new Dictionary<string, object>
                 {

@@ -214,8 +214,8 @@ public class RalraniaNightDraftPlayer : NightDraftBasePlayer
         // The analytics event is skipped when no GameManager exists, but the choice is still
         // recorded.
         if (GameManager.main != null) {
-            var bgc = (RalraniaGameController)GameManager.main.gameController;
-            bgc.appEventLogger.LogEvent(
+            var gameController = (RalraniaGameController)GameManager.main.gameController;
+            gameController.appEventLogger.LogEvent(
                 "dialogue_chosen",
                 new Dictionary<string, object>
                 {

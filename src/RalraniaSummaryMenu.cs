@@ -319,8 +319,8 @@ public class RalraniaSummaryMenu : MonoBehaviour
 
         NextChapterSelector.Init(data, (RalraniaChapterPlayData x) =>
         {
-            var beeb = GameManager.main.gameController as RalraniaGameController;
-            var unlocked = beeb.UnlockedChapters.IsChapterUnlocked(x.chapterObject.id);
+            var ralrania = GameManager.main.gameController as RalraniaGameController;
+            var unlocked = ralrania.UnlockedChapters.IsChapterUnlocked(x.chapterObject.id);
             PlayChapter(x, onPlayNextChapter, unlocked);
         },GetTicketsRequiredToStart(data.chapterObject) != 0);
 
@@ -375,8 +375,8 @@ public class RalraniaSummaryMenu : MonoBehaviour
 
             _overlayMenuStack.PushOverlayMenu(storeOverlay);
             
-            var main = (GameManager.main.gameController as RalraniaGameController);
-            main.appEventLogger.LogEvent("open_store",
+            var ralrania = (GameManager.main.gameController as RalraniaGameController);
+            ralrania.appEventLogger.LogEvent("open_store",
                 new Dictionary<string, object> {{"opened_from", "chapter_end"}});
 
             return storeOverlay;
