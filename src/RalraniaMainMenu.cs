@@ -88,13 +88,13 @@ public class RalraniaMainMenu : MonoBehaviour
         }
         foreach(var banner in episodeList.ComingSoonBanners)
         {
-            var prefab = Instantiate(ComingSoonBannerPrototype);
+            var bannerCopy = Instantiate(ComingSoonBannerPrototype);
             // Copies go under the prototype's own parent, and the prototype is then hidden, so the
             // scene object acts only as a template; a copy made after that is shown itself.
-            prefab.transform.SetParent(ComingSoonBannerPrototype.transform.parent, false);
-            prefab.gameObject.SetActive(true);
-            prefab.Init(banner);
-            _comingSoonBanners.Add(prefab);
+            bannerCopy.transform.SetParent(ComingSoonBannerPrototype.transform.parent, false);
+            bannerCopy.gameObject.SetActive(true);
+            bannerCopy.Init(banner);
+            _comingSoonBanners.Add(bannerCopy);
         }
         ComingSoonBannerPrototype.gameObject.SetActive(false);
         // First argument is how many slots fall short of MinEpisodesToShow, for example 8 - 5 = 3
