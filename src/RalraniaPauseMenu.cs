@@ -87,19 +87,19 @@ public class RalraniaPauseMenu : MonoBehaviour
 		this.ChapterCanvasGroup.DOFade(1f, 0.5f).SetEase(Ease.InOutQuad).SetUpdate(true);
 		// Items from the previous opening are destroyed and rebuilt each time, so unlock states
 		// read fresh on every show.
-		foreach (UIAchievementItem uiachievementItem in this._achievementItems)
+		foreach (UIAchievementItem achievementItem in this._achievementItems)
 		{
-			UnityEngine.Object.Destroy(uiachievementItem.gameObject);
+			UnityEngine.Object.Destroy(achievementItem.gameObject);
 		}
 		this._achievementItems.Clear();
 		for (int i = 0; i < RalraniaGameInstance.current.currentChapter.Achievements.Count; i++)
 		{
 			RalraniaAchievement ralraniaAchievement = RalraniaGameInstance.current.currentChapter.Achievements[i];
-			UIAchievementItem uiachievementItem2 = UnityEngine.Object.Instantiate<UIAchievementItem>(this.AchievementPrototype);
-			uiachievementItem2.Init(ralraniaAchievement.Description, RalraniaGameInstance.current.achievementsManager.IsAchievementUnlocked(ralraniaAchievement.Id));
-			uiachievementItem2.transform.SetParent(this.AchievementParent, false);
-			uiachievementItem2.gameObject.SetActive(true);
-			this._achievementItems.Add(uiachievementItem2);
+			UIAchievementItem achievementItem = UnityEngine.Object.Instantiate<UIAchievementItem>(this.AchievementPrototype);
+			achievementItem.Init(ralraniaAchievement.Description, RalraniaGameInstance.current.achievementsManager.IsAchievementUnlocked(ralraniaAchievement.Id));
+			achievementItem.transform.SetParent(this.AchievementParent, false);
+			achievementItem.gameObject.SetActive(true);
+			this._achievementItems.Add(achievementItem);
 		}
 		// The prototype is only a template to clone; it is kept inactive so it never appears as a
 		// list entry itself.
@@ -108,9 +108,9 @@ public class RalraniaPauseMenu : MonoBehaviour
 		// shrinking from 0.2s, the whole reveal takes 0.4s of real time.
 		DOTween.Sequence().SetUpdate(true).Insert(0f, this.Scrim.DOColor(this._scrimColor, 0.2f)).Insert(0f, this.Window.DOScale(Vector3.one, 0.2f).SetEase(Ease.OutBack)).Insert(0.2f, this.PauseButton.transform.DOScale(Vector3.zero, 0.2f).SetEase(Ease.InQuad)).OnComplete(delegate
 		{
-			foreach (Selectable selectable2 in this.ButtonParent.GetComponentsInChildren<Selectable>())
+			foreach (Selectable selectable in this.ButtonParent.GetComponentsInChildren<Selectable>())
 			{
-				selectable2.interactable = true;
+				selectable.interactable = true;
 			}
 			this._isTransitioning = false;
 			this.CloseButton.interactable = true;
@@ -144,11 +144,11 @@ public class RalraniaPauseMenu : MonoBehaviour
 
 	public void ShowQuitConfirmation()
 	{
-		UIConfirmationOverlay uiconfirmationOverlay = UnityEngine.Object.Instantiate<UIConfirmationOverlay>(this.ConfirmationPrefab);
-		uiconfirmationOverlay.Init("Quit Game", "Are you sure? You will lose all progress in this chapter.", "Quit", "Cancel", new Action(this.QuitToMenu), delegate
+		UIConfirmationOverlay confirmationOverlay = UnityEngine.Object.Instantiate<UIConfirmationOverlay>(this.ConfirmationPrefab);
+		confirmationOverlay.Init("Quit Game", "Are you sure? You will lose all progress in this chapter.", "Quit", "Cancel", new Action(this.QuitToMenu), delegate
 		{
 		});
-		this._overlayStack.PushOverlayMenu(uiconfirmationOverlay, null);
+		this._overlayStack.PushOverlayMenu(confirmationOverlay, null);
 	}
 
 	public void QuitToMenu()
@@ -192,7 +192,7 @@ public class RalraniaPauseMenu : MonoBehaviour
 				string achievementName = RalraniaGameInstance.current.currentChapter.Achievements[i].Id;
 				// Unlocks are spaced 1.2s apart after a 1s delay, ignoring timeScale; with three
 				// achievements they fire at 1s, 2.2s and 3.4s.
-				DOVirtual.DelayedCall(1f + 1.2f * (float)i, delegate()
+				DOVirtual.DelayedCall(1f + 1.2f * i, delegate()
 				{
 					StaticScriptCommands.UnlockRalraniaAchievement(achievementName);
 				}, true);
