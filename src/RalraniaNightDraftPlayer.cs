@@ -78,7 +78,6 @@ public class RalraniaNightDraftPlayer : NightDraftBasePlayer
     private IEnumerator _PlayLine(NightDraftLine lineObject)
     {
         LinkedListNode<NightDraftObject> node = draft.GetObjectForID(lineObject.id);
-        DialogueLine line = lineObject.line;
 
         RalraniaGameInstance.current.PlayLine(lineObject.line, OnLineComplete);
 
@@ -190,10 +189,10 @@ public class RalraniaNightDraftPlayer : NightDraftBasePlayer
         // yet.
         latestNightDraftChoiceOptionSelected = -1;
         RalraniaGameInstance.current.ShowMainCharacter();
-        RunCoroutine(AsyncHelper.StartCoroutine(ExecuteTestChoice(choice), "game"));
+        RunCoroutine(AsyncHelper.StartCoroutine(ExecuteChoice(choice), "game"));
     }
 
-    private IEnumerator ExecuteTestChoice(NightDraftChoice choice)
+    private IEnumerator ExecuteChoice(NightDraftChoice choice)
     {
         DialogueChoiceInstance choiceInstance = RalraniaGameInstance.current.InitiateChoice(
             choice.GenerateChoice());
