@@ -41,9 +41,9 @@ public class RalraniaTextReplacements : ScriptableObject
 
         // The stored random value in [0,1] picks the entry: 0.6 with 4 entries picks index 2.
         // Clamp keeps 1.0 on the last entry.
-        if (_easterEggIndex >= 0 && SecretEasterEggReplacements.Count > 0)
+        if (_easterEggRandomValue >= 0 && SecretEasterEggReplacements.Count > 0)
         {
-            int randomIndex = Mathf.Clamp((int)(_easterEggIndex * SecretEasterEggReplacements.Count), 0, SecretEasterEggReplacements.Count - 1);
+            int randomIndex = Mathf.Clamp((int)(_easterEggRandomValue * SecretEasterEggReplacements.Count), 0, SecretEasterEggReplacements.Count - 1);
 
             output = output.Replace(
                 SecretEasterEggReplacements[randomIndex].Search,
@@ -57,21 +57,21 @@ public class RalraniaTextReplacements : ScriptableObject
     /// <summary>
     /// Static, so the setting is shared by all configs; -1 means off.
     /// </summary>
-    private static float _easterEggIndex = -1;
+    private static float _easterEggRandomValue = -1;
 
     public static bool ToggleEasterEgg()
     {
-        if (_easterEggIndex > -1f)
-            _easterEggIndex = -1;
+        if (_easterEggRandomValue > -1f)
+            _easterEggRandomValue = -1;
         else
         {
-            _easterEggIndex = UnityEngine.Random.Range(0, 1f);
+            _easterEggRandomValue = UnityEngine.Random.Range(0, 1f);
         }
-        return _easterEggIndex > -1f;
+        return _easterEggRandomValue > -1f;
     }
 
     public static bool IsEasterEggEnabled
     {
-        get { return _easterEggIndex > -1; }
+        get { return _easterEggRandomValue > -1; }
     }
 }

@@ -28,7 +28,7 @@ public class ScreensTests : EngineTest
             (typeof(CharacterDatabase), "_main"), (typeof(RalraniaCharacterShot), "_currentShotCharacterID_Static") })
             type.GetField(field, All).SetValue(null, field.EndsWith("Static") ? string.Empty : null);
         typeof(RalraniaCharacterShot).GetField("_currentFraming", All).SetValue(null, RalraniaCharacterShot.ShotFraming.Left);
-        typeof(RalraniaTextReplacements).GetField("_easterEggIndex", All).SetValue(null, -1f);
+        typeof(RalraniaTextReplacements).GetField("_easterEggRandomValue", All).SetValue(null, -1f);
         Application.logMessageReceived += (text, stack, type) => _log.Add(type + ": " + text);
     }
 
