@@ -88,13 +88,13 @@ public class RalraniaMainMenu : MonoBehaviour
         }
         foreach(var banner in episodeList.ComingSoonBanners)
         {
-            var prefab = Instantiate(ComingSoonBannerPrototype);
+            var bannerCopy = Instantiate(ComingSoonBannerPrototype);
             // Copies go under the prototype's own parent, and the prototype is then hidden, so the
             // scene object acts only as a template; a copy made after that is shown itself.
-            prefab.transform.SetParent(ComingSoonBannerPrototype.transform.parent, false);
-            prefab.gameObject.SetActive(true);
-            prefab.Init(banner);
-            _comingSoonBanners.Add(prefab);
+            bannerCopy.transform.SetParent(ComingSoonBannerPrototype.transform.parent, false);
+            bannerCopy.gameObject.SetActive(true);
+            bannerCopy.Init(banner);
+            _comingSoonBanners.Add(bannerCopy);
         }
         ComingSoonBannerPrototype.gameObject.SetActive(false);
         // First argument is how many slots fall short of MinEpisodesToShow, for example 8 - 5 = 3
@@ -154,9 +154,9 @@ public class RalraniaMainMenu : MonoBehaviour
         overlay.Init(playData, playData.isLocked, () => onPlay(playData));
         _overlayStack.ShowOverlayMenu(overlay);
 
-        var bgc = (RalraniaGameController)GameManager.main.gameController;
+        var gameController = (RalraniaGameController)GameManager.main.gameController;
 
-        bgc.appEventLogger.LogEvent(
+        gameController.appEventLogger.LogEvent(
             "chapter_clicked",
             new Dictionary<string, object>
             {
@@ -177,9 +177,9 @@ public class RalraniaMainMenu : MonoBehaviour
             var store = Instantiate(StoreOverlayPrefab);
             _overlayStack.PushOverlayMenu(store);
             
-            var giCurrent = GameManager.main.gameController as RalraniaGameController;
+            var gameController = GameManager.main.gameController as RalraniaGameController;
 
-            giCurrent.appEventLogger.LogEvent(
+            gameController.appEventLogger.LogEvent(
                 "open_store",
                 new Dictionary<string, object>
                 {

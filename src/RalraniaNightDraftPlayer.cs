@@ -78,7 +78,6 @@ public class RalraniaNightDraftPlayer : NightDraftBasePlayer
     private IEnumerator _PlayLine(NightDraftLine lineObject)
     {
         LinkedListNode<NightDraftObject> node = draft.GetObjectForID(lineObject.id);
-        DialogueLine line = lineObject.line;
 
         RalraniaGameInstance.current.PlayLine(lineObject.line, OnLineComplete);
 
@@ -190,10 +189,10 @@ public class RalraniaNightDraftPlayer : NightDraftBasePlayer
         // yet.
         latestNightDraftChoiceOptionSelected = -1;
         RalraniaGameInstance.current.ShowMainCharacter();
-        RunCoroutine(AsyncHelper.StartCoroutine(ExecuteTestChoice(choice), "game"));
+        RunCoroutine(AsyncHelper.StartCoroutine(ExecuteChoice(choice), "game"));
     }
 
-    private IEnumerator ExecuteTestChoice(NightDraftChoice choice)
+    private IEnumerator ExecuteChoice(NightDraftChoice choice)
     {
         DialogueChoiceInstance choiceInstance = RalraniaGameInstance.current.InitiateChoice(
             choice.GenerateChoice());
@@ -214,8 +213,8 @@ public class RalraniaNightDraftPlayer : NightDraftBasePlayer
         // The analytics event is skipped when no GameManager exists, but the choice is still
         // recorded.
         if (GameManager.main != null) {
-            var bgc = (RalraniaGameController)GameManager.main.gameController;
-            bgc.appEventLogger.LogEvent(
+            var gameController = (RalraniaGameController)GameManager.main.gameController;
+            gameController.appEventLogger.LogEvent(
                 "dialogue_chosen",
                 new Dictionary<string, object>
                 {
