@@ -69,9 +69,9 @@ public static class StaticScriptCommands
 
         if (GameManager.main != null)
         {
-            var bgc = GameManager.main.gameController as RalraniaGameController;
+            var gameController = GameManager.main.gameController as RalraniaGameController;
             // Scene effects stay off while the journal is shown. Shot commands turn them back on.
-            bgc.audioManager.SceneEffectsEnabled = false;
+            gameController.audioManager.SceneEffectsEnabled = false;
         }
 
         yield return AsyncHelper.StartCoroutine(RalraniaGameInstance.current.WaitForShotTransition(), "game");
@@ -217,8 +217,8 @@ public static class StaticScriptCommands
         // Scene effects come back on here. ShowJournalShot turns them off.
         if (GameManager.main != null)
         {
-            var bgc = GameManager.main.gameController as RalraniaGameController;
-            bgc.audioManager.SceneEffectsEnabled = true;
+            var gameController = GameManager.main.gameController as RalraniaGameController;
+            gameController.audioManager.SceneEffectsEnabled = true;
         }
     }
 
@@ -250,8 +250,8 @@ public static class StaticScriptCommands
 
         if (GameManager.main != null)
         {
-            var bgc = GameManager.main.gameController as RalraniaGameController;
-            bgc.audioManager.SceneEffectsEnabled = true;
+            var gameController = GameManager.main.gameController as RalraniaGameController;
+            gameController.audioManager.SceneEffectsEnabled = true;
         }
 
         yield return AsyncHelper.StartCoroutine(RalraniaGameInstance.current.WaitForShotTransition(), "game");
@@ -389,8 +389,8 @@ public static class StaticScriptCommands
 
         if (GameManager.main != null)
         {
-            var bgc = GameManager.main.gameController as RalraniaGameController;
-            bgc.audioManager.SceneEffectsEnabled = true;
+            var gameController = GameManager.main.gameController as RalraniaGameController;
+            gameController.audioManager.SceneEffectsEnabled = true;
         }
 
 
@@ -658,8 +658,8 @@ public static class StaticScriptCommands
 
         if (GameManager.main != null)
         {
-            var bgc = GameManager.main.gameController as RalraniaGameController;
-            bgc.audioManager.SceneEffectsEnabled = true;
+            var gameController = GameManager.main.gameController as RalraniaGameController;
+            gameController.audioManager.SceneEffectsEnabled = true;
         }
 
     }
