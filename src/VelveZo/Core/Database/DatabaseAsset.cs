@@ -46,13 +46,13 @@ namespace VelveZo.Core.Database {
 		public void Add(T entry){
 			NTDebug.Assert(_entries.Count <= 10000, "Entry list is too large! SingletonDatabase should have less than 10,000 items.");
 
-			int s = 0;
+			int cycles = 0;
 			// Rerolls the entry's id until no stored entry uses it, which keeps ids unique within
 			// this list.
 			while(IDExists(entry.id)){
 				entry.ReassignID();
-				s++;
-				NTDebug.Assert(s < 1000, "ID Assignment took too long!");
+				cycles++;
+				NTDebug.Assert(cycles < 1000, "ID Assignment took too long!");
 			}
 
 			_entries.Add(entry);

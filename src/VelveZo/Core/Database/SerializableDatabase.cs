@@ -20,12 +20,12 @@ namespace VelveZo.Core.Database {
 		public void Add(T entry){
 			NTDebug.Assert(_entries.Count <= 10000, "Entry list is too large! SingletonDatabase should have less than 10,000 items.");
 
-			int s = 0;
+			int cycles = 0;
 			// Rerolls the id until no stored entry uses it.
 			while(IDExists(entry.id)){
-				NTDebug.Assert(s < 100, "ID Assignment took too long!");
+				NTDebug.Assert(cycles < 100, "ID Assignment took too long!");
 				entry.ReassignID();
-				s++;
+				cycles++;
 			}
 
 			_entries.Add(entry);
