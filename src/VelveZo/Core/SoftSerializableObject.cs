@@ -108,13 +108,13 @@ namespace VelveZo.Core
 
 		public static T Deserialize<T>(string json, ISceneObjectReference oRef) where T : SoftSerializableObject
 		{
-			SoftSerializableObject a 	= Deserialize(json, oRef);
+			SoftSerializableObject deserialized 	= Deserialize(json, oRef);
 
-			if (a != null)
+			if (deserialized != null)
 			{
-				if(typeof(T).IsAssignableFrom(a.GetType()))
+				if(typeof(T).IsAssignableFrom(deserialized.GetType()))
 				{
-					return a as T;
+					return deserialized as T;
 				}
 			}
 			
