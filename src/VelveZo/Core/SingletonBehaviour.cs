@@ -28,8 +28,7 @@ namespace VelveZo.Core
 			{
 				// Make new object
 				GameObject go = new GameObject(typeof(T).ToString());
-				T so = go.AddComponent<T>();
-				main_obj = so;
+				main_obj = go.AddComponent<T>();
 
 				// Only objects created here get the flag; one found in the scene keeps its own
 				// value.
