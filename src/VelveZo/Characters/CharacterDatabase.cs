@@ -14,7 +14,7 @@ namespace VelveZo.Characters{
 		/// is not a T.
 		/// </summary>
 		public T GetCharacter<T>(string id) where T : Character{
-			CharacterEntry entry = GetEntry(id) as CharacterEntry;
+			CharacterEntry entry = GetEntry(id);
 			if(entry != null && entry.characterProfile != null){
 				return entry.characterProfile as T;
 			}
