@@ -22,9 +22,9 @@ namespace VelveZo.Core.GameInstancing
         {
             // The menu scene is loaded additively, keeping the scenes already loaded, and there is
             // nothing to do when it finishes.
-            AsyncHelper.StartCoroutine(SceneManager.LoadSceneAsync("TestMainMenu", LoadSceneMode.Additive), (Action)(() =>
+            AsyncHelper.StartCoroutine(SceneManager.LoadSceneAsync("TestMainMenu", LoadSceneMode.Additive), () =>
             {
-            }), string.Empty);
+            }, string.Empty);
         }
         public override void                    BeginDebug()
         {
@@ -33,11 +33,11 @@ namespace VelveZo.Core.GameInstancing
         public void                             StartNewGame()
         {
 			Debug.Log("Beginning new game TEST session with manager: " + _sessionManager.GetType().Name);
-            AsyncHelper.StartCoroutine(SceneManager.LoadSceneAsync("TestControllerScene", LoadSceneMode.Additive), (Action)(() =>
+            AsyncHelper.StartCoroutine(SceneManager.LoadSceneAsync("TestControllerScene", LoadSceneMode.Additive), () =>
             {
                 // The session begins only after the scene load finishes.
                 _sessionManager.BeginSession(new TestGameInstance());
-            }), string.Empty);
+            }, string.Empty);
         }
         public void                             StartLoadedGame(string profileName)
         {
@@ -46,10 +46,10 @@ namespace VelveZo.Core.GameInstancing
             // SaveData.
             SaveData saveProfile = null;
             
-            AsyncHelper.StartCoroutine(SceneManager.LoadSceneAsync("TestControllerScene", LoadSceneMode.Additive), (Action)(() =>
+            AsyncHelper.StartCoroutine(SceneManager.LoadSceneAsync("TestControllerScene", LoadSceneMode.Additive), () =>
             {
                 _sessionManager.BeginSession(new TestGameInstance(saveProfile));
-            }), string.Empty);
+            }, string.Empty);
         }
     }
 }
