@@ -141,16 +141,14 @@ namespace VelveZo.Core.Graphs
             // Throws on malformed JSON or on a missing "_p" key, because the casts are not
             // checked.
             Dictionary<string, object> data = (Dictionary<string, object>)MiniJSON.Json.Deserialize(_portsJSON);
-            // This local hides the _ports field, so the field is reached through this._ports
-            // below.
-            List<object> _ports = (List<object>)data[KEY_NODE_PORTS];
-            foreach(object obj in _ports)
+            List<object> portsArray = (List<object>)data[KEY_NODE_PORTS];
+            foreach(object obj in portsArray)
             {
-                Dictionary<string, object> tempD = (Dictionary<string, object>)obj;
-                string name = (string)tempD[KEY_PORT_NAME];
+                Dictionary<string, object> dictP = (Dictionary<string, object>)obj;
+                string name = (string)dictP[KEY_PORT_NAME];
                 if (this._ports.ContainsKey(name))
                 {
-                    List<object> connections = (List<object>)tempD[KEY_PORT_CONNECTIONS];
+                    List<object> connections = (List<object>)dictP[KEY_PORT_CONNECTIONS];
                     foreach (object con in connections)
                     {
                         Dictionary<string, object> conD = (Dictionary<string, object>)con;
