@@ -196,8 +196,8 @@ namespace VelveZo.Core.GameInstancing.PlayStation4
 			// on PS4 we don't actually need a call back, but we need it waitable. 
 			_signInCallback = callback;
 
-			ErrorCode haveSpace = User.SignIn();
-			Debug.Log(haveSpace);
+			ErrorCode signInResult = User.SignIn();
+			Debug.Log(signInResult);
 		}
 
 
