@@ -34,8 +34,8 @@ namespace VelveZo.Save.Steam
 			_loadCallback = delegate (bool success, SaveData data) { callback(success, data as T); } ;
 
 			// Gets the file from STEAM.
-			SteamAPICall_t c = SteamRemoteStorage.FileReadAsync(_container + ".nts", 0, (uint) _fileSize);
-			_onload.Set( c );
+			SteamAPICall_t handle = SteamRemoteStorage.FileReadAsync(_container + ".nts", 0, (uint) _fileSize);
+			_onload.Set( handle );
 		}
 		
 		public override void SaveAsync<T>(T data, SaveCallback<T> callback)
@@ -44,8 +44,8 @@ namespace VelveZo.Save.Steam
 			_saveCallback = delegate (bool success) { callback(success); } ;
 
 			byte[] fileBytes = Encoding.UTF8.GetBytes(data.SerializeWithType());
-			SteamAPICall_t c = SteamRemoteStorage.FileWriteAsync(_container + ".nts", fileBytes, (uint) fileBytes.Length);
-			_onsave.Set( c );
+			SteamAPICall_t handle = SteamRemoteStorage.FileWriteAsync(_container + ".nts", fileBytes, (uint) fileBytes.Length);
+			_onsave.Set( handle );
 		}
 		
 		public override void DeleteAsync (DeleteCallback callback)
