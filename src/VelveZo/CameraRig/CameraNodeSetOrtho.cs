@@ -11,7 +11,7 @@ namespace VelveZo.CameraRig{
 			get{ return true; }
 		}
 		
-		protected override void UpdatePosition(Transform inputPosition, float delta){
+		protected override void UpdatePosition(Transform inputTransform, float delta){
 			cameraRig.orthSize = orthoSize;
 		}
 	}
