@@ -245,8 +245,7 @@ namespace VelveZo.CameraRig{
 			// The proxy only exists after Awake, so before that nothing moves.
 			if(_proxyTransform == null) return;
 			
-			Vector3 camPos = camPosition;
-			_proxyTransform.position = camPos;
+			_proxyTransform.position = camPosition;
 			
 			_proxyTransform.rotation = camRotation;
 			
