@@ -74,9 +74,9 @@ namespace VelveZo.Progression
                 return;
             }
             
-            GraphNode exitNode = _map.entryNode;
+            GraphNode entryNode = _map.entryNode;
             // This only warns, and execution continues.
-            if( exitNode == null ){
+            if( entryNode == null ){
                 Debug.LogWarning( "Attempted to begin an empty ProgressMap: " + _map.name );
             }
 
