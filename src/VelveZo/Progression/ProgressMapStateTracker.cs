@@ -58,8 +58,7 @@ namespace VelveZo.Progression
             _recordedNDStack = new List<int>();
             
             for( int i = 0; i < data.ndStack.Count; i++ ){
-                int prt = data.ndStack[i];
-                _recordedNDStack.Add( prt );
+                _recordedNDStack.Add( data.ndStack[i] );
             }
         }
         
