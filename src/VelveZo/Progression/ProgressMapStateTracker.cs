@@ -41,9 +41,9 @@ namespace VelveZo.Progression
     public class ProgressMapStateTracker
     {
         
-        public ProgressMapStateTracker( ProgressionMap m, ProgressionManager.CreateNightDraftPlayerDelegate createPlayerFunction )
+        public ProgressMapStateTracker( ProgressionMap map, ProgressionManager.CreateNightDraftPlayerDelegate createPlayerFunction )
         {
-            _map = m;
+            _map = map;
             _createPlayerFunction = createPlayerFunction;
             _currentState = new ProgressPathState( _map );
         }
@@ -52,9 +52,9 @@ namespace VelveZo.Progression
         /// The chained constructor builds a fresh state, which is then replaced by the saved path.
         /// The draft stack is copied, so later changes to the blob do not reach the tracker.
         /// </summary>
-        public ProgressMapStateTracker( ProgressionMap m, ProgressMapSaveBlob data, ProgressionManager.CreateNightDraftPlayerDelegate createPlayerFunction ) : this( m, createPlayerFunction )
+        public ProgressMapStateTracker( ProgressionMap map, ProgressMapSaveBlob data, ProgressionManager.CreateNightDraftPlayerDelegate createPlayerFunction ) : this( map, createPlayerFunction )
         {
-            _currentState = new ProgressPathState( m, data.pathTaken );
+            _currentState = new ProgressPathState( map, data.pathTaken );
             _recordedNDStack = new List<int>();
             
             for( int i = 0; i < data.ndStack.Count; i++ ){
