@@ -110,12 +110,12 @@ namespace VelveZo.NightDraft
             var newList = new LinkedList<NightDraftObject>();
 
             foreach (var o in _serializedScriptObjects) {
-                var or = (NightDraftObject)JsonUtilityExtension.DeserializeWithType(o);
+                var obj = (NightDraftObject)JsonUtilityExtension.DeserializeWithType(o);
 
                 // Entries that fail to deserialize are dropped with a log, so the rebuilt list can
                 // be shorter than the saved one.
-                if (or != null) {
-                    newList.AddLast( or );
+                if (obj != null) {
+                    newList.AddLast( obj );
                 } else {
                     Debug.LogError("Could not deserialize branch object of type: " + o.GetType());
                 }
