@@ -85,11 +85,11 @@ namespace VelveZo.NightDraft
         /// Binds the draft only when none is set and passes it on to the children. An object that
         /// is already bound keeps its draft, and its children are not visited.
         /// </summary>
-        public virtual void Init(NightDraft r)
+        public virtual void Init(NightDraft draftRef)
         {
             if (_draftRef == null)
             {
-                _draftRef = r;
+                _draftRef = draftRef;
                 foreach (NightDraftObject subObject in children)
                 {
                     subObject.Init(_draftRef);
