@@ -462,7 +462,7 @@ namespace VelveZo.NightDraft {
                 if (node is NightDraftIfElse) {
                     // Only the first else-if branch that evaluates true is taken.
                     if ((node as NightDraftIfElse).Evaluate()) {
-                        PushChildrenOf(node as NightDraftIfElse);
+                        PushChildrenOf(node);
                         break;
                     }
                 }
