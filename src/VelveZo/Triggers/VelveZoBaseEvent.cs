@@ -30,11 +30,11 @@ namespace VelveZo.Triggers
 		public abstract void Connect (VelveZoBaseEventReceiver receiver);
 		public abstract void Remove (VelveZoBaseEventReceiver receiver);
 
-		public void SetOwnerInfo(string nam, EventBehaviour own, Vector3 off)
+		public void SetOwnerInfo(string name, EventBehaviour owner, Vector3 offset)
 		{
-			_name = nam;
-			_owner = own;
-			_offset = off;
+			_name = name;
+			_owner = owner;
+			_offset = offset;
 		}
 	}
 }

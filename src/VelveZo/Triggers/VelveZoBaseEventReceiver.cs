@@ -18,10 +18,10 @@ namespace VelveZo.Triggers
 
 		public bool valid { get { return _owner != null; } }
 
-		public void SetOwnerMetadata(EventBehaviour own, Vector3 off)
+		public void SetOwnerMetadata(EventBehaviour owner, Vector3 offset)
 		{
-			_owner = own;
-			_offset = off;
+			_owner = owner;
+			_offset = offset;
 		}
 	}
 }
