@@ -1,214 +1,166 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
-using UnityEngine.Events;
-
-using VelveZo.Core.Graphs;
-using VelveZo.Core.GameInstancing;
-using VelveZo.NightDraft;
-using VelveZo.JalriRix;
+using VelveZo.Core;
+using System;
 using VelveZo.Save;
+using VelveZo.NightDraft;
 
 namespace VelveZo.Progression
 {
     /// <summary>
-    /// Saved progress for one map. The map name serves as both the blob key and mapName.
+    /// Manages the progress state of all the ProgressionMaps defined. Handles the progress save blob read/writes as well
     /// </summary>
-    [Serializable]
-    public class ProgressMapSaveBlob : SaveBlob
+    public class ProgressionManager
     {
-        [SerializeField]
-        public List< int > pathTaken = new List< int >();
-
-        [SerializeField]
-        public List< int > ndStack = new List< int >();
-
-        [SerializeField]
-        public string mapName = string.Empty;
-        
-        public ProgressMapSaveBlob( string blobKey ) : base( blobKey ){
-            mapName = blobKey;
-        }
-        
+        private CreateNightDraftPlayerDelegate _createDraftPlayer;
         /// <summary>
-        /// The last node on the path, or -1 when the path is empty. For example, a path of [0,3,5]
-        /// gives 5.
+        /// Keyed by map name, so two maps with the same name share one tracker.
         /// </summary>
-        public int curID{ get{ return pathTaken.Count == 0 ? -1 : pathTaken[ pathTaken.Count - 1 ]; } }
-    }
-    
-    public class ProgressMapStateTracker
-    {
-        
-        public ProgressMapStateTracker( ProgressionMap m, ProgressionManager.CreateNightDraftPlayerDelegate createPlayerFunction )
-        {
-            _map = m;
-            _createPlayerFunction = createPlayerFunction;
-            _currentState = new ProgressPathState( _map );
-        }
-        
+        Dictionary<string, ProgressMapStateTracker> _stateTree = new Dictionary<string, ProgressMapStateTracker>();
         /// <summary>
-        /// The chained constructor builds a fresh state, which is then replaced by the saved path.
-        /// The draft stack is copied, so later changes to the blob do not reach the tracker.
+        /// Save blobs not yet claimed by a tracker. Each one moves into a tracker the first time
+        /// its map is requested.
         /// </summary>
-        public ProgressMapStateTracker( ProgressionMap m, ProgressMapSaveBlob data, ProgressionManager.CreateNightDraftPlayerDelegate createPlayerFunction ) : this( m, createPlayerFunction )
+        Dictionary<string, ProgressMapSaveBlob> _loadedData = new Dictionary<string, ProgressMapSaveBlob>();
+        [SerializeField] List<int> _ndStack = new List<int>();
+
+        public delegate NightDraftBasePlayer CreateNightDraftPlayerDelegate(NightDraft.NightDraft draft, NightDraftDirector director, Action<string> onComplete);
+        public ProgressionManager(CreateNightDraftPlayerDelegate createPlayerFunction)
         {
-            _currentState = new ProgressPathState( m, data.pathTaken );
-            _recordedNDStack = new List<int>();
-            
-            for( int i = 0; i < data.ndStack.Count; i++ ){
-                int prt = data.ndStack[i];
-                _recordedNDStack.Add( prt );
+            _createDraftPlayer = createPlayerFunction;
+        }
+
+        public ProgressionManager(CreateNightDraftPlayerDelegate createPlayerFunction, List<ProgressMapSaveBlob> save) : this(createPlayerFunction)
+        {
+            if(save != null)
+            {
+                for (int i = 0; i < save.Count; i++)
+                {
+                    // When a map appears twice in the save, the first entry is kept and later ones
+                    // are dropped.
+                    if(_loadedData.ContainsKey(save[i].mapName))
+                        Debug.LogError("Two entries for progress map '" + save[i].mapName + "' were found in the save data!");
+                    else
+                        _loadedData.Add(save[i].mapName, save[i]);
+                }
             }
         }
-        
-        #region Methods
-        
-        public void Begin( SceneContext context = null )
+
+        /// <summary>
+        /// Gets the Progress Map State Tracker for the given map. If one doesnt exist, a new one is created.
+        /// </summary>
+        /// <param name="map"></param>
+        /// <returns></returns>
+        public ProgressMapStateTracker GetTracker(ProgressionMap map)
         {
-            // A child map starts only while its parent node is active in the parent map.
-            // Otherwise, the call does nothing.
-            if( _map.parent != null && !GameInstance.current.progressionManager.IsProgressNodeActive( _map.parent, false ) )
+            if(map == null)
+                return null;
+            // Trackers are created lazily, on the first request for their map.
+            if(!_stateTree.ContainsKey(map.name))
             {
+                if(_loadedData.ContainsKey(map.name))
+                {
+                    _stateTree.Add(map.name, new ProgressMapStateTracker(map, _loadedData[map.name], _createDraftPlayer));
+                    // Removed so ToSaveData does not write both this blob and the tracker's blob
+                    // for the same map.
+                    _loadedData.Remove(map.name);
+                }
+                else
+                {
+                    ProgressMapStateTracker tracker = new ProgressMapStateTracker(map, _createDraftPlayer);
+                    _stateTree.Add(map.name, tracker);
+                }
+            }
+            return _stateTree[map.name];
+        }
+
+        public void RollBackTrackerTo(ProgressNode node)
+        {
+            if(node == null)
                 return;
+            ProgressMapStateTracker tracker = GetTracker(node.mapRef);
+            if(tracker != null)
+            {
+                tracker.RollBackTo(node);
+                // Repeats for the node that owns this map, up the chain until a map has no parent.
+                RollBackTrackerTo(node.mapRef.parent);
             }
-            
-            GraphNode exitNode = _map.entryNode;
-            // This only warns, and execution continues.
-            if( exitNode == null ){
-                Debug.LogWarning( "Attempted to begin an empty ProgressMap: " + _map.name );
-            }
+        }
 
-            // An invalid path, such as one restored from stale save data, restarts the map from
-            // its entry.
-            if( !_currentState.isValid ){
-                _currentState = new ProgressPathState( _map );
-            }
-            
-            _currentContext = context;
-            
-            if( _currentState.currentNode.useScript )
-            {
-                if( _currentState.currentNode.script != null ){
-                    Debug.Log( "RUNNING SCRIPT: " + _currentState.currentNode.script.name );
-                    _currentState.currentNode.script.RunWithContext( _currentContext.Overlay( _currentState.currentNode.script.context ) );
-                }
-                StaticScriptCommands.ShowEnvironment( null );
-            }else
-            {
-                if( _currentState.currentNode.draft != null || _currentState.currentNode.director != null )
-                {
-                    _currentDraftPlayer = _createPlayerFunction.Invoke( _currentState.currentNode.draft, _currentState.currentNode.director, OnScriptEnd ); 
-                    
-                    Debug.Log( "Beginning play at node: " + _currentState.currentNode.name );
-                    
-                    // Contexts are layered in order: the calling context, then the map context,
-                    // then the director's local context.
-                    CompoundSceneContext fullContext =  _currentContext.Overlay( _map._context )
-                                                               .Overlay( _currentState.currentNode.director != null ? _currentState.currentNode.director.localContext : new SceneContext() );
-                    Debug.Log( "Resuming from state! " + _recordedNDStack.Count );
-                    // The recorded draft stack resumes a saved position. For a fresh tracker it is
-                    // empty.
-                    _currentDraftPlayer.RunFromState( fullContext, _recordedNDStack );
-                    // Used once: a later Begin starts the node from its beginning.
-                    _recordedNDStack = new List<int>();
-                }else{
-                    StaticScriptCommands.ShowEnvironment( null );
-                }
-            }
-        }
-        
-        public void RollBackTo( ProgressNode node )
-        {
-            _currentState.RollBackTo( node );
-        }
-        
-        public void TriggerEnd( string endKey )
-        {
-            OnScriptEnd( endKey );
-        }
-        
         /// <summary>
-        /// Runs when the current node's content ends or an exit is triggered from outside. On an
-        /// unknown key, the state is left unchanged and only a warning is logged.
+        /// Gets the blobs from all loaded trackers as well as all un-loaded blobs, forming the data for a save file
         /// </summary>
-        private void OnScriptEnd( string endKey )
+        /// <returns></returns>
+        internal List<ProgressMapSaveBlob> ToSaveData(bool saveNDStack)
         {
-            Debug.Log( "Ending progress node " + _currentState.currentNode.name + " from exit point " + endKey + "..." );
-            // The player is cleared before advancing, so a save made from this point has no draft
-            // stack until a new player is created.
-            _currentDraftPlayer = null;
-            if( _currentState.FireExitEvent( endKey ) )
+            // Maps never opened this session are written back from their loaded blobs, so their
+            // progress is kept.
+            List<ProgressMapSaveBlob> data = new List<ProgressMapSaveBlob>();
+            data.AddRange(_loadedData.Values);
+            foreach (var trackerData in _stateTree.Values)
             {
-                // An end node passes its pushParentString to the parent map's tracker as that
-                // map's exit key, before the new node's content starts.
-                if( _currentState.currentNode.endNode )
-                {
-                    GameInstance.current.progressionManager.GetTracker( _map.parent.mapRef ).TriggerEnd( _currentState.currentNode.pushParentString );
-                }
+                data.Add(trackerData.SaveStateToBlob(saveNDStack));
+            }
 
-                if( _currentState.currentNode.useScript && _currentState.currentNode.script != null ){
-                    Debug.Log( "Current (script) node is now: " + _currentState.currentNode.name );
-                    _currentState.currentNode.script.RunWithContext( _currentContext.Overlay( _currentState.currentNode.script.context ) );
-                }else{
-                    Debug.Log( "Current node is now: " + _currentState.currentNode.name );
-                    if( _currentState.currentNode.draft != null || _currentState.currentNode.director != null ){
-                        _currentDraftPlayer = _createPlayerFunction.Invoke( _currentState.currentNode.draft, _currentState.currentNode.director, OnScriptEnd ); 
-                        
-                        CompoundSceneContext fullContext =  _currentContext.Overlay( _map._context )
-                                                                   .Overlay( _currentState.currentNode.director != null ? _currentState.currentNode.director.localContext : new SceneContext() );
-                        // After a transition the new node starts with Run, so the recorded draft
-                        // stack is used only by Begin.
-                        _currentDraftPlayer.Run( fullContext );
-                    }
-                }
-            }else{
-                Debug.LogWarning( "End key with name '" + endKey + "' on state '" + _currentState.currentNode.name + "' for progress map '" + _map.name + "' was not found." );
-            }
+            return data;
         }
-        
-        public ProgressMapSaveBlob SaveStateToBlob( bool saveNDStack )
+
+        /// <summary>
+        /// Determines if a node is currently the active node in its progress map
+        /// </summary>
+        /// <param name="node"></param>
+        /// <param name="checkParents">Also checks if all of the nodes parent nodes (recursively) are active as well to determine if this node is truly active.</param>
+        /// <returns></returns>
+        public bool IsProgressNodeActive(ProgressNode node, bool checkParents=false)
         {
-            ProgressMapSaveBlob blob = new ProgressMapSaveBlob( _map.name );
-            blob.pathTaken = _currentState.pathTaken;
-            blob.mapName = _map.name;
-            
-            // The draft stack is stored only when requested and a draft player is active.
-            // Otherwise, the blob keeps an empty list.
-            if( saveNDStack ){
-                if( _currentDraftPlayer != null ){
-                    blob.ndStack = new List<int>( _currentDraftPlayer.ndIDStack );
-                }
+            if(node != null)
+            {
+                // A node whose graph is not a ProgressionMap yields no tracker, so the result is
+                // false.
+                ProgressMapStateTracker tracker = GetTracker(node.graphRef as ProgressionMap);
+                // With checkParents, the owning node in the parent map must also be active,
+                // recursively up to the root map.
+                if(tracker != null)
+                    return tracker.currentState.currentNode == node && (!checkParents || node.mapRef.parent == null || IsProgressNodeActive(node.mapRef.parent, true));
             }
-            
-            return blob;
+            return false;
         }
-        
-        public bool TrySetState( ProgressNode node )
+
+        /// <summary>
+        /// Determines if a node is currently the active node or has already been passed in its progress map
+        /// </summary>
+        /// <param name="node"></param>
+        /// <param name="checkParents">Also checks if all of the nodes parent nodes (recursively) are active or passed as well to determine if this node is truly active or passed.</param>
+        /// <returns></returns>
+        public bool IsProgressNodePassedOrActive(ProgressNode node, bool checkParents=false)
         {
-            return _currentState.TrySetState( node );
+            if(node != null)
+            {
+                ProgressMapStateTracker tracker = GetTracker(node.graphRef as ProgressionMap);
+                // HasPassed also counts the current node, so this covers both passed and active.
+                if(tracker != null)
+                    return tracker.currentState.HasPassed(node) && (!checkParents || node.mapRef.parent == null || IsProgressNodePassedOrActive(node.mapRef.parent, true));
+            }
+            return false;
         }
-        
-        #endregion
-        
-        #region Internal/Hidden
-        
-        private ProgressionMap _map;
-        private ProgressPathState _currentState;
-        private SceneContext _currentContext;
-        private NightDraftBasePlayer _currentDraftPlayer;
-        private ProgressionManager.CreateNightDraftPlayerDelegate _createPlayerFunction;
-        
-        private List<int> _recordedNDStack = new List<int>();
-        
-        public ProgressPathState currentState{ get{ return _currentState; } }
-        
-        #endregion
-    }
-    
-    public class ProgressEventReceiver : Triggers.MessageReceiver
-    {
-        public string exitPoint = string.Empty;
+
+        /// <summary>
+        /// Determines if a node has been passed but is not the current node in its progress map
+        /// </summary>
+        /// <param name="node"></param>
+        /// <param name="checkParents">Also checks if all of the nodes parent nodes (recursively) are active or passed as well to determine if this node is truly active or passed.</param>
+        /// <returns></returns>
+        public bool IsProgressNodePassed(ProgressNode node, bool checkParents=false)
+        {
+            if(node != null)
+            {
+                ProgressMapStateTracker tracker = GetTracker(node.graphRef as ProgressionMap);
+                // Parents are checked with passed-or-active, so a parent that is its map's current
+                // node still qualifies.
+                if(tracker != null)
+                    return tracker.currentState.HasPassed(node) && tracker.currentState.currentNode != node && (!checkParents || node.mapRef.parent == null || IsProgressNodePassedOrActive(node.mapRef.parent, true));
+            }
+            return false;
+        }
     }
 }
