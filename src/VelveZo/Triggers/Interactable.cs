@@ -72,7 +72,7 @@ namespace VelveZo.Triggers
 		}
 
 		/// <summary>
-		/// Registers on every Awake and is never removed in the shown code.
+		/// Registers on every Awake and is never removed.
 		/// </summary>
 		private void Awake()
 		{
