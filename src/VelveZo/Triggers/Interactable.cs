@@ -82,7 +82,7 @@ namespace VelveZo.Triggers
 		private void Start()
 		{
 			// buttonPromptPrefab must be set, or the calls after this throw.
-			_buttonPrompt = Instantiate (buttonPromptPrefab) as ButtonPrompt;
+			_buttonPrompt = Instantiate (buttonPromptPrefab);
 
 			if (buttonIconLocator != null)
 				_buttonPrompt.SetTargetObject (buttonIconLocator);
